@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+using ACME.Interface;
+using ACME.ViewModel;
+using ACME.UIBase;
+
+namespace ACME
+{
+	/// <summary>
+	/// Interaction logic for Delay.xaml
+	/// </summary>
+	public partial class DelaySyncView : DelaySync
+	{
+		public DelaySyncView()
+		{
+			this.InitializeComponent();
+		}
+
+        public override void InitShow(IContext ctx)
+        {
+            base.InitShow(ctx);
+            this.DataContext = null;
+            this.DataContext = ctx.ActiveDeviceData;
+            Controller = ctx.Controller;  
+
+            channelListLeft.ItemsSource = ctx.ActiveDeviceData.OutputChannelDatas.Where(ch => ch.OutputChannelNo % 2 == 0).ToList();
+            channelListRight.ItemsSource = ctx.ActiveDeviceData.OutputChannelDatas.Where(ch => ch.OutputChannelNo % 2 == 1).ToList();
+
+            uint count = ctx.ActiveDeviceData.OutCount;
+            Vm = ctx.TopViewModel as MainViewModel;
+            count = (uint)Vm.SyncDelayGroupVM.GroupCount;
+            if (count != Vm.DelayGroupList.Count)
+            {
+                Vm.DelayGroupList.Clear();
+                for (int i = 1; i <= count; i++)
+                {
+                    Vm.DelayGroupList.Add(i.ToString());
+                }
+                Vm.DelayGroupList.Add("None");
+            }
+        }
+		
+		private void Button_Click(object sender, RoutedEventArgs e)
+		{
+            Button event_sender = sender as Button;
+            if (event_sender != null)
+            {
+                ListBoxItem o = UIBase.ControlUtil.FindParent<ListBoxItem>(event_sender);
+                if (o != null)
+                    o = UIBase.ControlUtil.FindParent<ListBoxItem>(o);
+                if (o != null)
+                {
+                    IOutputChannelData channel = o.DataContext as IOutputChannelData;
+                    if (channel != null)
+                    {
+                        string group = event_sender.Content.ToString();
+                        if (group.ToUpper() == "NONE")
+                            group = "";
+                        else   
+                        if (group == (channel as ACME.Data.OutputChannelData)?.DelayLinkStatus.LinkingGroup)
+                            group = "";
+
+                        Vm.SyncDelayGroupVM.SetChToGroup(channel.OutputChannelNo, group);
+                    }
+                }
+            }
+        }
+
+        private void btnClearGroup_Click(object sender, RoutedEventArgs e)
+		{
+            for (uint i = 0; i < (this.DataContext as IDeviceData).OutCount; i++)
+                Vm.SyncDelayGroupVM.SetChToGroup(i, "");
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+namespace ACME
+{
+    public partial class Splash
+    {
+        public string CenterText { get; set; }
+
+        public Splash(string centerText)
+        {
+            CenterText = centerText;
+            InitializeComponent();
+            this.DataContext = this;
+        }
+    }
+}
