@@ -9,7 +9,11 @@ namespace ACME.Base
         PC_CUSTOM = 0,
         PC_FACTORY = 1,
         PC_FULL = 2,
-        MCU = 3
+        MCU = 3,
+        /// <summary>
+        /// The program itself: the customer's PC tool.
+        /// </summary>
+        THIS_EXE = PC_CUSTOM
     }    
 
     public enum OutputType : int

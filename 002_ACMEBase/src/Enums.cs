@@ -146,6 +146,19 @@ namespace ACME.Base {
         public int? LastLogId;
     }
 
+    /// <summary>
+    /// Mirrors the values of System.Windows.MessageBoxImage, which ShowToast casts it to; Success
+    /// has no image and takes None.
+    /// </summary>
+    public enum MessageBoxType {
+        Success = 0,
+        Error = 16,
+        Exclamation = 48,
+        Warning = 48,
+        Info = 64,
+        Information = 64,
+    }
+
     public enum InputType {
         NONE = -1,
         BT_LEFT = 1,
