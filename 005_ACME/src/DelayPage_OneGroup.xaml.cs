@@ -1,11 +1,8 @@
 using ACME.Base;
-using ACME.Core;
 using ACME.Data;
-using ACME.Data.ScentPlugin;
 using ACME.Interface;
 using ACME.UIBase;
 using ACME.ViewModel;
-using ChineseConverter;
 using NLog;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using ACME.Base;
-using ACME.Carina;
-using ACME.Core;
 using ACME.Interface;
 using ACME.UIBase;
 using System;

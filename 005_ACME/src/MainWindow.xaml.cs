@@ -7,7 +7,6 @@ using ACME.ExtControl;
 using ACME.UIBase;
 using System.Windows.Input;
 using ACME.Interface;
-using ACME.Utility.Configure;
 
 
 namespace ACME
@@ -188,6 +187,19 @@ namespace ACME
 
         protected void get1452Val_Click(object sender, RoutedEventArgs e)
         {
+        }
+
+        private Size curvePanelSize;
+        protected void curvePanel_LayoutUpdated(object sender, EventArgs e)
+        {
+            // LayoutUpdated follows every layout pass of the window; the curves are redrawn only
+            // when the canvas has taken a new size.
+            Size size = new Size(curvePanel.ActualWidth, curvePanel.ActualHeight);
+            if (size != curvePanelSize)
+            {
+                curvePanelSize = size;
+                ReInitCurveCanvas();
+            }
         }
 
         protected void inpAddr_MouseMove(object sender, MouseEventArgs e)

@@ -7,7 +7,6 @@ using System.Windows.Markup;
 using System.Windows.Controls;
 using System.Dynamic;
 using ACME.Data;
-using FontConverter = PartyResource.FontSizeConvert;
 using System.Windows.Threading;
 using ACME.Interface;
 

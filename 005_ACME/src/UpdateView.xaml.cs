@@ -172,7 +172,7 @@ namespace ACME
 
                     // The file is created only when the read succeeded. FileMode.Create overwrites
                     // an existing file of the same name.
-                    if (readback != null && readback.Reason == ReasonType.NO_ERROR)
+                    if (readback != null && readback.Reason == FailReason.NoError)
                     {
                         using (Stream fileStream = new FileStream(save.FileName, FileMode.Create, FileAccess.Write, FileShare.None))
                         using (BinaryWriter binaryWriter = new BinaryWriter(fileStream))
@@ -229,7 +229,7 @@ namespace ACME
                     ShowLog(UIStrings.FlashToolViewModel_UpgradeReadSucceed);
                     System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
 
-                    if (readback != null && readback.Reason == ReasonType.NO_ERROR)
+                    if (readback != null && readback.Reason == FailReason.NoError)
                     {
                         using (Stream fileStream = new FileStream(save.FileName, FileMode.Create, FileAccess.Write, FileShare.None))
                         using (BinaryWriter binaryWriter = new BinaryWriter(fileStream))

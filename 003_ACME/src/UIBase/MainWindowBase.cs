@@ -219,6 +219,31 @@ namespace ACME.UIBase
             logger.Info("创建主窗体：构造函数成功");
         }
 
+        /// <summary>
+        /// 子类在InitializeComponent之后调用：子类提供的各控件此时才存在
+        /// </summary>
+        protected void OnInitComponentFinished()
+        {
+            // The scene commands come first, because the first binding may already load scene 1
+            // through LoadCommand (CheckLock).
+            initSceneCommands();
+            if (EQList != null)
+                EQList.ItemsSource = eqs;
+            Vm.PropertyChanged += Vm_PropertyChanged;
+
+            // Frames the box sends by itself wait in the HID device's broadcast queue; this timer
+            // takes them on the UI thread.
+            DispatcherTimer broadcastTimer = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeSpan.FromMilliseconds(100) };
+            broadcastTimer.Tick += ProcessBroadcast;
+            broadcastTimer.Start();
+
+            ReConstructBinding();
+            // The start-up language was loaded before this window existed, so its texts are set
+            // here once; later switches come through LangChanged.
+            UILanguageUpdate();
+            logger.Info("主窗体：初始化控件完成");
+        }
+
         public static RoutedUICommand ExportCommand { get; } = new RoutedUICommand("Export", "Export", typeof(MainWindowBase));
         public static RoutedUICommand ImportCommand { get; } = new RoutedUICommand("Import", "Import", typeof(MainWindowBase));
         public static RoutedUICommand LoadCommand { get; } = new RoutedUICommand("LoadScene", "LoadScene", typeof(MainWindowBase));

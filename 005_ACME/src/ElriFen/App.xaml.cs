@@ -475,7 +475,7 @@ namespace ElriFen
                     var result = ACME.Web.UpdateHelper.GetUpdateInfo(ACME.Web.UpdateHelper.GetSoftwareInfo());
                     Console.WriteLine(result.ToString());
                     App.logger.Info($"Result of Check Update {result.ToString()}");
-                    if (result.Result == ACME.Web.CheckUpdateResult.Success && result.HasUpdate)
+                    if (result.Result == ACME.Web.CheckUpdateValue.SUCCESS && result.HasUpdate)
                     {
                         splash.Hide();
                         ACME.UpdatePC updatePC = new ACME.UpdatePC();
