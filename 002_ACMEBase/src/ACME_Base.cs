@@ -85,8 +85,87 @@ namespace ACME.Base
 
         SINGLE = 201,
         SPDIF_1 = 240,
-        SPDIF_2 = 241
-       
+        SPDIF_2 = 241,
+
+        None = NONE,
+        EMPTY = NONE,
+
+        FrontLeftH = FRONTLEFT_HF,
+        FrontLeftM = FRONTLEFT_MF,
+        FrontLeftL = FRONTLEFT_LF,
+        FrontLeftHM = FRONTLEFT_HMF,
+        FrontLeftML = FRONTLEFT_MLF,
+        FrontLeftHML = FRONTLEFT_FF,
+
+        FrontRightH = FRONTRIGHT_HF,
+        FrontRightM = FRONTRIGHT_MF,
+        FrontRightL = FRONTRIGHT_LF,
+        FrontRightHM = FRONTRIGHT_HMF,
+        FrontRightML = FRONTRIGHT_MLF,
+        FrontRightHML = FRONTRIGHT_FF,
+
+        BackLeftH = REARLEFT_HF,
+        BackLeftM = REARLEFT_MF,
+        BackLeftL = REARLEFT_LF,
+        BackLeftHM = REARLEFT_HMF,
+        BackLeftML = REARLEFT_MLF,
+        BackLeftHML = REARLEFT_FF,
+
+        BackRightH = REARRIGHT_HF,
+        BackRightM = REARRIGHT_MF,
+        BackRightL = REARRIGHT_LF,
+        BackRightHM = REARRIGHT_HMF,
+        BackRightML = REARRIGHT_MLF,
+        BackRightHML = REARRIGHT_FF,
+
+        CenterH = MIDDLE_HF,
+        CenterM = MIDDLE_MF,
+        CenterL = MIDDLE_LF,
+        CenterHM = MIDDLE_HMF,
+        CenterML = MIDDLE_MLF,
+        CenterHML = MIDDLE_FF,
+
+        RearCenterH = REARMIDDLE_HF,
+        RearCenterM = REARMIDDLE_MF,
+        RearCenterL = REARMIDDLE_LF,
+        RearCenterHM = REARMIDDLE_HMF,
+        RearCenterML = REARMIDDLE_MLF,
+        RearCenterHML = REARMIDDLE_FF,
+
+        SUBL = BASELEFT,
+        SUBR = BASERIGHT,
+        SUB = BASE,
+
+        SurroundL = S_FRONTLEFT,
+        SurroundR = S_FRONTRIGHT,
+        SurroundBackL = S_REARLEFT,
+        SurroundBackR = S_REARRIGHT,
+
+        HeightFrontL = STAR_FRONTLEFT,
+        HeightFrontR = STAR_FRONTRIGHT,
+        HeightRearL = STAR_REARLEFT,
+        HeightRearR = STAR_REARRIGHT,
+        HeightMiddleL = STAR_CENTERLEFT,
+        HeightMiddleR = STAR_CENTERRIGHT,
+
+        /// <summary>
+        /// The car view's speaker places: a whole speaker is the full-range role of its block, and
+        /// BL and BR are the left and right subwoofers.
+        /// </summary>
+        FL = FRONTLEFT_FF,
+        FR = FRONTRIGHT_FF,
+        RL = REARLEFT_FF,
+        RR = REARRIGHT_FF,
+        MID = MIDDLE_FF,
+        BL = BASELEFT,
+        BR = BASERIGHT,
+
+        SPDIF1 = SPDIF_1,
+        SPDIF2 = SPDIF_2,
+        /// <summary>
+        /// Not a speaker role (no role block holds it): DevData sends no batch mix write for it.
+        /// </summary>
+        Mix = 202
     }
 
     /// <summary>
@@ -119,7 +198,21 @@ namespace ACME.Base
         /// Combine with &amp; to clear only ACTIVE and keep every other bit; its value is -2, so
         /// all higher bits are set.
         /// </summary>
-        DEACTIVEMASK = ~ACTIVE
+        DEACTIVEMASK = ~ACTIVE,
+        /// <summary>
+        /// Dan is the bit that Clone clears so loaded values are not spread to linked channels,
+        /// which is ACTIVE.
+        /// </summary>
+        Dan = ACTIVE,
+        ModeGain = INCLUDE_GAIN,
+        ModeFilter = INCLUDE_FILTER,
+        ModeEQ = INCLUDE_EQ,
+        ModeDelay = INCLUDE_DELAY,
+        ModeForceCopy = FORCE_MIRROR,
+        /// <summary>
+        /// The next free bit; nothing sets it yet.
+        /// </summary>
+        ModeAll = 8192
     }
 
     public enum Side : int
@@ -132,7 +225,19 @@ namespace ACME.Base
         /// MIDDLE shares value 3 with SINGLE, so ToString and Enum.Parse cannot tell them apart,
         /// and a switch may list only one of them.
         /// </summary>
-        MIDDLE = 3
+        MIDDLE = 3,
+        None = NONE,
+        NA = NONE,
+        L = LEFT,
+        R = RIGHT,
+        /// <summary>
+        /// The output roles use FrontLeft and FrontRight for every left and right role, rear ones
+        /// too, and pairing takes them as L and R.
+        /// </summary>
+        FrontLeft = LEFT,
+        FrontRight = RIGHT,
+        Center = MIDDLE,
+        CENTRE = MIDDLE
     }       
 
     public enum SourceType : int
@@ -167,7 +272,26 @@ namespace ACME.Base
         REARSURROUND = 6,
         FRONTSTAR = 7,
         CENTERSTAR = 8,
-        REARSTAR = 9
+        REARSTAR = 9,
+        None = NONE,
+        Front = FRONT,
+        Back = REAR,
+        Subwoofers = BASE,
+        FULLWIDTH = BASE,
+        /// <summary>
+        /// Side is the front surround pair (S_FRONTLEFT/RIGHT) and Surround the rear one
+        /// (S_REARLEFT/RIGHT), as the car view's FRONTSIDE and REARSIDE groups show.
+        /// </summary>
+        Side = SURROUND,
+        FRONTSIDE = SURROUND,
+        Surround = REARSURROUND,
+        REARSIDE = REARSURROUND,
+        DolbyAtmos = FRONTSTAR,
+        STARFRONT = FRONTSTAR,
+        DolbyAtmosMiddle = CENTERSTAR,
+        STARFULLWIDTH = CENTERSTAR,
+        DolbyAtmosRear = REARSTAR,
+        STARREAR = REARSTAR
     }
 
     #endregion
