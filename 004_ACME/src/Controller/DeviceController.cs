@@ -1,7 +1,6 @@
 using ACME.Base;
 using ACME.Controller;
 using ACME.Data;
-using ACME.DataObject;
 using ACME.Device;
 using ACME.Interface;
 using ACME.ViewModel;
@@ -541,6 +540,40 @@ namespace ACME.Controller
 
         }
 
+        /// <summary>
+        /// Reads the name and auth of every scene, 1 to ScenarioCount, into DeviceData.Auth.
+        /// </summary>
+        public ErrorEventArgs ReadAuthInfo()
+        {
+            ErrorEventArgs result = success;
+            for (uint n = 1; n <= DeviceData.DataDescription.ScenarioCount; n++)
+            {
+                result = ReadSceneInfo(n);
+                if (result.Reason != FailReason.NoError)
+                {
+                    return result;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Writes a scene's flag, name and password to the device; with save set, the scene is
+        /// saved as well.
+        /// </summary>
+        public ErrorEventArgs SetSceneAuthSetting(uint sceneNo, AuthSetting flag, string sceneName, bool save)
+        {
+            if (sceneNo > DeviceData.DataDescription.ScenarioCount || sceneNo < 1)
+            {
+                return new ErrorEventArgs() { Reason = FailReason.OutofRangeParamter, ErrorCode = -1, ErrorMessage = "场景编号超出范围" };
+            }
+            if (SDK == null)
+            {
+                return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" } ;
+            }
+            return SDK.SetSceneAuth(Device, sceneNo, flag.Flag, sceneName, flag.Pw, save);
+        }
+
         public ErrorEventArgs ReadSceneInfo(uint sceneNo)
         {
             // Scene numbers are 1-based, valid from 1 to ScenarioCount inclusive.
@@ -738,7 +771,7 @@ namespace ACME.Controller
                 {
                     return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK,ErrorCode=-1,ErrorMessage="未配置对应的SDK" } ;
                 }
-                return SDK.ReqTotalVol(Device);
+                return SDK.ReqTotalVol(Device, false);
             }
             return new ErrorEventArgs() { Reason = FailReason.NotAllow, ErrorCode = -1, ErrorMessage = "不支持此功能" };
         }
@@ -753,7 +786,7 @@ namespace ACME.Controller
                 {
                     return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" };
                 }
-                return SDK.ReqLineInSource(Device);
+                return SDK.ReqLineInSource(Device, false);
             }
             return new ErrorEventArgs() { Reason = FailReason.NotAllow, ErrorCode = -1, ErrorMessage = "不支持此功能" };
         }
@@ -766,7 +799,7 @@ namespace ACME.Controller
                 {
                     return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" };
                 }
-                return SDK.ReqDefaultLineInSource(Device);
+                return SDK.ReqDefaultLineInSource(Device, false);
             }
             return new ErrorEventArgs() { Reason = FailReason.NotAllow, ErrorCode = -1, ErrorMessage = "不支持此功能" };
         }
@@ -779,7 +812,7 @@ namespace ACME.Controller
                 {
                     return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" };
                 }
-                return SDK.ReadBTVersion(Device);
+                return SDK.ReadBTVersion(Device, false);
             }
             return new ErrorEventArgs() { Reason = FailReason.NotAllow, ErrorCode = -1, ErrorMessage = "不支持此功能" };
         }
@@ -799,7 +832,7 @@ namespace ACME.Controller
             {
                 return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" } ;
             }
-            return SDK.ReqNoiseLevel(Device);
+            return SDK.ReqNoiseLevel(Device, false);
         }
 
         public ErrorEventArgs WriteManufactorSetting(IManufactureSetting data)
@@ -1100,6 +1133,30 @@ namespace ACME.Controller
         }
 
         /// <summary>
+        /// Reads the settings page, where the manufacture fields sit, into a new ManufactureSetting
+        /// carried in Value.
+        /// </summary>
+        public ErrorEventArgs LoadManufactor()
+        {
+            if (Device.ActualConnected)
+            {
+                M1452SDK sdk = SDK as M1452SDK;
+                if (sdk == null)
+                {
+                    return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" } ;
+                }
+                var data1 = sdk.BatchReadCommand(Device, 4096, 228, true);
+                if (data1 != null)
+                {
+                    ManufactureSetting manufacture = new ManufactureSetting(Device.DeviceDescription);
+                    manufacture.SetValueFromBytes(data1);
+                    return new ErrorEventArgs() { Reason = FailReason.NoError, Value = manufacture };
+                }
+            }
+            return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
+        }
+
+        /// <summary>
         /// Always returns DeviceNotConnect; nothing is sent.
         /// </summary>
         public ErrorEventArgs DownloadManufactor(byte[] data8)
@@ -1218,7 +1275,7 @@ namespace ACME.Controller
                 {
                     return new ErrorEventArgs() { Reason = FailReason.InvalidParameter };
                 }
-                return SDK.WriteScenarioName(scenarioNo, name, Device.DeviceDescription, Device);
+                return SDK.WriteScenarioName(scenarioNo, name, Device.DeviceDescription, Device, false);
                
             }
             return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
@@ -1238,7 +1295,7 @@ namespace ACME.Controller
             {
                 return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" };
             }
-            return SDK.ReqBatchInputFactors(DeviceData.DataDescription, Device);
+            return SDK.ReqBatchInputFactors(DeviceData.DataDescription, Device, false);
         }
 
         /// <summary>
@@ -1250,7 +1307,7 @@ namespace ACME.Controller
             {
                 return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" };
             }
-            return SDK.WriteBatchInputFactor(values, Device);
+            return SDK.WriteBatchInputFactor(values, Device, false);
         }
 
         public ErrorEventArgs WriteInputChannelInputType(byte[] values)
@@ -1259,7 +1316,7 @@ namespace ACME.Controller
             {
                 return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" };
             }
-            return SDK.WriteInputChannelInputType(values, Device);
+            return SDK.WriteInputChannelInputType(values, Device, false);
         }
 
         public ErrorEventArgs WritePWM(uint pwm)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using ACME.Connection.Exceptions;
 using System.Collections.ObjectModel;
 using ACME.Base;
 using ACME.Device;

@@ -447,7 +447,7 @@ namespace ACME.Data {
                     }
                     chd.Hpf.PropertyChanged += FilterDataChanged;
                     chd.Lpf.PropertyChanged += FilterDataChanged;
-                    chd.SetDefault();
+                    chd.SetDefault(false);
                     // The link status shown for each channel follows whichever group is
                     // auto-active. The full sync group takes precedence over the gain group. This
                     // assumes TopViewModel is a MainViewModel.
@@ -1561,12 +1561,12 @@ namespace ACME.Data {
                         List<IOutputChannelData> chs = topmodel.GetWillSyncChannel(setting.Channel, this, GroupType.NONE);
                         // The stored band for the sending channel is read once before the loop.
                         // Every receiver is then offset from the same baseline.
-                        IEQData baseEQ = (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[setting.ChannelNo].EQDatas[setting.No];
+                        IEQData baseEQ = (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[setting.ChannelNo].EQDatas[(int)setting.No];
 
                         foreach (IOutputChannelData ch in chs) {
                             switch (e.PropertyName) {
                             case "QValue":
-                                ch.EQDatas[setting.No].QValue = setting.QValue;
+                                ch.EQDatas[(int)setting.No].QValue = setting.QValue;
                                 break;
                             case "Gain":
                                 // EQ gain is already in dB, so the relative offset is a plain
@@ -1578,18 +1578,18 @@ namespace ACME.Data {
                                     //计算出现在发射点变化值的db差值
                                     int diffDbValue = setting.Gain - sourceGainDb;
                                     //变化差值应用到所有接受点
-                                    int receiveDbValue = (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[ch.OutputChannelNo].EQDatas[setting.No].Gain + diffDbValue;
-                                    ch.EQDatas[setting.No].Gain = receiveDbValue;
+                                    int receiveDbValue = (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[ch.OutputChannelNo].EQDatas[(int)setting.No].Gain + diffDbValue;
+                                    ch.EQDatas[(int)setting.No].Gain = receiveDbValue;
 
                                 } else {
-                                    ch.EQDatas[setting.No].Gain = setting.Gain;
+                                    ch.EQDatas[(int)setting.No].Gain = setting.Gain;
                                 }
                                 break;
                             case "Frequency":
-                                ch.EQDatas[setting.No].Frequency = setting.Frequency;
+                                ch.EQDatas[(int)setting.No].Frequency = setting.Frequency;
                                 break;
                             case "Batch":
-                                IEQData to = ch.EQDatas[setting.No];
+                                IEQData to = ch.EQDatas[(int)setting.No];
                                 // A batch in relative mode still copies Q and frequency exactly.
                                 // Only the gain is shifted by the difference from the sender.
                                 if (activeGroup.RelatePolicy) {
@@ -1597,7 +1597,7 @@ namespace ACME.Data {
                                     //计算出现在发射点变化值的db差值
                                     int diffDbValue = setting.Gain - sourceGainDb;
                                     //变化差值应用到所有接受点
-                                    int receiveDbValue = (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[ch.OutputChannelNo].EQDatas[setting.No].Gain + diffDbValue;
+                                    int receiveDbValue = (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[ch.OutputChannelNo].EQDatas[(int)setting.No].Gain + diffDbValue;
                                     if (to.QValue != setting.QValue ||
                                         to.Frequency != setting.Frequency ||
                                         to.Gain != setting.Gain) {

@@ -747,7 +747,7 @@ namespace ACME.Data
 
             // Every InputType except None gets exactly one entry, in enum order. SetValueFromBytes
             // and ToBytes walk this list, so it decides which slots are read and written.
-            foreach (InputType inputType in Enum.GetValues(typeof(InputType)))
+            foreach (InputType inputType in Enum.GetValues(typeof(InputType)).Cast<InputType>().Distinct())
             {
                 if (inputType == InputType.None)
                 {
@@ -844,6 +844,10 @@ namespace ACME.Data
                     IInputTypeSetting its = this.inputTypeSettings[i];
 
                     ushort disp = this.getDisp(its.InputType);
+                    if (disp == 0)
+                    {
+                        continue;
+                    }
 
                     // Each input's slot holds its position plus one, so 0 means not used and any
                     // other value is a zero-based position plus one. A stored 3 becomes Position
@@ -982,6 +986,12 @@ namespace ACME.Data
                 InputType inputType = its.InputType;
 
                 disp = this.getDisp(inputType);
+                // Types with no slot, and unsupported ones, whose slots other inputs use, are
+                // left out.
+                if (disp == 0 || !its.Support)
+                {
+                    continue;
+                }
                 // Position -1 (off) is written as 0, and position n is written as n + 1. This is
                 // the encoding SetValueFromBytes decodes.
                 this.fillUShort(bytes, (ushort)(its.Position + 1), disp);

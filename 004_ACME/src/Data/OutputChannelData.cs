@@ -453,7 +453,7 @@ namespace ACME.Data
             this.audioDesc = desc;
             // A null first argument is passed as the leading identifier; the channel number and
             // the descriptor's default output gain fill the rest.
-            this.channelGain = new GainSetting(default(uint?), outputChannelNo, desc.DefaultOutputGain)
+            this.channelGain = new GainSetting(default(uint?), outputChannelNo, desc.DefaultOutputGain, false)
             {
                 Channel = this
             };

@@ -953,6 +953,17 @@ namespace ACME.Device
                 onPropertyChanged(nameof(Code4));
             }
         }
+        int rawNoiseLevel = Consts.DefaultNoiseLevel;
+        public int RawNoiseLevel
+        {
+            get { return rawNoiseLevel; }
+            set
+            {
+                if (rawNoiseLevel == value) return;
+                rawNoiseLevel = value;
+                onPropertyChanged(nameof(RawNoiseLevel));
+            }
+        }
         bool voltageSensor = false;
         public bool VoltageSensor
         {

@@ -1,7 +1,5 @@
 using System;
-using ACME.Connection;
 using ACME.Interface;
-using ACME.Communicate.Transmisson;
 using ACME.Communicate;
 
 namespace ACME.Device

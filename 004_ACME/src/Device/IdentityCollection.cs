@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ACME.Connection;
 using ACME.Communicate;
 using ACME.Interface;
 using ACME.Base;

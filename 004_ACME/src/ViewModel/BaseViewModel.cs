@@ -18,6 +18,14 @@ namespace ACME.ViewModel
                 PropertyChanged(this, new PropertyChangedEventArgs(prop));
         }
 
+        /// <summary>
+        /// The name the data classes use for Notify(prop).
+        /// </summary>
+        public void RaisePropertyChanged(string prop)
+        {
+            Notify(prop);
+        }
+
         public virtual void Notify(PropertyChangedEventArgs arg)
         {
             if (PropertyChanged != null)

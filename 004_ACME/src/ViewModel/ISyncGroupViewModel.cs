@@ -16,7 +16,10 @@ namespace ACME.ViewModel
         DELAY,      // 延遲時間:聲道群組類別
         GAIN,       // 增益調整:聲道群組類別
         FILTER,     // 過濾器:聲道群組類別
-        EQ          // 等化器:聲道群組類別
+        EQ,         // 等化器:聲道群組類別
+        None = NONE,
+        All = ALL,
+        Gain = GAIN
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using ACME.Base;
-using ACME.Com;
 using ACME.Data;
 using ACME.Interface;
 
@@ -523,7 +522,44 @@ namespace ACME.ViewModel
         protected override FilterData[] GetOriginValue(uint chNo, OutputChannelData chData)
         {
             // Order is high-pass first, then low-pass.
-            return new FilterData[2]{chData.Hpf,chData.Lpf};;
+            return new FilterData[2]{chData.Hpf as FilterData,chData.Lpf as FilterData};
+        }
+
+        public override void SetDefault()
+        {
+        }
+
+        public override void StartSync(IDeviceData deviceData)
+        {
+            Active = true;
+            parent.SyncState = DeviceSyncState.PENDING;
+
+            try
+            {
+                SaveAllChannelOriginValue(deviceData);
+
+                SetupChannelSyncStatus(deviceData);
+            }
+            catch
+            { }
+            finally
+            {
+                parent.SyncState = DeviceSyncState.UNLOCK;
+            }
+        }
+
+        protected override void SaveAllChannelOriginValue(IDeviceData deviceData)
+        {
+            SaveChannelOriginValue.Clear();
+            foreach (IOutputChannelData chData in deviceData.OutputChannelDatas)
+            {
+                SaveOneChannelOriginValue(chData);
+            }
+        }
+
+        protected override void SaveOneChannelOriginValue(IOutputChannelData channelData)
+        {
+            SaveChannelOriginValue[channelData.OutputChannelNo] = GetOriginValue(channelData.OutputChannelNo, channelData as OutputChannelData);
         }
     }
 
@@ -553,6 +589,43 @@ namespace ACME.ViewModel
         {
             // The list is returned as is, not copied.
             return chData.EQDatas;
+        }
+
+        public override void SetDefault()
+        {
+        }
+
+        public override void StartSync(IDeviceData deviceData)
+        {
+            Active = true;
+            parent.SyncState = DeviceSyncState.PENDING;
+
+            try
+            {
+                SaveAllChannelOriginValue(deviceData);
+
+                SetupChannelSyncStatus(deviceData);
+            }
+            catch
+            { }
+            finally
+            {
+                parent.SyncState = DeviceSyncState.UNLOCK;
+            }
+        }
+
+        protected override void SaveAllChannelOriginValue(IDeviceData deviceData)
+        {
+            SaveChannelOriginValue.Clear();
+            foreach (IOutputChannelData chData in deviceData.OutputChannelDatas)
+            {
+                SaveOneChannelOriginValue(chData);
+            }
+        }
+
+        protected override void SaveOneChannelOriginValue(IOutputChannelData channelData)
+        {
+            SaveChannelOriginValue[channelData.OutputChannelNo] = GetOriginValue(channelData.OutputChannelNo, channelData as OutputChannelData);
         }
     }
 }

@@ -11,8 +11,15 @@ using System.Linq;
 namespace ACME.ViewModel
 {
 	[AddINotifyPropertyChangedInterface]
-	public abstract class SyncGroupViewModel<T> : ISyncGroupViewModel
+	public abstract class SyncGroupViewModel<T> : ISyncGroupViewModel, INotifyPropertyChanged
 	{
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		public void Notify(string prop)
+		{
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(prop));
+		}
+
 		public Dictionary<uint, T> SaveChannelOriginValue = new Dictionary<uint, T>();
 
 		public MainViewModel parent { get; set; } = null;
