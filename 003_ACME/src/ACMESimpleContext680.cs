@@ -15,7 +15,6 @@ using NLog;
 using ACME.Interface;
 using ACME.Communicate;
 using System.Threading;
-using ACME.Global;
 using ToastNotifications;
 using ToastNotifications.Core;
 using ToastNotifications.Lifetime;
@@ -354,7 +353,7 @@ namespace ACME
                     // This throws if TopViewModel is not a MainViewModel; the catch below then
                     // swallows it and only logs it.
                     if (!Application.Current.Properties.Contains("fixWidth"))
-                    (TopViewModel as MainViewModel).Notify(nameof(BaseViewModel.PreferWidth));
+                    (TopViewModel as MainViewModel).Notify(nameof(MainViewModel.PreferWidth));
 
                 }
                 catch (Exception e)

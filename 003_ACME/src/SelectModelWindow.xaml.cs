@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ACME.UIBase;
 using ACME.Base;
-using ACME.Global;
 using ACME.ViewModel;
 using ACME.Interface;
 

@@ -14,7 +14,7 @@ namespace ACME.UIBase
         /// Walks up the visual tree and returns the nearest ancestor of type T, optionally also
         /// matching Name; returns null at the root.
         /// </summary>
-        public static T FindParent<T>( DependencyObject child, string parentName = null ) where T : DependencyObject
+        public static T FindParent<T>( this DependencyObject child, string parentName = null ) where T : DependencyObject
         {
             DependencyObject parentObject = VisualTreeHelper.GetParent( child );
 
@@ -57,7 +57,7 @@ namespace ACME.UIBase
 
 
         //在parent目标下面，向子对象下遍历寻找符合条件的第一个对象
-        public static T FindChild<T>(DependencyObject parent, string childName) where T : DependencyObject
+        public static T FindChild<T>(this DependencyObject parent, string childName) where T : DependencyObject
         {
             // Depth-first search; a child of type T is never searched below, so a named match
             // nested inside a T of another name is not found.
@@ -152,6 +152,34 @@ namespace ACME.UIBase
 
 
             return result;
+        }
+
+        /// <summary>
+        /// Scrolls the list so that the item's container sits in the middle of the view: by item
+        /// when the list scrolls by item, by pixel otherwise.
+        /// </summary>
+        public static void ScrollToCenterOfView(this ListBox lb, object item)
+        {
+            lb.ScrollIntoView(item);
+            lb.UpdateLayout();
+            var sv = FindChild<ScrollViewer>(lb, null);
+            var container = lb.ItemContainerGenerator.ContainerFromItem(item) as FrameworkElement;
+            if (sv == null || container == null) return;
+            if (sv.CanContentScroll)
+            {
+                var idx = lb.Items.IndexOf(item);
+                var panel = FindChild<VirtualizingStackPanel>(lb, null);
+                if (panel != null && panel.Orientation == Orientation.Horizontal)
+                    sv.ScrollToHorizontalOffset(idx - (sv.ViewportWidth - 1) / 2);
+                else
+                    sv.ScrollToVerticalOffset(idx - (sv.ViewportHeight - 1) / 2);
+            }
+            else
+            {
+                var pos = container.TransformToAncestor(sv).Transform(new Point(0, 0));
+                sv.ScrollToHorizontalOffset(sv.HorizontalOffset + pos.X + container.ActualWidth / 2 - sv.ViewportWidth / 2);
+                sv.ScrollToVerticalOffset(sv.VerticalOffset + pos.Y + container.ActualHeight / 2 - sv.ViewportHeight / 2);
+            }
         }
 
         /// <summary>

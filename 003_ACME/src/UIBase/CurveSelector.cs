@@ -1,6 +1,5 @@
 using ACME.Data;
 using ACME.Interface;
-using ACME.Utility;
 using ACME.ViewModel;
 using System;
 using System.Collections.Generic;

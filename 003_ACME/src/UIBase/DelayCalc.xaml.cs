@@ -1,5 +1,4 @@
 using ACME.Interface;
-using ACME.PropertyDatas;
 using ACME.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using PropertyChanged;
 using ACME.Interface;
-using ACME.ViewModel.Command;
 using System.Windows;
 
 namespace ACME.UIBase

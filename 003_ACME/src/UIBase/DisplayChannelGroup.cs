@@ -1,5 +1,4 @@
 using ACME.Interface;
-using ACME.ViewModel.Command;
 using System;
 using System.Collections.Generic;
 using PropertyChanged;

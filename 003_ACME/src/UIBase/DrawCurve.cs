@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using ACME.Base.Modal;
-using ACME.Base.Output;
 using System.IO;
 using Path = System.Windows.Shapes.Path;
 

@@ -234,6 +234,68 @@ namespace ACME.UIBase
         }
 
         /// <summary>
+        /// Draws the grid: a vertical line per frequency and a horizontal line per dB value whose
+        /// draw flag is set (dashed where dot is set), with the frequency legends below the area
+        /// and the dB legends in the left margin. The grid of an earlier call is removed first.
+        /// </summary>
+        public void DrawCoordinate()
+        {
+            foreach (var path in canvas.Children.OfType<Path>().Where(it => it.Tag?.ToString() == "Coordinate").ToList()) RemovePath(path);
+            foreach (var tb in canvas.Children.OfType<TextBlock>().Where(it => it.Tag?.ToString() == "Coordinate").ToList()) RemoveTextBlock(tb);
+            Brush lineBrush = mainBrush ?? Brushes.SteelBlue, legendBrush = labelBrush ?? Brushes.SteelBlue;
+            double top = CanvasYReservedTop, bottom = CanvasYReservedTop + CanvasAreaHeight;
+            double left = CanvasXReservedLeft, right = CanvasXReservedLeft + CanvasAreaWidth;
+            foreach (var line in VertFreqLines)
+            {
+                if (!line.draw) continue;
+                double x = (Math.Log(line.value) - Math.Log(VertFreqLines[0].value)) * ratioX + left;
+                AddCoordinateLine(new Point(x, top), new Point(x, bottom), lineBrush, line);
+                if (line.text != "") AddCoordinateText(line.text, x - LegendX_TextShiftLeft, bottom + LegendX_TextShiftDown, double.NaN, legendBrush);
+            }
+            foreach (var line in HorDBLines)
+            {
+                if (!line.draw) continue;
+                double y = (upLimit - line.value) * ratioY + top;
+                AddCoordinateLine(new Point(left, y), new Point(right, y), lineBrush, line);
+                // Right-aligned in the left margin, LegendY_TextShiftLeft short of the grid.
+                AddCoordinateText(line.text, 0, y - LegendFontSize + LegendY_TextShiftDown, left - LegendY_TextShiftLeft, legendBrush);
+            }
+        }
+
+        void AddCoordinateLine(Point from, Point to, Brush brush, CordValue<int> cord)
+        {
+            var path = new Path
+            {
+                Data = new LineGeometry(from, to),
+                Stroke = brush,
+                // Lines without a legend are the fainter minor lines.
+                StrokeThickness = cord.text == "" ? 0.5 : 1,
+                SnapsToDevicePixels = true,
+                Tag = "Coordinate"
+            };
+            if (cord.dot) path.StrokeDashArray = new DoubleCollection { 2, 2 };
+            Panel.SetZIndex(path, 0);
+            canvas.Children.Add(path);
+        }
+
+        void AddCoordinateText(string text, double left, double top, double width, Brush brush)
+        {
+            var tb = new TextBlock
+            {
+                Text = text,
+                FontSize = LegendFontSize,
+                Foreground = brush,
+                Width = width,
+                TextAlignment = double.IsNaN(width) ? TextAlignment.Left : TextAlignment.Right,
+                IsHitTestVisible = false,
+                Tag = "Coordinate"
+            };
+            Canvas.SetLeft(tb, left);
+            Canvas.SetTop(tb, top);
+            canvas.Children.Add(tb);
+        }
+
+        /// <summary>
         /// Distance of between edge and DB scale, used to fill X-Axis's Legends(AudioFreq)
         /// </summary>
         public double CanvasXReservedLeft { get; set; } = 30;
@@ -311,7 +373,11 @@ namespace ACME.UIBase
                 DrawPoints.Add(new EQTextBlock("L") { IsFilter = true, NormalBackground = filterPointBrush });
             }
 
-            foreach (var pt in DrawPoints) canvas.Children.Add(pt);
+            foreach (var pt in DrawPoints)
+            {
+                pt.Radius = PointRadiu;
+                canvas.Children.Add(pt);
+            }
             canvas.Children.Add(QHandleLeft);
             canvas.Children.Add(QHandleRight);
         }

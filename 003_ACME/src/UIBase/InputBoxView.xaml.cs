@@ -1,7 +1,5 @@
 using ACME.Interface;
 using ACME.UIBase;
-using ACME.Utility;
-using ACME.WPFLibrary;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -11,6 +11,7 @@ using ACME.Base;
 using ACME.Interface;
 using ACME.Device;
 using ACME.ViewModel;
+using InputType = ACME.Base.InputType;
 
 #endregion
 

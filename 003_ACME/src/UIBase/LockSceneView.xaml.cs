@@ -11,7 +11,7 @@ namespace ACME.UIBase
     /// <summary>
     /// LockSceneView.xaml 的交互逻辑
     /// </summary>
-    [ImplementPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public partial class LockSceneView : DialogViewBase
     {
 

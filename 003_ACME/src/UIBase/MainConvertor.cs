@@ -1,6 +1,5 @@
-using ACME.PropertyDatas;
-using ACME.ViewModel.Command;
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Data;
@@ -485,6 +484,25 @@ namespace ACME.UIBase
             uint code = (uint)Math.Round((100 * dd));
 
             return code;
+        }
+    }
+
+
+    /// <summary>
+    /// An input channel's input types as one name, the types joined by "/", e.g. "HIGH_1/LOW_1".
+    /// </summary>
+    [ValueConversion(typeof(IEnumerable<ACME.Base.InputType>), typeof(string))]
+    public class InputTypesToText : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            var types = value as IEnumerable<ACME.Base.InputType>;
+            return types == null ? string.Empty : string.Join("/", types);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
         }
     }
 

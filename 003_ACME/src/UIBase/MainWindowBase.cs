@@ -2,7 +2,6 @@ using ACME.Base;
 using ACME.Communicate;
 using ACME.Data;
 using ACME.Device;
-using ACME.ExtControl;
 using ACME.Interface;
 using ACME.ViewModel;
 using FendaRix.Util;
@@ -1893,7 +1892,7 @@ namespace ACME.UIBase
         {
             // 在处理设备中的数据时，不引发图形对调用的反馈，防止死循环
             if ((this.Controller.WorkingState == DeviceWorkingState.ParsingCommand || this.Controller.WorkingState == DeviceWorkingState.Receiving)
-                || Vm.SyncState != default(SyncState))
+                || Vm.SyncState != default(DeviceSyncState))
                 return;
 
             if (sender is OutputChannelData)
@@ -2903,7 +2902,7 @@ namespace ACME.UIBase
 
         private void ProcessBroadcast(object d, EventArgs e)
         {
-            if (Controller?.DeviceData?.DataDescription?.AllowTotalVolumnSetting.GetValueOrDefault() == true && Controller?.Device?.ActualConnected.GetValueOrDefault() == true)
+            if (Controller?.DeviceData?.DataDescription?.AllowTotalVolumnSetting == true && Controller?.Device?.ActualConnected == true)
             {
                 if (this.Controller.WorkingState == DeviceWorkingState.Free)
                 {

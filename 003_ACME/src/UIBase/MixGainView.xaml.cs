@@ -7,7 +7,7 @@ namespace ACME.UIBase
     /// <summary>
     /// MixGain的ViewModel
     /// </summary>
-    [ImplementPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class MixGainViewModel
     {
         /// <summary>
@@ -138,7 +138,7 @@ namespace ACME.UIBase
     /// <summary>
     /// Fody weaves change notification in the same way as for MixGainViewModel.
     /// </summary>
-    [ImplementPropertyChanged]
+    [AddINotifyPropertyChangedInterface]
     public class InSourceLableViewModel
     {
         /// <summary>

@@ -1,7 +1,6 @@
 using ACME.Base;
 using ACME.Device;
 using ACME.Interface;
-using ACME.Persist;
 using PropertyChanged;
 using System;
 using System.Collections.ObjectModel;
@@ -17,7 +16,6 @@ namespace ACME.UIBase
     /// Gain matrix view. It fills three lists: gain cells, used-input labels, and output labels.
     /// The named list properties must be supplied by a subclass before ReDraw runs.
     /// </summary>
-    [AddINotifyPropertyChangedInterface]
     public class MixGainViewBase : DialogViewBase, INotifyPropertyChanged
     {
         public virtual Button InputSettingButton { get; }

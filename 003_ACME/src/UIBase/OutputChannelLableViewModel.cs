@@ -1,6 +1,5 @@
 using ACME.Base;
 using ACME.Interface;
-using ACME.Persist;
 using PropertyChanged;
 using System;
 using System.ComponentModel;

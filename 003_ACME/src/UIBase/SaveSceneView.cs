@@ -1,7 +1,6 @@
 using ACME.Base;
 using ACME.Controller;
 using ACME.Device;
-using ACME.Device.ACMEDevice;
 using ACME.Interface;
 using PropertyChanged;
 using System;
@@ -12,7 +11,6 @@ using System.Windows.Controls;
 
 namespace ACME.UIBase
 {
-    [AddINotifyPropertyChangedInterface]
     public partial class SaveSceneView : DialogViewBase, System.Windows.Markup.IComponentConnector, INotifyPropertyChanged
     {
         public string InfoText { get; set; }

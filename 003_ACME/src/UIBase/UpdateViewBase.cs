@@ -8,6 +8,7 @@ using System.Windows;
 using Microsoft.Win32;
 using System.Threading;
 using ACME.Base;
+using ErrorEventArgs = ACME.Base.ErrorEventArgs;
 using System.Reflection;
 using System.IO.Ports;
 using System.Windows.Controls;
