@@ -301,8 +301,8 @@ namespace ACME.UIBase
                     attr[i] = 0xFF;
 
                 //四字节固件数据长度
-                attr.FillAt(0x8000, 0x00, DataIntType._4byte).
-                FillAt(bs.Length, 0x04, DataIntType._4byte);
+                attr.FillAt((uint)0x8000, 0x00, DataIntType._4byte).
+                FillAt((uint)bs.Length, 0x04, DataIntType._4byte);
 
                 //固件校验和，计算方式：字节求和与四字节求和
                 uint sum1 = 0, sum2 = 0;
@@ -321,7 +321,7 @@ namespace ACME.UIBase
                     FillAt(sum2, 0x0c, DataIntType._2byte);
 
                 //保留
-                attr.FillAt((uint)0x20007FFC, 0x10, DataIntType._4byte).FillAt(305419896, 0x14, DataIntType._4byte);
+                attr.FillAt((uint)0x20007FFC, 0x10, DataIntType._4byte).FillAt((uint)305419896, 0x14, DataIntType._4byte);
 
 
                 attr[0x18] = 5;
