@@ -229,6 +229,9 @@ namespace ACME.UIBase
             if (EQList != null)
                 EQList.ItemsSource = eqs;
             Vm.PropertyChanged += Vm_PropertyChanged;
+            // The context announced PreferWidth when it was built, before this window listened.
+            if (!Application.Current.Properties.Contains("fixWidth"))
+                Vm_PropertyChanged(Vm, new System.ComponentModel.PropertyChangedEventArgs(nameof(MainViewModel.PreferWidth)));
 
             // Frames the box sends by itself wait in the HID device's broadcast queue; this timer
             // takes them on the UI thread.
