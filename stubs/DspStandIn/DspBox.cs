@@ -18,7 +18,9 @@ namespace DspStandIn
         public const int MaxWords = 28;
         public const int MaxFlashBytes = 52;
         public const ushort SettingsPage = 0x1000;
-        public const ushort CurrentSceneWord = 0x1001;
+        public const ushort CurrentSceneWord = 0x1005;
+        public const ushort ManufactureStart = 4194;
+        public const int ManufactureWords = 106;
         public const ushort WorkingScene = 0x2000;
         public const int SceneWords = 3212;
         public const int DefaultScene = 7;
@@ -28,7 +30,7 @@ namespace DspStandIn
         /// Word memory, word address = index.
         /// </summary>
         public readonly ushort[] Memory = new ushort[0x10000];
-        public readonly byte[] Flash = new byte[0x30000];
+        public readonly byte[] Flash = new byte[0x80000];
 
         public ushort CustomerId { get; }
         public byte ProtocolMajor { get; }
@@ -138,10 +140,14 @@ namespace DspStandIn
                         Array.Copy(Memory, WorkingScene, Memory, SceneAddress(count), SceneWords);
                     else
                         Array.Copy(Memory, SceneAddress(count), Memory, WorkingScene, SceneWords);
-                    Memory[CurrentSceneWord] = (ushort)count;
+                    if (count != DefaultScene)
+                        Memory[CurrentSceneWord] = (ushort)count;
                     return Frame.Ok;
                 case Frame.FactoryReset:
+                    ushort[] manufacture = new ushort[ManufactureWords];
+                    Array.Copy(Memory, ManufactureStart, manufacture, 0, ManufactureWords);
                     Array.Clear(Memory, SettingsPage, 0x1000);
+                    Array.Copy(manufacture, 0, Memory, ManufactureStart, ManufactureWords);
                     for (int n = 0; n < DefaultScene; n++)
                     {
                         Array.Copy(Memory, SceneAddress(DefaultScene), Memory, SceneAddress(n), SceneWords);
