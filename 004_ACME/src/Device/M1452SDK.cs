@@ -224,10 +224,11 @@ namespace ACME.Device
 
         /// <summary>
         /// Writes words from address on, MAX_WORDS a frame. With waitReply each frame waits for the
-        /// box's status; without, the frames go through the write queue and their replies are left
-        /// for the caller to read (or for the next exchange to pass over).
+        /// box's status; without, the frames go out (through the write queue, or at once when queue
+        /// is false) and their replies are left for the caller to read, or for the next exchange to
+        /// pass over.
         /// </summary>
-        private static ErrorEventArgs WriteWords(IAudioDevice device, int address, IList<ushort> words, bool waitReply)
+        private static ErrorEventArgs WriteWords(IAudioDevice device, int address, IList<ushort> words, bool waitReply, bool queue = true)
         {
             if (device == null || (!waitReply && !device.ActualConnected))
             {
@@ -252,7 +253,7 @@ namespace ACME.Device
                 }
                 else
                 {
-                    device.WriteData(frame);
+                    device.WriteData(frame, FRAME_LENGTH - 1, queue);
                 }
             }
             return Result(FailReason.SUCCESS);
@@ -455,18 +456,23 @@ namespace ACME.Device
 
         #region Registers (M1452 only)
         /// <summary>
-        /// Writes one word. With waitReply the box's status comes back; without, the frame is
-        /// queued and its reply left for the caller to read.
+        /// Writes one word, through the write queue or, when queue is false, at once; the reply is
+        /// left for the caller to read.
         /// </summary>
-        public ErrorEventArgs WriteCommand(IAudioDevice device, ushort addr, ushort value, bool waitReply)
+        public ErrorEventArgs WriteCommand(IAudioDevice device, ushort addr, ushort value, bool queue)
         {
-            return WriteWords(device, addr, new ushort[] { value }, waitReply);
+            return WriteWords(device, addr, new ushort[] { value }, false, queue);
         }
 
         /// <summary>
         /// Writes values[i] to addrs[i]; consecutive addresses share a frame.
         /// </summary>
-        public ErrorEventArgs WriteCommand(IAudioDevice device, List<ushort> addrs, List<ushort> values, bool waitReply)
+        public ErrorEventArgs WriteCommand(IAudioDevice device, List<ushort> addrs, List<ushort> values, bool queue)
+        {
+            return WriteRuns(device, addrs, values, false, queue);
+        }
+
+        private static ErrorEventArgs WriteRuns(IAudioDevice device, List<ushort> addrs, List<ushort> values, bool waitReply, bool queue)
         {
             if (addrs == null || values == null || addrs.Count != values.Count || addrs.Count == 0)
             {
@@ -480,7 +486,7 @@ namespace ACME.Device
                 {
                     continue;
                 }
-                result = WriteWords(device, addrs[start], values.GetRange(start, i - start), waitReply);
+                result = WriteWords(device, addrs[start], values.GetRange(start, i - start), waitReply, queue);
                 if (result.Reason != FailReason.SUCCESS)
                 {
                     return result;
@@ -492,9 +498,9 @@ namespace ACME.Device
 
         /// <summary>
         /// Writes data as little-endian words from startAddr on (an odd last byte is a word's low
-        /// byte).
+        /// byte), through the write queue or, when queue is false, at once.
         /// </summary>
-        public ErrorEventArgs WriteSeqCommand(IAudioDevice device, ushort startAddr, byte[] data, bool waitReply)
+        public ErrorEventArgs WriteSeqCommand(IAudioDevice device, ushort startAddr, byte[] data, bool queue)
         {
             if (data == null)
             {
@@ -505,7 +511,7 @@ namespace ACME.Device
             {
                 words[i / 2] |= (ushort)(data[i] << (8 * (i % 2)));
             }
-            return WriteWords(device, startAddr, words, waitReply);
+            return WriteWords(device, startAddr, words, false, queue);
         }
 
         /// <summary>
@@ -979,7 +985,7 @@ namespace ACME.Device
                 addrs.Add((ushort)(WORKING_SCENE + SC_INPUT + 2 * ch));
                 values.Add(GainCode(factors[ch] - FactorOffset(device?.DeviceDescription, ch)));
             }
-            return WriteCommand(device, addrs, values, true);
+            return WriteRuns(device, addrs, values, true, true);
         }
 
         public ErrorEventArgs SetInputChannelPan(IAudioDevice device, uint inchNo, Boolean pan)
