@@ -1019,13 +1019,12 @@ namespace ACME.UIBase
                                 // 全部
                                 if (scenCnt < devData.ScenarioCount) throw new Exception("Message.FileSizeNotCompatable");
 
-                                // Scenes are imported with zero-based numbers here but with the
-                                // one-based scene number in the single-scene branch above. The
-                                // Controller.Import call receives both conventions as shown.
+                                // Block i of the file goes to scene i + 1: scene numbers count
+                                // from 1, as in the single-scene branch above.
                                 for (UInt32 i = 0; i < devData.ScenarioCount; i++)
                                 {
                                     Byte[] oneScene = br.ReadBytes(6424);
-                                    result = this.Controller.Import(i, oneScene);
+                                    result = this.Controller.Import(i + 1, oneScene);
                                     if (result.Reason != FailReason.NoError)
                                         throw new Exception("Message.ImportFailed");
                                 }
