@@ -22,6 +22,23 @@ namespace ACME
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The window shows this view for the all-channel sync group, so that group is the one
+        /// edited, started and stopped here.
+        /// </summary>
+        public override void InitShow(IContext ctx)
+        {
+            MainViewModel mvm = ctx.TopViewModel as MainViewModel;
+            Vm = mvm.SyncGroupVM;
+            DoStartSync = () => Vm.StartSync(ctx.ActiveDeviceData);
+            DoEndSync = () =>
+            {
+                Vm.Active = false;
+                mvm.SetAffected();
+            };
+            base.InitShow(ctx);
+        }
+
         private void textblock_MouseMove(object sender, MouseEventArgs e)
         {
             TextBlock tb = sender as TextBlock;
