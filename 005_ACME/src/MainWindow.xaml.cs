@@ -255,4 +255,26 @@ namespace ACME
             base.SwitchToMixView(on_off);
         }
     }
+
+    /// <summary>
+    /// The default-source combo lists LineInSourceType values (AllowLineInSourceType) while DevData
+    /// keeps the default source as a DefaultLineInSourceType; both enums number the sources alike.
+    /// </summary>
+    public class LineInToDefaultSourceConvertor : System.Windows.Data.IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value is ACME.Base.DefaultLineInSourceType)
+                return (ACME.Base.LineInSourceType)(ACME.Base.DefaultLineInSourceType)value;
+            return null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // A cleared selection (the combo is rebound through -1) leaves the default as it is.
+            if (value is ACME.Base.LineInSourceType)
+                return (ACME.Base.DefaultLineInSourceType)(ACME.Base.LineInSourceType)value;
+            return System.Windows.Data.Binding.DoNothing;
+        }
+    }
 }
