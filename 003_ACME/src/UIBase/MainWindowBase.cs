@@ -2200,9 +2200,10 @@ namespace ACME.UIBase
                     foreach (var item in channel.EQDatas.Where(x => !x.IfDefaultValue))
                         item.SetDefault();
 
-                    // These are the reset defaults: gain 4096, unmuted, zero delay, pan 1, not
-                    // through, a 20 Hz Butterworth high-pass and a 20 kHz Linkwitz-Riley low-pass.
-                    channel.ChannelGain.Gain = 4096;
+                    // These are the reset defaults: gain 0 dB (code 2000), unmuted, zero delay, pan
+                    // 1, not through, a 20 Hz Butterworth high-pass and a 20 kHz Linkwitz-Riley
+                    // low-pass.
+                    channel.ChannelGain.Gain = 2000;
                     channel.ChannelGain.Mute = false;
                     channel.Delay = 0;
                     channel.Pan = 1;
@@ -2238,7 +2239,7 @@ namespace ACME.UIBase
         {
             foreach (GainSetting inCh in this.Controller.DeviceData.InoutChannelDatas)
             {
-                inCh.Gain = 4096;
+                inCh.Gain = 2000;
                 inCh.Mute = false;
             }
         }

@@ -146,11 +146,11 @@ namespace ACME.Device
 
         #region Output roles
         /// <summary>
-        /// Mix gain of an input routed to a one-sided role, and of each side routed to a centre or
-        /// subwoofer role.
+        /// Mix gain codes (2000 = 0 dB, 0.1 dB steps) of an input routed to a one-sided role (0 dB),
+        /// and of each side routed to a centre or subwoofer role (-6 dB); 0 is off.
         /// </summary>
-        private const uint ROUTE_GAIN = 100;
-        private const uint ROUTE_GAIN_BOTH = 50;
+        private const uint ROUTE_GAIN = 2000;
+        private const uint ROUTE_GAIN_BOTH = 1940;
         /// <summary>
         /// Crossover frequencies (Hz) between subwoofer and woofer, woofer and mid, mid and tweeter;
         /// 20 and 20000 leave a filter open.
