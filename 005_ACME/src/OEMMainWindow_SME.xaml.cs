@@ -130,6 +130,11 @@ namespace ACME
             get { return syncGroupView; }
         }
 
+        protected override SuperBaseSetViewBase BaseIncView
+        {
+            get { return BaseIncSetView; }
+        }
+
         protected override SaveSceneView SaveSceneViewControl
         {
             get { return saveSceneView; }
