@@ -85,10 +85,9 @@ namespace ACME.Interface
         ErrorEventArgs ReadFlash(uint startAddress, uint length);
         ErrorEventArgs WriteFlash(uint startAddress, uint length, byte[] data);
         /// <summary>
-        /// A null scenarioNo means the current scene, 0 means all scenes, and any other value means
-        /// that one scene.
+        /// A null scenarioNo means all scenes, and any other value means that one scene.
         /// </summary>
-        ErrorEventArgs Export(uint? scenarioNo);//0 - export all, null - current, else specific
+        ErrorEventArgs Export(uint? scenarioNo);//null - export all, else specific
         /// <summary>
         /// scenarioNo uses the same rule as Export: null for the current scene, 0 for all, other
         /// values for one scene.

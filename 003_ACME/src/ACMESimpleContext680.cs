@@ -416,9 +416,7 @@ namespace ACME
 
         public bool MustUpgrade(string mcu)
         {
-            // Throws for a string that is not a valid version; the parsed value is not used, and
-            // the result is always false.
-            var v = new Version(mcu);
+            // No firmware name asks for an upgrade: the result is always false.
             return false;
         }
 

@@ -133,7 +133,7 @@ namespace ACME
             {
                 {
                     var process = new System.Diagnostics.Process();
-                    process.StartInfo = new System.Diagnostics.ProcessStartInfo(Info.FullPath, "");
+                    process.StartInfo = new System.Diagnostics.ProcessStartInfo(Environment.ProcessPath, "");
                     process.StartInfo.UseShellExecute = true;
                     process.Start();
                     System.Environment.Exit(0);

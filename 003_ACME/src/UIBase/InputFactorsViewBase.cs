@@ -34,6 +34,9 @@ namespace ACME.UIBase
             // ActiveDevice's description is used as a DeviceDescription directly; later code
             // depends on InputChannelDatas, InputFactorMode and IfSupport from that type.
             DeviceDescription d = Context.ActiveDevice.DeviceDescription as DeviceDescription;
+            // The box's input factors and trims are read into the description first, so the dialog
+            // shows and saves the box's values; the demo device has none to give.
+            if (Context.ActiveDevice.ActualConnected) controller.ReadInputFactors();
             // Low-level input is offered only when at least one channel is already of class Low,
             // whether or not it is in use.
             Vm.AllowLow = d.InputChannelDatas.Any(x => x.InputTypeClass == InputTypeClass.Low);
@@ -230,13 +233,13 @@ namespace ACME.UIBase
                             msgRegType.Add((ushort)(4245 + (int)fact.HighInputType - 7));
                             msgInput.Add((ushort)(fact.InputChannelNo + 1));
                             msgRegType.Add((ushort)(4261 + (int)fact.LowInputType - 25));
-                            // For a Low pair, the first channel feeds the even outputs at gain 100
+                            // For a Low pair, the first channel feeds the even outputs at gain 2000
                             // and the second feeds the odd outputs. Every other route of these
                             // inputs is set to 0.
                             if (fact.InputChannelNo == which.FirstIndex)
-                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 0) ? 100 : 0));
+                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 0) ? 2000 : 0));
                             else
-                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 1) ? 100 : 0));
+                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 1) ? 2000 : 0));
                         }
                         else
                         {
@@ -250,8 +253,8 @@ namespace ACME.UIBase
                             msgInput.Add((ushort)(fact.InputChannelNo + 1));
                             msgRegType.Add((ushort)(4245 + (int)fact.HighInputType - 7));
                             // Going back to High restores the one-to-one route: input n feeds
-                            // output n at 100, and every other output gets 0.
-                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 100 : 0));
+                            // output n at 2000, and every other output gets 0.
+                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 2000 : 0));
                         }
                     }
                     // Low stays allowed while any channel in the list is still Low, not only the
@@ -466,9 +469,9 @@ namespace ACME.UIBase
                             {
                                 uint chn = (uint)Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo;
                                 int idx = description.GetMixGainIndex(chn, i);
-                                controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((chn == i) ? 100 : 0);
+                                controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((chn == i) ? 2000 : 0);
                                 idx = description.GetMixGainIndex(chn + 1, i);
-                                controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((chn + 1 == i) ? 100 : 0);
+                                controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((chn + 1 == i) ? 2000 : 0);
                             }
                         }
                         ErrorEventArgs ret = controller.WriteInputChannelInputType(inputData.ToArray());
@@ -478,9 +481,9 @@ namespace ACME.UIBase
                             {
                                 uint chn = (uint)Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo;
                                 int idx = description.GetMixGainIndex(chn, i);
-                                controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((i % 2 == 0) ? 100 : 0);
+                                controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((i % 2 == 0) ? 2000 : 0);
                                 idx = description.GetMixGainIndex(chn + 1, i);
-                                controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((i % 2 == 1) ? 100 : 0);
+                                controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((i % 2 == 1) ? 2000 : 0);
                             }
                         }
                         // On failure, inputChanged stays false, so the factors below are not
@@ -544,15 +547,15 @@ namespace ACME.UIBase
                         IDeviceData DeviceData = controller.DeviceData;
                         foreach (var grp in Vm.AuxChannelSetting.Where(x => x.OrigChecked && !x.Checked))
                         {
-                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 100 : 0));
-                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo + 1).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 100 : 0));
+                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 2000 : 0));
+                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo + 1).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 2000 : 0));
                         }
                         foreach (var grp in Vm.AuxChannelSetting.Where(x => !x.OrigChecked && x.Checked))
                         {
                             for (uint i = 0; i < description.GainOutCount; i++)
                             {
-                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 0) ? 100 : 0));
-                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo + 1).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 1) ? 100 : 0));
+                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 0) ? 2000 : 0));
+                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo + 1).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 1) ? 2000 : 0));
                             }
                         }
                         win.ReConstructBinding();

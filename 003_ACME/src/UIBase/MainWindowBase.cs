@@ -1064,9 +1064,10 @@ namespace ACME.UIBase
                     }
 
                     // Menus are rebuilt only on full success, so names and lock flags from the
-                    // file appear in the drop-downs.
+                    // file appear in the drop-downs once every scene's auth is read back.
                     if (result != null && result.Reason == FailReason.NoError)
                     {
+                        Controller.ReadAuthInfo();
                         ReCreateDropDownMenus();
                         RefreshMenusHighLight(Controller.DeviceData.CurrentScenario);
                     }
@@ -2227,8 +2228,8 @@ namespace ACME.UIBase
             {
                 ResetChannel(channel);
                 // Channels 0-4 get the output type with the same number. Every later channel gets
-                // type 7.
-                channel.OutputType = (OutputType)(channel.OutputChannelNo < 5 ? (Int32)channel.OutputChannelNo : 7);
+                // NONE.
+                channel.OutputType = (OutputType)(channel.OutputChannelNo < 5 ? (Int32)channel.OutputChannelNo : (Int32)OutputType.NONE);
             }
         }
 

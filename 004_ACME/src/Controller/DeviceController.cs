@@ -1088,18 +1088,24 @@ namespace ACME.Controller
                 Array.Copy(data1, device, data1.Length);
 
                 // Scene data is read at 8192 + scene × 4096, so scene 1 is read at 12288. A null
-                // scenarioNo throws here, so Export needs a scene number.
-                var data2 = sdk.BatchReadCommand(Device, (ushort)(8192u + scenarioNo.Value * 4096u),
-                    3212, true);
-
-                // A count of 3212 is expected to yield 6424 bytes. Any other length, or null,
-                // falls through to DeviceNotConnect even though the device is connected.
-                if (data2 != null && data2.Length == 6424)
+                // scenarioNo exports every scene, 1 to ScenarioCount, one block after another.
+                List<byte[]> blocks = new List<byte[]>() { device };
+                for (uint n = scenarioNo ?? 1; n <= (scenarioNo ?? DeviceData.DataDescription.ScenarioCount); n++)
                 {
-                    // Value holds two arrays in a fixed order: the device image first, then the
-                    // scene data.
-                    return new ErrorEventArgs() { Reason = FailReason.NoError, Value = new List<byte[]>() { device, data2 } };
+                    var data2 = sdk.BatchReadCommand(Device, (ushort)(8192u + n * 4096u),
+                        3212, true);
+
+                    // A count of 3212 is expected to yield 6424 bytes. Any other length, or null,
+                    // gives DeviceNotConnect even though the device is connected.
+                    if (data2 == null || data2.Length != 6424)
+                    {
+                        return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
+                    }
+                    blocks.Add(data2);
                 }
+                // Value holds the arrays in a fixed order: the device image first, then the
+                // scene data.
+                return new ErrorEventArgs() { Reason = FailReason.NoError, Value = blocks };
 
               
             }

@@ -358,15 +358,17 @@ namespace ACME.Device
         }
 
         /// <summary>
-        /// A text as 16 zero-padded UTF-8 bytes in 8 words; null when it is longer.
+        /// A text as 16 zero-padded UTF-8 bytes in 8 words; a longer text is cut to the field at a
+        /// character boundary.
         /// </summary>
         private static ushort[] TextToWords(string text)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(text ?? "");
-            if (bytes.Length > TEXT_BYTES)
+            text = text ?? "";
+            while (Encoding.UTF8.GetByteCount(text) > TEXT_BYTES)
             {
-                return null;
+                text = text.Substring(0, text.Length - (char.IsLowSurrogate(text[text.Length - 1]) ? 2 : 1));
             }
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
             ushort[] words = new ushort[TEXT_BYTES / 2];
             for (int i = 0; i < bytes.Length; i++)
             {
@@ -1292,10 +1294,6 @@ namespace ACME.Device
             }
             ushort[] name = TextToWords(sceneName);
             ushort[] password = TextToWords(pw);
-            if (name == null || password == null)
-            {
-                return Result(FailReason.BADLENGTH);
-            }
             ushort[] words = new ushort[] { flag }.Concat(name).Concat(password).ToArray();
             ErrorEventArgs r = WriteWords(device, WORKING_SCENE, words, true);
             if (r.Reason != FailReason.SUCCESS || !saveScene)
@@ -1316,10 +1314,6 @@ namespace ACME.Device
                 return Result(FailReason.BADPARAM);
             }
             ushort[] words = TextToWords(name);
-            if (words == null)
-            {
-                return Result(FailReason.BADLENGTH);
-            }
             ErrorEventArgs r = WriteWords(device, SceneBase(scenarioNo) + AUTH_NAME, words, true);
             if (r.Reason == FailReason.SUCCESS && ReadCurrentScenario(device) == scenarioNo)
             {

@@ -59,9 +59,9 @@ namespace ACME.ViewModel
 
             foreach (var dist in DelayOfChannel)
             {
-                // For example, a 34 cm difference with unit "cm" gives 34 * 48 / 34 = 48. Any
-                // other unit divides by 13.3858 instead, so a difference of 13.3858 gives 48.
-                dist.Delay = (uint)Math.Round(dist.DistanceDiff * 48 / (unit == "cm" ? 34 : 13.3858), 0);
+                // For example, a 34 cm difference with unit "cm" gives 34 * 100 / 34 = 100 (1 ms).
+                // Any other unit divides by 13.3858 instead, so a difference of 13.3858 gives 100.
+                dist.Delay = (uint)Math.Round(dist.DistanceDiff * 100 / (unit == "cm" ? 34 : 13.3858), 0);
             }
         }
     }
