@@ -237,8 +237,10 @@ namespace ACME.UIBase
 
                 // Example: code 1000 gives 10 ms, 340 cm, or about 133.9 inch; any unit other than
                 // ms or cm is treated as inch.
-                if ( unit == "ms" ) return code / 100f;
-                else if ( unit == "cm" ) return code * 0.34f;
+                // A double target (FloatUpDown's Value) takes a double; a float target a float.
+                bool toDouble = targetType == typeof(double) || targetType == typeof(double?);
+                if ( unit == "ms" ) return toDouble ? code / 100d : code / 100f;
+                else if ( unit == "cm" ) return toDouble ? code * 0.34d : code * 0.34f;
                 else return ( code * 0.34f / 2.54 );
                                 
             }
@@ -411,6 +413,8 @@ namespace ACME.UIBase
 
                 float dd = code / 10f;
 
+                // A double target (FloatUpDown's Value) takes a double; a float target a float.
+                if (targetType == typeof(double) || targetType == typeof(double?)) return code / 10d;
                 return dd;
             }
             else return null;
