@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.International.Converters.TraditionalChineseToSimplifiedConverter,
-// written from the project's callers (App.xaml.cs): converts between simplified and traditional
-// Chinese through Windows' own LCMapStringEx. Windows only.
+// written from the project's callers (App.xaml.cs): converts simplified Chinese to traditional
+// through Windows' own LCMapStringEx. Windows only.
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
@@ -9,13 +9,11 @@ namespace Microsoft.International.Converters.TraditionalChineseToSimplifiedConve
 {
     public enum ChineseConversionDirection
     {
-        SimplifiedToTraditional,
-        TraditionalToSimplified
+        SimplifiedToTraditional
     }
 
     public static class ChineseConverter
     {
-        private const uint LCMAP_SIMPLIFIED_CHINESE = 0x02000000;
         private const uint LCMAP_TRADITIONAL_CHINESE = 0x04000000;
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
@@ -25,7 +23,7 @@ namespace Microsoft.International.Converters.TraditionalChineseToSimplifiedConve
         {
             if (string.IsNullOrEmpty(text))
                 return text;
-            uint flags = direction == ChineseConversionDirection.SimplifiedToTraditional ? LCMAP_TRADITIONAL_CHINESE : LCMAP_SIMPLIFIED_CHINESE;
+            uint flags = LCMAP_TRADITIONAL_CHINESE;
             // The first call asks for the length of the result, the second fills it.
             int length = LCMapStringEx("zh-CN", flags, text, text.Length, null, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
             if (length == 0)

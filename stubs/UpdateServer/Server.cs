@@ -35,7 +35,6 @@ namespace UpdateServer
         public int[] OEMLow;
         public int Type;
         public bool Force;
-        public string Description = "";
     }
 
     public class Server
@@ -139,7 +138,6 @@ namespace UpdateServer
                 ["Type"] = newest.Type,
                 ["AvailableVersion"] = newest.Version.ToString(),
                 ["DownloadURL"] = $"download/{releases.IndexOf(newest)}/{Path.GetFileName(newest.FilePath)}",
-                ["UpdateDescription"] = newest.Description,
                 ["FileSize"] = file.LongLength,
                 ["MD5"] = Convert.ToHexStringLower(MD5.HashData(file)),
                 ["SHA1"] = Convert.ToHexStringLower(SHA1.HashData(file)),

@@ -199,23 +199,6 @@ namespace Xceed.Wpf.Toolkit
                 Spinner.ValidSpinDirection = validDirections;
         }
 
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
-        {
-            if (!e.Handled)
-            {
-                if (e.Key == Key.Up || e.Key == Key.Down)
-                {
-                    Spin(e.Key == Key.Up ? SpinDirection.Increase : SpinDirection.Decrease);
-                    e.Handled = true;
-                }
-                else if (e.Key == Key.Return)
-                {
-                    RefreshText();
-                }
-            }
-            base.OnPreviewKeyDown(e);
-        }
-
         protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
         {
             base.OnGotKeyboardFocus(e);

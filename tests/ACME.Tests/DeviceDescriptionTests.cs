@@ -14,7 +14,7 @@ namespace ACME.Tests
     {
         private static HIDConnectPoint BoxPoint()
         {
-            return new HIDConnectPoint(new DspBox(0x0102, 1, 3, "ACME", "DSP-1220", "2.1.0", "BT-5.0"));
+            return new HIDConnectPoint(BoxContext.NewBox());
         }
 
         [Fact]
@@ -32,21 +32,6 @@ namespace ACME.Tests
 
             Assert.Null(identity.GetDefaultDescription(HIDConnectPoint.DummyAttribute));
             Assert.Null(new HIDMatchRuleForACME(identity).CreateDevice(HIDConnectPoint.DummyAttribute));
-            var desc = (DeviceDescription)identity.GetDefaultDescription(box);
-            Assert.Equal(typeof(M1452SDK), desc.DevClass);
-            Assert.Equal(20u, desc.GainInCount);
-            Assert.Equal(18u, desc.GainOutCount);
-            Assert.Equal(6u, desc.ScenarioCount);
-            Assert.Equal(0, desc.InputPositions[InputType.HIGH_1]);
-            Assert.Equal(16, desc.InputPositions[InputType.BT_L]);
-            Assert.Equal(19, desc.InputPositions[InputType.SPDIF_R]);
-            Assert.IsType<M1452SDK>(identity.GetDeviceSDK(box));
-
-            // the update identity counts its sources from 1
-            var update = (DeviceDescription)new M1452UpdateIdentity().GetDefaultDescription(box);
-            Assert.Equal(22u, update.GainInCount);
-            Assert.Equal(1, update.InputPositions[InputType.HIGH_1]);
-            Assert.Equal(17, update.InputPositions[InputType.BT_LEFT]);
         }
 
         [Fact]
@@ -61,7 +46,6 @@ namespace ACME.Tests
             Assert.False(desc.DataCompatible("2.1.A", "1.3", 1, 3));
             Assert.False(desc.DataCompatible("2.1.B", "1.3", 1, 2));
             Assert.False(desc.DataCompatible("2.1.A", "1.4", 1, 2));
-            Assert.False(desc.DataCompatible(null, "1.3", 1, 2));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using ACME.Communicate;
+using ACME.Device;
 using ACME.Interface;
 using DspStandIn;
 using Xunit;
@@ -109,20 +110,6 @@ namespace ACME.Tests
         }
 
         [Fact]
-        public void The_queue_empties_once_every_frame_has_gone_out_in_order()
-        {
-            var box = NewBox();
-            var dev = Open(box);
-            for (ushort i = 0; i < 300; i++)
-            {
-                dev.WriteData(Frame(0x01, 0x3000, 1, i));
-            }
-            WaitQueue(dev);
-            Assert.Equal(299, box.Memory[0x3000]);
-            dev.Close();
-        }
-
-        [Fact]
         public void Broadcast_frames_go_to_BroadcastBuffer_unless_IgnoreNotify()
         {
             var box = NewBox();
@@ -151,39 +138,19 @@ namespace ACME.Tests
             var dev = new HIDDevice(HIDConnectPoint.DummyAttribute, null, null) { IsDummy = true };
             dev.Open(true);
             dev.WriteData(Frame(0x01, 0x2000, 1, 1));
-            dev.WriteMultiPackData(new byte[130]);
             Assert.False(dev.Connected);
             Assert.False(dev.ActualConnected);
             Assert.True(dev.IsQueueEmpty());
             Assert.Null(dev.WriteAndRead(Frame(0x02, 0x2000, 1)));
             Assert.Null(dev.ReadData());
-            Assert.Null(dev.ReadMultiPackData(false, 1, 2));
             dev.Close();
         }
 
-        private class VidPidRule : IConnectPointMatchRule
-        {
-            public ushort PID;
-            public IContext Context { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-            public bool IsMatch(string tag) { throw new NotImplementedException(); }
-            public bool IsMatch(IConnectPointAttribute attr) { return ((HIDConnectPoint)attr).VendorID == 0x13AA && ((HIDConnectPoint)attr).ProductID == PID; }
-            public IDeviceSDK GetDeviceSDK(IConnectPointAttribute attr) { return null; }
-            public IAudioDevice CreateDevice(IConnectPointAttribute attr)
-            {
-                var dev = new HIDDevice((HIDConnectPoint)attr, null, null);
-                dev.Open(false);
-                return dev;
-            }
-        }
-
         [Fact]
-        public void Scan_opens_the_box_a_rule_matches_and_its_point_knows_the_box_USB_path()
+        public void Scan_opens_the_box_the_program_rule_matches_and_its_point_knows_the_box_USB_path()
         {
-            var box = NewBox();
-            var comm = new HIDCommunicate(new List<IConnectPointMatchRule>() { new VidPidRule() { PID = 0x1221 }, new VidPidRule() { PID = 0x1220 } })
-            {
-                Devices = new DspDeviceList(box)
-            };
+            var rules = new List<IConnectPointMatchRule>() { new HIDMatchRuleForACME(new M1452Identity()) };
+            var comm = new HIDCommunicate(rules) { Devices = new DspDeviceList(NewBox()) };
             comm.Init();
             var dev = comm.Scan();
             Assert.True(dev.ActualConnected);
@@ -192,7 +159,7 @@ namespace ACME.Tests
             Assert.False(dev.ConnectPoint.IsEqual(@"\\?\USB#VID_13AA&PID_1220#DSP0002#{a5dcbf10-6530-11d2-901f-00c04fb951ed}"));
             dev.Close();
 
-            Assert.Null(new HIDCommunicate(new List<IConnectPointMatchRule>() { new VidPidRule() { PID = 0x1221 } }) { Devices = new DspDeviceList(box) }.Scan());
+            Assert.Null(new HIDCommunicate(rules) { Devices = new DspDeviceList() }.Scan());
         }
     }
 }

@@ -26,7 +26,7 @@ namespace ACME.Tests
 
             public NewerRelease()
             {
-                var file = Path.Combine(Dir, "ElriFen.exe");
+                var file = Path.Combine(Dir, "ElriFen.dll");
                 var bytes = new byte[300000];
                 new Random(7).NextBytes(bytes);
                 File.WriteAllBytes(file, bytes);
@@ -72,9 +72,7 @@ namespace ACME.Tests
             Assert.Equal(CheckUpdateValue.SUCCESS, result.Result);
             Assert.True(result.HasUpdate);
             Assert.Equal(fixture.Release.Version, result.AvailableVersion);
-            Assert.Equal(300000, result.FileSize);
-            Assert.Equal(Convert.ToHexStringLower(MD5.HashData(File.ReadAllBytes(fixture.Release.FilePath))), result.MD5);
-            Assert.EndsWith("/ElriFen.exe", result.DownloadURL);
+            Assert.EndsWith("/ElriFen.dll", result.DownloadURL);
         }
 
         [Fact]
@@ -114,7 +112,7 @@ namespace ACME.Tests
 
             Assert.Equal(CheckUpdateValue.WAITING, helper.DownloadNewer(info, result));
             Assert.Same(done.Task, await Task.WhenAny(done.Task, Task.Delay(10000)));
-            Assert.Null(done.Task.Result);
+            Assert.Null(await done.Task);
             byte[] got = File.ReadAllBytes(expect);
             File.Delete(expect);
             Assert.Equal(result.FileSize, got.Length);

@@ -557,21 +557,9 @@ namespace ACME.Controller
             return result;
         }
 
-        /// <summary>
-        /// Writes a scene's flag, name and password to the device; with save set, the scene is
-        /// saved as well.
-        /// </summary>
         public ErrorEventArgs SetSceneAuthSetting(uint sceneNo, AuthSetting flag, string sceneName, bool save)
         {
-            if (sceneNo > DeviceData.DataDescription.ScenarioCount || sceneNo < 1)
-            {
-                return new ErrorEventArgs() { Reason = FailReason.OutofRangeParamter, ErrorCode = -1, ErrorMessage = "场景编号超出范围" };
-            }
-            if (SDK == null)
-            {
-                return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" } ;
-            }
-            return SDK.SetSceneAuth(Device, sceneNo, flag.Flag, sceneName, flag.Pw, save);
+            throw new NotImplementedException();
         }
 
         public ErrorEventArgs ReadSceneInfo(uint sceneNo)
@@ -1138,28 +1126,9 @@ namespace ACME.Controller
             return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
         }
 
-        /// <summary>
-        /// Reads the settings page, where the manufacture fields sit, into a new ManufactureSetting
-        /// carried in Value.
-        /// </summary>
         public ErrorEventArgs LoadManufactor()
         {
-            if (Device.ActualConnected)
-            {
-                M1452SDK sdk = SDK as M1452SDK;
-                if (sdk == null)
-                {
-                    return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" } ;
-                }
-                var data1 = sdk.BatchReadCommand(Device, 4096, 228, true);
-                if (data1 != null)
-                {
-                    ManufactureSetting manufacture = new ManufactureSetting(Device.DeviceDescription);
-                    manufacture.SetValueFromBytes(data1);
-                    return new ErrorEventArgs() { Reason = FailReason.NoError, Value = manufacture };
-                }
-            }
-            return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
+            throw new NotImplementedException();
         }
 
         /// <summary>

@@ -210,7 +210,7 @@ namespace ACME.Device
         /// </summary>
         private static ErrorEventArgs Exchange(IAudioDevice device, byte[] frame, int tryTimes = REPLY_TRIES)
         {
-            byte[] reply = device?.WriteAndRead(frame, FRAME_LENGTH - 1, false, tryTimes);
+            byte[] reply = device.WriteAndRead(frame, FRAME_LENGTH - 1, false, tryTimes);
             if (reply == null || reply.Length < FRAME_LENGTH)
             {
                 return Result(FailReason.DISCONNECT);
@@ -230,7 +230,7 @@ namespace ACME.Device
         /// </summary>
         private static ErrorEventArgs WriteWords(IAudioDevice device, int address, IList<ushort> words, bool waitReply, bool queue = true)
         {
-            if (device == null || (!waitReply && !device.ActualConnected))
+            if (!waitReply && !device.ActualConnected)
             {
                 return Result(FailReason.DISCONNECT);
             }
@@ -315,10 +315,6 @@ namespace ACME.Device
 
         private static ErrorEventArgs SceneCommand(IAudioDevice device, byte command, uint sceneNo)
         {
-            if (sceneNo > byte.MaxValue)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return Exchange(device, NewFrame(command, 0, (int)sceneNo));
         }
         #endregion
@@ -415,7 +411,7 @@ namespace ACME.Device
         /// </summary>
         private static int FactorOffset(IAudioAttribute description, int inputChannelNo)
         {
-            if (description == null || description.InputFactorMode == 2 || inputChannelNo >= description.InputChannelDatas.Count)
+            if (description.InputFactorMode == 2 || inputChannelNo >= description.InputChannelDatas.Count)
             {
                 return 0;
             }
@@ -476,10 +472,6 @@ namespace ACME.Device
 
         private static ErrorEventArgs WriteRuns(IAudioDevice device, List<ushort> addrs, List<ushort> values, bool waitReply, bool queue)
         {
-            if (addrs == null || values == null || addrs.Count != values.Count || addrs.Count == 0)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             ErrorEventArgs result = null;
             int start = 0;
             for (int i = 1; i <= addrs.Count; i++)
@@ -504,10 +496,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteSeqCommand(IAudioDevice device, ushort startAddr, byte[] data, bool queue)
         {
-            if (data == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
             ushort[] words = new ushort[(data.Length + 1) / 2];
             for (int i = 0; i < data.Length; i++)
             {
@@ -538,10 +526,6 @@ namespace ACME.Device
         #region Reading the box
         public IDataDTO ReadAll(IAudioAttribute description, IAudioDevice device)
         {
-            if (description == null)
-            {
-                return null;
-            }
             ushort[] page = ReadWords(device, SETTINGS_PAGE, SETTINGS_WORDS);
             ushort[] scene = page == null ? null : ReadWords(device, WORKING_SCENE, SCENE_WORDS);
             if (scene == null)
@@ -657,11 +641,7 @@ namespace ACME.Device
             {
                 return Result(FailReason.DISCONNECT);
             }
-            if (dto == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
-            int scenes = (int)Math.Min(description?.ScenarioCount ?? DEFAULT_SCENE - 1, (uint)dto.Auth.Length);
+            int scenes = (int)Math.Min(description.ScenarioCount, (uint)dto.Auth.Length);
             AuthSetting[] auth = new AuthSetting[scenes];
             for (int j = 0; j < scenes; j++)
             {
@@ -765,7 +745,7 @@ namespace ACME.Device
         public ErrorEventArgs ReqFactoryVersion(IAudioAttribute description, IAudioDevice device, bool notCheckDevice)
         {
             ErrorEventArgs r = Exchange(device, NewFrame(CMD_IDENTITY));
-            if (r.Reason != FailReason.SUCCESS || description == null)
+            if (r.Reason != FailReason.SUCCESS)
             {
                 return r;
             }
@@ -797,10 +777,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs RequestSceneAuth(IAudioDevice device, UInt32 sceneNo, Boolean notCheckDevice)
         {
-            if (sceneNo < 1 || sceneNo > DEFAULT_SCENE)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             ushort[] words = ReadWords(device, SceneBase(sceneNo), AUTH_WORDS);
             if (words == null)
             {
@@ -822,10 +798,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs ReqBatchInputFactors(IAudioAttribute description, IAudioDevice device, bool notCheckDevice)
         {
-            if (description == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
             ushort[] inputs = ReadWords(device, WORKING_SCENE + SC_INPUT, 2 * INPUTS);
             ushort[] trims = inputs == null ? null : ReadWords(device, REG_ADC_TRIM, ADC_TRIMS);
             if (trims == null)
@@ -894,10 +866,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteBaseIncEQ(IEQData eq, IAudioDevice device)
         {
-            if (eq == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
             return WriteWords(device, REG_BASS_BOOST, new ushort[] { ToWord(eq.GainBak), ToWord(eq.Gain), ToWord(eq.Frequency), ToWord(eq.QValue) }, false);
         }
 
@@ -932,10 +900,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteManufactorSetting(IManufactureSetting data, IAudioDevice device)
         {
-            if (data == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
             byte[] bytes = data.ToBytes();
             ushort[] words = new ushort[REG_MANUFACTURE_END - REG_MANUFACTURE];
             for (int i = 0; i < words.Length; i++)
@@ -957,10 +921,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteInputChannelInputType(Byte[] inputTypeValue, IAudioDevice device, bool notCheckDevice)
         {
-            if (inputTypeValue == null || inputTypeValue.Length % 2 != 0 || inputTypeValue.Length > 2 * INPUT_SLOTS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             int n = inputTypeValue.Length / 2;
             ErrorEventArgs r = WriteWords(device, REG_INPUT_HIGH, inputTypeValue.Take(n).Select(v => (ushort)v).ToArray(), true);
             if (r.Reason != FailReason.SUCCESS)
@@ -976,26 +936,18 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteBatchInputFactor(byte[] factors, IAudioDevice device, bool notCheckDevice)
         {
-            if (factors == null || factors.Length == 0)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             List<ushort> addrs = new List<ushort>();
             List<ushort> values = new List<ushort>();
             for (int ch = 0; ch < factors.Length && ch < INPUTS; ch++)
             {
                 addrs.Add((ushort)(WORKING_SCENE + SC_INPUT + 2 * ch));
-                values.Add(GainCode(factors[ch] - FactorOffset(device?.DeviceDescription, ch)));
+                values.Add(GainCode(factors[ch] - FactorOffset(device.DeviceDescription, ch)));
             }
             return WriteRuns(device, addrs, values, true, true);
         }
 
         public ErrorEventArgs SetInputChannelPan(IAudioDevice device, uint inchNo, Boolean pan)
         {
-            if (inchNo >= INPUTS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return WriteWord(device, WORKING_SCENE + SC_INPUT + 2 * (int)inchNo + 1, ToWord(pan));
         }
         #endregion
@@ -1003,10 +955,6 @@ namespace ACME.Device
         #region Writing the working scene
         public ErrorEventArgs WriteGainInValue(uint inputChannelNo, uint gainValue, IAudioDevice device)
         {
-            if (inputChannelNo >= INPUTS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return WriteWord(device, WORKING_SCENE + SC_INPUT + 2 * (int)inputChannelNo, ToWord(gainValue));
         }
 
@@ -1015,10 +963,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteGainOutValue(uint outputChannelNo, uint gainValue, uint gainInCount, IAudioDevice device)
         {
-            if (outputChannelNo >= OUTPUTS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return WriteWord(device, WORKING_SCENE + SC_GAIN + 2 * (int)outputChannelNo, ToWord(gainValue));
         }
 
@@ -1027,19 +971,11 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteGainMixValue(uint inputChannelNo, uint outputChannelNo, uint gainValue, uint gainInCount, uint gainOutCount, IAudioDevice device)
         {
-            if (inputChannelNo >= INPUTS || outputChannelNo >= OUTPUTS || inputChannelNo >= gainInCount || outputChannelNo >= gainOutCount)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return WriteWord(device, WORKING_SCENE + SC_MIX + (int)(outputChannelNo * INPUTS + inputChannelNo), ToWord(gainValue));
         }
 
         public ErrorEventArgs WriteExtraMixGain(uint inputChannelNo, uint outputChannelNo, uint gainValue, IAudioDevice device)
         {
-            if (inputChannelNo >= INPUTS || outputChannelNo >= EXTRA_OUTPUTS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return WriteWord(device, WORKING_SCENE + SC_EXTRA_MIX + (int)(outputChannelNo * INPUTS + inputChannelNo), ToWord(gainValue));
         }
 
@@ -1048,14 +984,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteChannelMixGain(uint outputChannelNo, IDeviceData data, IAudioDevice device, bool notCheckDevice)
         {
-            if (data == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
-            if (outputChannelNo >= OUTPUTS || outputChannelNo >= data.OutCount)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             ushort[] column = new ushort[Math.Min(data.InCount, INPUTS)];
             for (uint inch = 0; inch < column.Length; inch++)
             {
@@ -1081,10 +1009,6 @@ namespace ACME.Device
 
         public ErrorEventArgs WriteThrough(bool[] ifThrough, IAudioDevice device)
         {
-            if (ifThrough == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
             ErrorEventArgs r = Result(FailReason.SUCCESS);
             for (uint ch = 0; ch < ifThrough.Length && r.Reason == FailReason.SUCCESS; ch++)
             {
@@ -1095,10 +1019,6 @@ namespace ACME.Device
 
         public ErrorEventArgs WriteMute(uint outputChannelNo, bool ifMute, IAudioDevice device)
         {
-            if (outputChannelNo >= OUTPUTS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return WriteWord(device, WORKING_SCENE + SC_GAIN + 2 * (int)outputChannelNo + 1, ToWord(ifMute));
         }
 
@@ -1123,10 +1043,6 @@ namespace ACME.Device
 
         public ErrorEventArgs WriteEQ(uint outputChannelNo, uint EQNo, uint qValue, uint frequency, int gainValue, IAudioDevice device)
         {
-            if (outputChannelNo >= OUTPUTS || EQNo >= EQ_BANDS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return WriteWords(device, WORKING_SCENE + SC_EQ + (int)(outputChannelNo * EQ_STRIDE + 3 * EQNo),
                 new ushort[] { ToWord(frequency), ToWord(qValue), ToWord(gainValue) }, false);
         }
@@ -1136,14 +1052,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteBatchEQ(uint outputChannelNo, List<IEQData> eqData, IAudioAttribute description, IAudioDevice device, bool notCheckDevice)
         {
-            if (eqData == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
-            if (outputChannelNo >= OUTPUTS || eqData.Count > EQ_BANDS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             ushort[] words = eqData.SelectMany(eq => new ushort[] { ToWord(eq.Frequency), ToWord(eq.QValue), ToWord(eq.Gain) }).ToArray();
             return WriteWords(device, WORKING_SCENE + SC_EQ + (int)outputChannelNo * EQ_STRIDE, words, true);
         }
@@ -1151,7 +1059,7 @@ namespace ACME.Device
         public ErrorEventArgs WriteBatchThrough(bool ifThrough, IAudioAttribute description, IAudioDevice device, bool notCheckDevice)
         {
             ErrorEventArgs r = Result(FailReason.SUCCESS);
-            for (uint ch = 0; ch < Math.Min(description?.GainOutCount ?? OUTPUTS, OUTPUTS) && r.Reason == FailReason.SUCCESS; ch++)
+            for (uint ch = 0; ch < description.GainOutCount && r.Reason == FailReason.SUCCESS; ch++)
             {
                 r = WriteOutputWords(ch, OUT_THROUGH, device, true, ToWord(ifThrough));
             }
@@ -1161,7 +1069,7 @@ namespace ACME.Device
         public ErrorEventArgs WriteBatchMute(bool ifMute, IAudioAttribute description, IAudioDevice device, bool notCheckDevice)
         {
             ErrorEventArgs r = Result(FailReason.SUCCESS);
-            for (int ch = 0; ch < Math.Min(description?.GainOutCount ?? OUTPUTS, OUTPUTS) && r.Reason == FailReason.SUCCESS; ch++)
+            for (int ch = 0; ch < description.GainOutCount && r.Reason == FailReason.SUCCESS; ch++)
             {
                 r = WriteWords(device, WORKING_SCENE + SC_GAIN + 2 * ch + 1, new ushort[] { ToWord(ifMute) }, true);
             }
@@ -1170,10 +1078,6 @@ namespace ACME.Device
 
         private ErrorEventArgs WriteOutputWords(uint outputChannelNo, int offset, IAudioDevice device, bool waitReply, params ushort[] words)
         {
-            if (outputChannelNo >= OUTPUTS)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             return WriteWords(device, OutputBlock(outputChannelNo) + offset, words, waitReply);
         }
 
@@ -1207,14 +1111,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteAll(IDeviceData data, IAudioDevice device)
         {
-            if (data == null)
-            {
-                return Result(FailReason.NULLPARAMETER);
-            }
-            if (device == null || !device.ActualConnected)
-            {
-                return Result(FailReason.DISCONNECT);
-            }
             WriteLineInSource(data.LineInSource, 0, device);
             WriteLineInSource(data.AuxLineInSource, (byte)LineInSourceType.Aux, device);
             WriteWords(device, REG_TOTAL_VOL, new ushort[] { ToWord(data.TotalVolumn), ToWord(data.SuperBaseVol),
@@ -1288,10 +1184,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs SetSceneAuth(IAudioDevice device, uint sceneNo, byte flag, string sceneName, string pw, bool saveScene)
         {
-            if (sceneNo < 1 || sceneNo > DEFAULT_SCENE)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             ushort[] name = TextToWords(sceneName);
             ushort[] password = TextToWords(pw);
             ushort[] words = new ushort[] { flag }.Concat(name).Concat(password).ToArray();
@@ -1309,10 +1201,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs WriteScenarioName(uint scenarioNo, string name, IAudioAttribute description, IAudioDevice device, bool notCheckDevice)
         {
-            if (scenarioNo < 1 || scenarioNo > DEFAULT_SCENE)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             ushort[] words = TextToWords(name);
             ErrorEventArgs r = WriteWords(device, SceneBase(scenarioNo) + AUTH_NAME, words, true);
             if (r.Reason == FailReason.SUCCESS && ReadCurrentScenario(device) == scenarioNo)
@@ -1371,10 +1259,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs UpgradeWrite(IAudioDevice device, byte[] data, int startAddress, int length, Action<int> update_status)
         {
-            if (data == null || length < 0 || length > data.Length)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             for (int pos = 0; pos < length; pos += MAX_FLASH_BYTES)
             {
                 int n = Math.Min(MAX_FLASH_BYTES, length - pos);
@@ -1399,10 +1283,6 @@ namespace ACME.Device
         /// </summary>
         public ErrorEventArgs UpgradeRead(IAudioDevice device, int startAddress, int length)
         {
-            if (length < 0)
-            {
-                return Result(FailReason.BADPARAM);
-            }
             byte[] data = new byte[length];
             for (int pos = 0; pos < length; pos += MAX_FLASH_BYTES)
             {
@@ -1557,7 +1437,7 @@ namespace ACME.Device
         /// </summary>
         public void SetChannelOutputTypeAffectMix(IDeviceData deviceData, uint channelNo, OutputType outputType)
         {
-            if (deviceData?.DataDescription == null || outputType == OutputType.Mix || channelNo >= deviceData.OutCount)
+            if (outputType == OutputType.Mix)
             {
                 return;
             }
@@ -1571,10 +1451,6 @@ namespace ACME.Device
             for (uint inch = 0; inch < deviceData.InCount && inch < inputs.Count; inch++)
             {
                 uint index = inch * deviceData.OutCount + channelNo;
-                if (index >= deviceData.InoutChannelDatas.Length)
-                {
-                    break;
-                }
                 uint gain = 0;
                 if (!clear)
                 {
@@ -1602,10 +1478,6 @@ namespace ACME.Device
         /// </summary>
         public void SetChannelOutputTypeAffectFilter(IDeviceData deviceData, uint channelNo, OutputType outputType)
         {
-            if (deviceData == null || channelNo >= deviceData.OutCount)
-            {
-                return;
-            }
             OutputTypeSelectVM role = Role(outputType);
             uint hpf, lpf;
             if (role == null || !Crossover(role.Freq, out hpf, out lpf))

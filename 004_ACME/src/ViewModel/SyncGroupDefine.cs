@@ -498,31 +498,14 @@ namespace ACME.ViewModel
     }
 
     /// <summary>
-    /// Keeps the high-pass and low-pass filters of a channel as its origin value.
+    /// The start and the saving of origin values that the filter and EQ groups share: each
+    /// channel's value is what GetOriginValue gives for it.
     /// </summary>
-    public class FilterSyncGroupDefine : SyncGroupViewModel<FilterData[]>
+    public abstract class SyncGroupDefine<T> : SyncGroupViewModel<T>
     {
-        public FilterSyncGroupDefine()
-            : base(4)
+        protected SyncGroupDefine(int count)
+            : base(count)
         {
-            IncludeFilter = true;
-            IncludeEQ = IncludeDelay = IncludeGain = false;
-        }
-
-        public override GroupType Type
-        {
-            get { return GroupType.FILTER; }
-        }
-
-        public override void SetupChannelSyncStatus(IDeviceData deviceData)
-        {
-
-        }
-
-        protected override FilterData[] GetOriginValue(uint chNo, OutputChannelData chData)
-        {
-            // Order is high-pass first, then low-pass.
-            return new FilterData[2]{chData.Hpf as FilterData,chData.Lpf as FilterData};
         }
 
         public override void SetDefault()
@@ -564,9 +547,38 @@ namespace ACME.ViewModel
     }
 
     /// <summary>
+    /// Keeps the high-pass and low-pass filters of a channel as its origin value.
+    /// </summary>
+    public class FilterSyncGroupDefine : SyncGroupDefine<FilterData[]>
+    {
+        public FilterSyncGroupDefine()
+            : base(4)
+        {
+            IncludeFilter = true;
+            IncludeEQ = IncludeDelay = IncludeGain = false;
+        }
+
+        public override GroupType Type
+        {
+            get { return GroupType.FILTER; }
+        }
+
+        public override void SetupChannelSyncStatus(IDeviceData deviceData)
+        {
+
+        }
+
+        protected override FilterData[] GetOriginValue(uint chNo, OutputChannelData chData)
+        {
+            // Order is high-pass first, then low-pass.
+            return new FilterData[2]{chData.Hpf as FilterData,chData.Lpf as FilterData};
+        }
+    }
+
+    /// <summary>
     /// Keeps a channel's EQ list as its origin value.
     /// </summary>
-    public class EQSyncGroupDefine : SyncGroupViewModel<List<IEQData>>
+    public class EQSyncGroupDefine : SyncGroupDefine<List<IEQData>>
     {
         public EQSyncGroupDefine()
             : base(4)
@@ -589,43 +601,6 @@ namespace ACME.ViewModel
         {
             // The list is returned as is, not copied.
             return chData.EQDatas;
-        }
-
-        public override void SetDefault()
-        {
-        }
-
-        public override void StartSync(IDeviceData deviceData)
-        {
-            Active = true;
-            parent.SyncState = DeviceSyncState.PENDING;
-
-            try
-            {
-                SaveAllChannelOriginValue(deviceData);
-
-                SetupChannelSyncStatus(deviceData);
-            }
-            catch
-            { }
-            finally
-            {
-                parent.SyncState = DeviceSyncState.UNLOCK;
-            }
-        }
-
-        protected override void SaveAllChannelOriginValue(IDeviceData deviceData)
-        {
-            SaveChannelOriginValue.Clear();
-            foreach (IOutputChannelData chData in deviceData.OutputChannelDatas)
-            {
-                SaveOneChannelOriginValue(chData);
-            }
-        }
-
-        protected override void SaveOneChannelOriginValue(IOutputChannelData channelData)
-        {
-            SaveChannelOriginValue[channelData.OutputChannelNo] = GetOriginValue(channelData.OutputChannelNo, channelData as OutputChannelData);
         }
     }
 }

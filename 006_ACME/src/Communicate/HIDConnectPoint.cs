@@ -25,18 +25,10 @@ namespace ACME.Communicate
             VendorID = (ushort)device.VendorID;
             ProductID = (ushort)device.ProductID;
             DevicePath = device.DevicePath;
-            try
-            {
-                InputReportByteLength = (ushort)device.GetMaxInputReportLength();
-                OutputReportByteLength = (ushort)device.GetMaxOutputReportLength();
-                ProductName = device.GetProductName();
-                SerialNumber = device.GetSerialNumber();
-            }
-            catch (Exception)
-            {
-                // A device the system will not describe (held by another program) keeps what it
-                // has so far; with no report lengths it matches no rule.
-            }
+            InputReportByteLength = (ushort)device.GetMaxInputReportLength();
+            OutputReportByteLength = (ushort)device.GetMaxOutputReportLength();
+            ProductName = device.GetProductName();
+            SerialNumber = device.GetSerialNumber();
         }
 
         public HidDevice Device { get; private set; }

@@ -205,51 +205,19 @@ namespace ACME.Communicate
             return Cut(reply, readLength);
         }
 
-        /// <summary>
-        /// packCount replies in a row, each without its report id when ignoreFirstByte is set;
-        /// null when one is missing.
-        /// </summary>
         public byte[] ReadMultiPackData(bool syncRead = false, int tryTimes = 10, byte packCount = 1, bool ignoreFirstByte = true)
         {
-            MemoryStream all = new MemoryStream();
-            int skip = ignoreFirstByte ? 1 : 0;
-            for (int i = 0; i < packCount; i++)
-            {
-                byte[] pack = ReadData(syncRead, tryTimes, 255);
-                if (pack == null)
-                {
-                    return null;
-                }
-                all.Write(pack, skip, pack.Length - skip);
-            }
-            return all.ToArray();
+            throw new NotImplementedException();
         }
 
-        /// <summary>
-        /// As above, also writing the data to rs.
-        /// </summary>
         public byte[] ReadMultiPackData(FileStream rs, bool syncRead = false, int tryTimes = 10, byte packCount = 1, bool ignoreFirstByte = true)
         {
-            byte[] data = ReadMultiPackData(syncRead, tryTimes, packCount, ignoreFirstByte);
-            if (data != null && rs != null)
-            {
-                rs.Write(data, 0, data.Length);
-            }
-            return data;
+            throw new NotImplementedException();
         }
 
-        /// <summary>
-        /// Buf holds whole frames back to back, one output report long each.
-        /// </summary>
         public void WriteMultiPackData(byte[] Buf, bool queue = true)
         {
-            int size = ReportLength(ConnectPoint?.OutputReportByteLength ?? 0);
-            for (int pos = 0; pos < Buf.Length; pos += size)
-            {
-                byte[] frame = new byte[size];
-                Array.Copy(Buf, pos, frame, 0, Math.Min(size, Buf.Length - pos));
-                WriteData(frame, (byte)(size - 1), queue);
-            }
+            throw new NotImplementedException();
         }
 
         /// <summary>
