@@ -11,7 +11,8 @@ namespace ACME.Tests
 {
     /// <summary>
     /// The HID transport (HIDDevice, HIDConnectPoint, HIDCommunicate) against the stand-in box,
-    /// opened without the protocol check; frames as in README's "Wire format".
+    /// opened without the protocol check except by the scan, which asks the program's rule; frames
+    /// as in README's "Wire format".
     /// </summary>
     public class HidTransportTests
     {
