@@ -1,8 +1,5 @@
-using ACME.Base;
 using ACME.Communicate;
 using ACME.Device;
-using ACME.Interface;
-using DspStandIn;
 using Xunit;
 
 namespace ACME.Tests
