@@ -89,9 +89,10 @@ namespace ACME.Interface
         /// </summary>
         ErrorEventArgs Export(uint? scenarioNo);//null - export all, else specific
         /// <summary>
-        /// scenarioNo uses the same rule as Export: null for all scenes, other values for one scene.
+        /// scenarioNo uses the same rule as Export: null for the current scene, 0 for all, other
+        /// values for one scene.
         /// </summary>
-        ErrorEventArgs Import(uint? scenarioNo, byte[] data);//null - import to all, else specific
+        ErrorEventArgs Import(uint? scenarioNo, byte[] data);//0 - import to all, null - current, else specific
         ErrorEventArgs ImportDeviceInfo(byte[] data);
         ErrorEventArgs ExportManufactor(IManufactureSetting manufacture);
         ErrorEventArgs LoadManufactor();
