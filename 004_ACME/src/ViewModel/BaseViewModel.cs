@@ -19,11 +19,12 @@ namespace ACME.ViewModel
         }
 
         /// <summary>
-        /// The name the data classes use for Notify(prop).
+        /// Raises the event alone: the data classes call it beside Notify(prop), which a class may
+        /// override to write the value to the box as well.
         /// </summary>
         public void RaisePropertyChanged(string prop)
         {
-            Notify(prop);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(prop));
         }
 
         public virtual void Notify(PropertyChangedEventArgs arg)
