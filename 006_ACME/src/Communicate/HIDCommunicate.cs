@@ -6,14 +6,15 @@ using ACME.Interface;
 namespace ACME.Communicate
 {
     /// <summary>
-    /// Finds the box among the HID devices: each device is wrapped in a HIDConnectPoint and offered
-    /// to the match rules in order; a rule that matches creates and opens the device.
+    /// Finds the box among the HID devices: each device a rule knows by the VID and PID in its path
+    /// is wrapped in a HIDConnectPoint and offered to the match rules in order; a rule that matches
+    /// creates and opens the device. Other HID devices are not opened, as some refuse it.
     /// </summary>
     public class HIDCommunicate : IConnectManager
     {
         public HIDCommunicate(List<IConnectPointMatchRule> rules)
         {
-            DeviceMatchRules = rules ?? new List<IConnectPointMatchRule>();
+            DeviceMatchRules = rules;
         }
 
         /// <summary>
@@ -42,6 +43,10 @@ namespace ACME.Communicate
         {
             foreach (HidDevice hid in (Devices ?? DeviceList.Local).GetHidDevices())
             {
+                if (!DeviceMatchRules.Exists(rule => rule.IsMatch(hid.DevicePath)))
+                {
+                    continue;
+                }
                 HIDConnectPoint attr = new HIDConnectPoint(hid);
                 foreach (IConnectPointMatchRule rule in DeviceMatchRules)
                 {
@@ -66,7 +71,7 @@ namespace ACME.Communicate
 
         public void AddMatchRule(IConnectPointMatchRule rule)
         {
-            DeviceMatchRules.Add(rule);
+            throw new NotImplementedException();
         }
         #endregion
     }

@@ -24,17 +24,14 @@ namespace ACME.Communicate
             Device = device;
             VendorID = (ushort)device.VendorID;
             ProductID = (ushort)device.ProductID;
-            DevicePath = device.DevicePath;
             InputReportByteLength = (ushort)device.GetMaxInputReportLength();
             OutputReportByteLength = (ushort)device.GetMaxOutputReportLength();
-            ProductName = device.GetProductName();
             SerialNumber = device.GetSerialNumber();
         }
 
         public HidDevice Device { get; private set; }
         public ushort VendorID { get; set; }
         public ushort ProductID { get; set; }
-        public string DevicePath { get; set; }
         public string SerialNumber { get; set; }
 
         #region IConnectPointAttribute
@@ -45,26 +42,20 @@ namespace ACME.Communicate
 
         public bool IsEqual(IConnectPointAttribute other)
         {
-            HIDConnectPoint p = other as HIDConnectPoint;
-            return p != null && p.DevicePath != null && String.Equals(p.DevicePath, DevicePath, StringComparison.OrdinalIgnoreCase);
+            throw new NotImplementedException();
         }
 
         /// <summary>
-        /// id is a device path: this point's own HID path, or the USB path of a plug event
-        /// (\\?\USB#VID_13AA&amp;PID_1220#serial#{guid}), which is matched on VID, PID and, when this
-        /// point knows it, the serial number.
+        /// id is the USB path of a plug event (\\?\USB#VID_13AA&amp;PID_1220#serial#{guid}), which is
+        /// matched on VID, PID and, when this point knows it, the serial number.
         /// </summary>
         public bool IsEqual(string id)
         {
-            if (id == null || Device == null)
+            if (id == null)
             {
                 return false;
             }
             string tag = id.ToUpper();
-            if (DevicePath != null && tag == DevicePath.ToUpper())
-            {
-                return true;
-            }
             if (!tag.Contains(String.Format("VID_{0:X4}&PID_{1:X4}", VendorID, ProductID)))
             {
                 return false;
@@ -74,7 +65,7 @@ namespace ACME.Communicate
 
         public object Clone()
         {
-            return MemberwiseClone();
+            throw new NotImplementedException();
         }
         #endregion
     }
