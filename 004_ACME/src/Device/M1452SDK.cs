@@ -93,7 +93,6 @@ namespace ACME.Device
         private const ushort REG_BT_DEFAULT_VOL = 4236;
         private const ushort REG_INPUT_HIGH = 4245;
         private const ushort REG_INPUT_LOW = 4261;
-        private const int INPUT_SLOTS = 16;
         private const ushort REG_OTG_CHARGE = 4292;
         private const ushort REG_ADC_TRIM = 0x10D4;
         private const int ADC_TRIMS = 16;
@@ -164,12 +163,12 @@ namespace ACME.Device
         private static readonly InputType[] LeftInputs =
         {
             InputType.BT_LEFT, InputType.SPDIF_LEFT, InputType.USB_LEFT, InputType.OTG_LEFT, InputType.PLAYER_LEFT,
-            InputType.BT_L, InputType.SPDIF_L, InputType.USB_L, InputType.OTG_L, InputType.HIGH_LEFT, InputType.LOW_LEFT
+            InputType.HIGH_LEFT, InputType.LOW_LEFT
         };
         private static readonly InputType[] RightInputs =
         {
             InputType.BT_RIGHT, InputType.SPDIF_RIGHT, InputType.USB_RIGHT, InputType.OTG_RIGHT, InputType.PLAYER_RIGHT,
-            InputType.BT_R, InputType.SPDIF_R, InputType.USB_R, InputType.OTG_R, InputType.HIGH_RIGHT, InputType.LOW_RIGHT
+            InputType.HIGH_RIGHT, InputType.LOW_RIGHT
         };
 
         private static OutputTypePopupViewVM roles;
@@ -197,11 +196,6 @@ namespace ACME.Device
             frame[7] = (byte)(address >> 8);
             frame[8] = (byte)count;
             return frame;
-        }
-
-        private static void PutInt(byte[] frame, int at, int value)
-        {
-            Array.Copy(BitConverter.GetBytes(value), 0, frame, at, 4);
         }
 
         /// <summary>
@@ -299,12 +293,7 @@ namespace ACME.Device
             {
                 return null;
             }
-            ushort[] words = new ushort[count];
-            for (int i = 0; i < count; i++)
-            {
-                words[i] = BitConverter.ToUInt16(data, 2 * i);
-            }
-            return words;
+            return ByteArrayUtil.ByteArrToUShortArr(data);
         }
 
         private static ErrorEventArgs ReadWord(IAudioDevice device, int address)
@@ -384,16 +373,6 @@ namespace ACME.Device
             return Encoding.UTF8.GetString(bytes, 0, length < 0 ? TEXT_BYTES : length);
         }
 
-        private static string AsciiField(byte[] reply, int at, int size)
-        {
-            int length = 0;
-            while (length < size && reply[at + length] != 0)
-            {
-                length++;
-            }
-            return Encoding.ASCII.GetString(reply, at, length);
-        }
-
         private static ushort SceneBase(uint sceneNo)
         {
             return (ushort)(WORKING_SCENE + sceneNo * 0x1000);
@@ -424,27 +403,27 @@ namespace ACME.Device
         /// </summary>
         private static ushort VolumeRegister(LineInSourceType source)
         {
-            if (source == LineInSourceType.HighFull || source == LineInSourceType.High || source == LineInSourceType.HighLineIn)
+            if (source == LineInSourceType.HighFull)
             {
                 return REG_HIGH_VOL;
             }
-            if (source == LineInSourceType.LowFull || source == LineInSourceType.Low || source == LineInSourceType.LowLineIn)
+            if (source == LineInSourceType.LowFull)
             {
                 return REG_LOW_VOL;
             }
-            if (source == LineInSourceType.BlueTooth || source == LineInSourceType.BT || source == LineInSourceType.BTLineIn)
+            if (source == LineInSourceType.BlueTooth)
             {
                 return REG_BT_VOL;
             }
-            if (source == LineInSourceType.USB || source == LineInSourceType.USBLineIn)
+            if (source == LineInSourceType.USB)
             {
                 return REG_USB_VOL;
             }
-            if (source == LineInSourceType.SPDIF || source == LineInSourceType.S_PDIF || source == LineInSourceType.SPDIFLineIn)
+            if (source == LineInSourceType.SPDIF)
             {
                 return REG_SPDIF_VOL;
             }
-            if (source == LineInSourceType.OTG || source == LineInSourceType.OTGLineIn)
+            if (source == LineInSourceType.OTG)
             {
                 return REG_OTG_VOL;
             }
@@ -730,7 +709,7 @@ namespace ACME.Device
             {
                 return r;
             }
-            string version = AsciiField((byte[])r.Value, 50, 14);
+            string version = ((byte[])r.Value).GetString(50, 14);
             if (device.DeviceDescription != null)
             {
                 device.DeviceDescription.BTVersion = version;
@@ -756,19 +735,19 @@ namespace ACME.Device
             description.Protocol = String.Format("{0}.{1}", b[11], b[12]);
             description.ProtocolVersion = (uint)(b[11] * 16 + b[12]);
             description.UpdateEnable = b[13] == 1;
-            description.CustomerPrefix = AsciiField(b, 14, 8);
-            string model = AsciiField(b, 22, 14);
+            description.CustomerPrefix = b.GetString(14, 8);
+            string model = b.GetString(22, 14);
             description.CustomerModel = model;
             description.HardwareModel = model;
             description.MajorModelString = model;
             description.DisplayModelString = model;
-            description.MCUVersion = AsciiField(b, 36, 14);
+            description.MCUVersion = b.GetString(36, 14);
             Version firmware;
             if (Version.TryParse(description.MCUVersion, out firmware))
             {
                 description.FirmwareVersion = firmware;
             }
-            description.BTVersion = AsciiField(b, 50, 14);
+            description.BTVersion = b.GetString(50, 14);
             return Result(FailReason.SUCCESS, description);
         }
 
@@ -1247,8 +1226,8 @@ namespace ACME.Device
         public ErrorEventArgs UpgradeErase(IAudioDevice device, int startAddress, int length, Byte mode)
         {
             byte[] frame = NewFrame(CMD_UPGRADE_ERASE);
-            PutInt(frame, 9, startAddress);
-            PutInt(frame, 13, length);
+            frame.FillAt(startAddress, 9);
+            frame.FillAt(length, 13);
             frame[17] = mode;
             return Exchange(device, frame, ERASE_TRIES);
         }
@@ -1263,7 +1242,7 @@ namespace ACME.Device
             {
                 int n = Math.Min(MAX_FLASH_BYTES, length - pos);
                 byte[] frame = NewFrame(CMD_UPGRADE_WRITE, 0, n);
-                PutInt(frame, 9, startAddress + pos);
+                frame.FillAt(startAddress + pos, 9);
                 Array.Copy(data, pos, frame, 13, n);
                 ErrorEventArgs r = Exchange(device, frame);
                 if (r.Reason != FailReason.SUCCESS)
@@ -1288,7 +1267,7 @@ namespace ACME.Device
             {
                 int n = Math.Min(MAX_FLASH_BYTES, length - pos);
                 byte[] frame = NewFrame(CMD_UPGRADE_READ, 0, n);
-                PutInt(frame, 9, startAddress + pos);
+                frame.FillAt(startAddress + pos, 9);
                 ErrorEventArgs r = Exchange(device, frame);
                 if (r.Reason != FailReason.SUCCESS)
                 {
@@ -1313,7 +1292,7 @@ namespace ACME.Device
         public ErrorEventArgs UpgradeFinish(IAudioDevice device, int checkSum)
         {
             byte[] frame = NewFrame(CMD_UPGRADE_FINISH);
-            PutInt(frame, 9, checkSum);
+            frame.FillAt(checkSum, 9);
             return Exchange(device, frame);
         }
 
