@@ -1,7 +1,6 @@
 // Stand-in for the Xceed WPF Toolkit (Xceed.Wpf.Toolkit), written from the project's callers
 // (ACME.UIBase IntUpDown, FloatUpDown and NoiseLevelUpDown, ManufactureView's ByteUpDown and
 // MainWindow's ValueChanged handler): the up-down base that the number types share.
-using System;
 using System.Globalization;
 using System.Numerics;
 using System.Windows;
@@ -16,15 +15,16 @@ namespace Xceed.Wpf.Toolkit
     /// A text box (PART_TextBox) and a Spinner (PART_Spinner) for a number of type T. Typed text is
     /// turned into Value as it is typed (ConvertTextToValue; text that gives no number leaves Value
     /// alone); the text is written from Value (ConvertValueToText) whenever Value changes
-    /// otherwise, when the text box loses focus and on Return. The spinner's buttons and the Up and
-    /// Down keys step by Increment through IncrementValue / DecrementValue. A typed or spun value
-    /// outside Minimum..Maximum (unset: the type's own range) is clamped with ClipValueToMinMax and
-    /// rejected without it. Value binds two-way by default and updates its source on focus loss.
+    /// otherwise and when the text box loses focus. The spinner's buttons step by Increment through
+    /// IncrementValue / DecrementValue. A typed or spun value outside Minimum..Maximum (unset: the
+    /// type's own range) is clamped with ClipValueToMinMax and rejected without it. Value binds
+    /// two-way by default and updates its source as it changes, so a spin with the buttons, which
+    /// take no focus, reaches the source too.
     /// </summary>
     public abstract class NumericUpDown<T> : InputBase where T : struct, INumber<T>, IMinMaxValue<T>
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(T?), typeof(NumericUpDown<T>),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged, null, false, UpdateSourceTrigger.LostFocus));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged, null, false, UpdateSourceTrigger.PropertyChanged));
 
         public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(T?), typeof(NumericUpDown<T>),
             new PropertyMetadata(null, OnRangeChanged));
@@ -36,7 +36,7 @@ namespace Xceed.Wpf.Toolkit
             new PropertyMetadata((T?)T.One));
 
         public static readonly DependencyProperty FormatStringProperty = DependencyProperty.Register("FormatString", typeof(string), typeof(NumericUpDown<T>),
-            new PropertyMetadata(string.Empty, (d, e) => ((NumericUpDown<T>)d).RefreshText()));
+            new PropertyMetadata(string.Empty));
 
         public static readonly DependencyProperty ClipValueToMinMaxProperty = DependencyProperty.Register("ClipValueToMinMax", typeof(bool), typeof(NumericUpDown<T>),
             new PropertyMetadata(false));
@@ -79,8 +79,7 @@ namespace Xceed.Wpf.Toolkit
         }
 
         /// <summary>
-        /// A composite format with {0} ("{0} dB") or a number format ("F1"); empty shows the
-        /// plain number.
+        /// A number format ("F1"); empty shows the plain number.
         /// </summary>
         public string FormatString
         {
@@ -131,11 +130,7 @@ namespace Xceed.Wpf.Toolkit
 
         protected virtual string ConvertValueToText()
         {
-            if (Value == null)
-                return string.Empty;
-            if (!string.IsNullOrEmpty(FormatString) && FormatString.Contains('{'))
-                return string.Format(CultureInfo.CurrentCulture, FormatString, Value.Value);
-            return Value.Value.ToString(FormatString, CultureInfo.CurrentCulture);
+            return Value?.ToString(FormatString, CultureInfo.CurrentCulture) ?? string.Empty;
         }
 
         /// <summary>
@@ -151,12 +146,12 @@ namespace Xceed.Wpf.Toolkit
 
         protected virtual T IncrementValue(T value, T increment)
         {
-            return checked(value + increment);
+            return value + increment;
         }
 
         protected virtual T DecrementValue(T value, T increment)
         {
-            return checked(value - increment);
+            return value - increment;
         }
 
         /// <summary>
@@ -170,19 +165,7 @@ namespace Xceed.Wpf.Toolkit
                 return;
             }
             T step = Increment ?? T.One;
-            T next;
-            try
-            {
-                next = e.Direction == SpinDirection.Increase ? IncrementValue(Value.Value, step) : DecrementValue(Value.Value, step);
-            }
-            catch (OverflowException)
-            {
-                // A step past the type's own range counts as a step past that bound.
-                if (ClipValueToMinMax)
-                    Value = e.Direction == SpinDirection.Increase ? MaxBound : MinBound;
-                return;
-            }
-            SetValueFromUser(next);
+            SetValueFromUser(e.Direction == SpinDirection.Increase ? IncrementValue(Value.Value, step) : DecrementValue(Value.Value, step));
         }
 
         /// <summary>
@@ -211,17 +194,9 @@ namespace Xceed.Wpf.Toolkit
             }
         }
 
-        private void Spin(SpinDirection direction)
-        {
-            ValidSpinDirections needed = direction == SpinDirection.Increase ? ValidSpinDirections.Increase : ValidSpinDirections.Decrease;
-            if (Spinner != null && (Spinner.ValidSpinDirection & needed) == 0)
-                return;
-            OnSpin(new SpinEventArgs(direction));
-        }
-
         private void Spinner_Spin(object sender, SpinEventArgs e)
         {
-            Spin(e.Direction);
+            OnSpin(e);
         }
 
         private void SetValueFromUser(T value)
