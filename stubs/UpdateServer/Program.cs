@@ -1,7 +1,6 @@
 // Stand-in for the upgrade server (the real one can't be had here): the command line.
-//   UpdateServer [--port 8150] --release FILE VERSION TAG OEMHIGH OEMLOW[,OEMLOW...] [--type N] [--force] [--release ...]
-// --type (SoftwareType value, 0 = the PC tool, the default; 3 = MCU) and --force belong to the
-// --release before them. Listens on 127.0.0.1 until Ctrl+C (or SIGTERM).
+//   UpdateServer [--port 8150] --release FILE VERSION TAG OEMHIGH OEMLOW[,OEMLOW...] [--force] [--release ...]
+// --force belongs to the --release before it. Listens on 127.0.0.1 until Ctrl+C (or SIGTERM).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,21 +30,18 @@ namespace UpdateServer
                             OEMLow = args[++i].Split(',').Select(ParseInt).ToArray(),
                         });
                         break;
-                    case "--type":
-                        releases.Last().Type = int.Parse(args[++i]);
-                        break;
                     case "--force":
                         releases.Last().Force = true;
                         break;
                     default:
-                        Console.Error.WriteLine("usage: UpdateServer [--port 8150] --release FILE VERSION TAG OEMHIGH OEMLOW[,OEMLOW...] [--type N] [--force] ...");
+                        Console.Error.WriteLine("usage: UpdateServer [--port 8150] --release FILE VERSION TAG OEMHIGH OEMLOW[,OEMLOW...] [--force] ...");
                         return 2;
                 }
             }
             var server = new Server(releases);
             server.Start(port);
             foreach (var r in releases)
-                Console.WriteLine($"release {r.Version} tag {r.Tag} OEM {r.OEMHigh}/{string.Join(",", r.OEMLow)} type {r.Type}: {r.FilePath}");
+                Console.WriteLine($"release {r.Version} tag {r.Tag} OEM {r.OEMHigh}/{string.Join(",", r.OEMLow)}: {r.FilePath}");
             Console.WriteLine($"upgrade server stand-in on http://127.0.0.1:{server.Port}; Ctrl+C stops it");
             server.WaitForShutdown();
             return 0;

@@ -1,8 +1,7 @@
 // Stand-in for the upgrade server (the real one can't be had here). It answers the requests that
-// ACME.Web.UpdateHelper sends, from the releases it is given at start, on 127.0.0.1 only:
-//   POST /api/UpdateManage/software  SoftwareInfo  -> code 0, data = log id; or code 1, data = CheckUpdateResult
-//   POST /api/UpdateManage/hardware  HardwareInfo  -> the same, matched on DeviceModel and MCUVersion
-//   POST /api/UpdateManage/UploadLog {LastLogId, LogText} -> code 0 for a known log id, else code 2
+// the program's update check (ACME.Web.UpdateHelper) sends, from the releases it is given at
+// start, on 127.0.0.1 only:
+//   POST /api/UpdateManage/software  SoftwareInfo  -> code 0 (no update); or code 1, data = CheckUpdateResult
 //   GET  /download/{n}/{file name}   the file of release n (the DownloadURL of its answers)
 // Every answer is {code, msg, time, data}; an unreadable request gets code -1.
 using System;
@@ -23,8 +22,7 @@ using Microsoft.Extensions.Logging;
 namespace UpdateServer
 {
     /// <summary>
-    /// One release the stand-in holds: for software, Tag is the TagString of the build; for
-    /// hardware, the DeviceModel. Type is the SoftwareType value (0 the PC tool, 3 the MCU).
+    /// One release the stand-in holds: Tag is the TagString of the build.
     /// </summary>
     public class Release
     {
@@ -33,14 +31,12 @@ namespace UpdateServer
         public string Tag;
         public int OEMHigh;
         public int[] OEMLow;
-        public int Type;
         public bool Force;
     }
 
     public class Server
     {
         readonly List<Release> releases;
-        readonly Dictionary<int, string> logs = new Dictionary<int, string>();
         WebApplication app;
 
         public int Port { get; private set; }
@@ -59,9 +55,7 @@ namespace UpdateServer
             builder.Logging.ClearProviders();
             builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port));
             app = builder.Build();
-            app.MapPost("/api/UpdateManage/software", ctx => Answer(ctx, req => Check(req, "TagString", "Version")));
-            app.MapPost("/api/UpdateManage/hardware", ctx => Answer(ctx, req => Check(req, "DeviceModel", "MCUVersion")));
-            app.MapPost("/api/UpdateManage/UploadLog", ctx => Answer(ctx, UploadLog));
+            app.MapPost("/api/UpdateManage/software", ctx => Answer(ctx, Check));
             app.MapGet("/download/{n:int}/{name}", (int n, string name) =>
                 n >= 0 && n < releases.Count && Path.GetFileName(releases[n].FilePath) == name
                     ? Results.File(Path.GetFullPath(releases[n].FilePath), "application/octet-stream")
@@ -108,53 +102,31 @@ namespace UpdateServer
         }
 
         /// <summary>
-        /// The newest release for the posted type, tag and OEM ids: code 1 with it when it is newer
-        /// than the posted version, else code 0 with the log id.
+        /// The newest release for the posted tag and OEM ids: code 1 with it when it is newer than
+        /// the posted version, else code 0.
         /// </summary>
-        object[] Check(JsonNode req, string tagField, string versionField)
+        object[] Check(JsonNode req)
         {
-            int type = (int)req["Type"];
-            string tag = (string)req[tagField];
+            string tag = (string)req["TagString"];
             int high = (int)req["OEMHigh"];
-            var low = req["OEMLow"] is JsonArray a ? a.Select(x => (int)x).ToArray() : new[] { (int)req["OEMLow"] };
-            Version posted = Parse((string)req[versionField]);
-            int logId;
-            lock (logs)
-            {
-                logId = logs.Count + 1;
-                logs[logId] = req.ToJsonString();
-            }
-            var newest = releases.Where(r => r.Type == type && string.Equals(r.Tag, tag, StringComparison.OrdinalIgnoreCase)
+            var low = req["OEMLow"].AsArray().Select(x => (int)x).ToArray();
+            Version posted = Parse((string)req["Version"]);
+            var newest = releases.Where(r => string.Equals(r.Tag, tag, StringComparison.OrdinalIgnoreCase)
                     && r.OEMHigh == high && r.OEMLow.Intersect(low).Any())
                 .OrderByDescending(r => r.Version).FirstOrDefault();
             if (newest == null || (posted != null && newest.Version <= posted))
-                return new object[] { 0, "no update", logId };
+                return new object[] { 0, "no update", null };
             byte[] file = File.ReadAllBytes(newest.FilePath);
             return new object[] { 1, "update", new Dictionary<string, object>
             {
-                ["Result"] = 0,
                 ["HasUpdate"] = true,
                 ["MustForceUpdate"] = newest.Force,
-                ["Type"] = newest.Type,
                 ["AvailableVersion"] = newest.Version.ToString(),
                 ["DownloadURL"] = $"download/{releases.IndexOf(newest)}/{Path.GetFileName(newest.FilePath)}",
                 ["FileSize"] = file.LongLength,
                 ["MD5"] = Convert.ToHexStringLower(MD5.HashData(file)),
                 ["SHA1"] = Convert.ToHexStringLower(SHA1.HashData(file)),
-                ["LogId"] = logId,
             } };
-        }
-
-        object[] UploadLog(JsonNode req)
-        {
-            int? id = (int?)req["LastLogId"];
-            lock (logs)
-            {
-                if (id == null || !logs.ContainsKey(id.Value))
-                    return new object[] { 2, "unknown log id", null };
-                logs[id.Value] += "\n" + (string)req["LogText"];
-            }
-            return new object[] { 0, "ok", id };
         }
 
         /// <summary>

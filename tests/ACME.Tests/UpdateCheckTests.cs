@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using ACME.Base;
 using ACME.Rex;
 using ACME.Web;
 using UpdateServer;
@@ -38,7 +37,6 @@ namespace ACME.Tests
                     Tag = BuildProperties.OEMTag,
                     OEMHigh = BuildProperties.OEMCustomIdHigh,
                     OEMLow = new[] { (int)BuildProperties.OEMCustomIdLow[0] },
-                    Type = (int)SoftwareType.THIS_EXE,
                 };
                 Server = new Server(new[] { Release });
                 Server.Start(0);
