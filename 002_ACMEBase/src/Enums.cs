@@ -370,8 +370,9 @@ namespace ACME.Base {
         LOW_AND_MIC = LOW_18,
         /// <summary>
         /// The inputs of the manufacture table. ManufactureSetting wants Bluetooth to Optical2
-        /// below every HIGH_n and USB to I2S above every LOW_n, with OTG_LEFT to OTG counted as
-        /// digital, so the first six are below NONE and the last four follow PLAYER_RIGHT.
+        /// below every HIGH_n and USB to I2S above every LOW_n, and DeviceDescription counts
+        /// OTG_LEFT to OTG as digital, so the first six are below NONE and the last four follow
+        /// PLAYER_RIGHT.
         /// </summary>
         Bluetooth = -7,
         Coax1 = -6,

@@ -30,12 +30,8 @@ namespace ACME
         {
             MainViewModel mvm = ctx.TopViewModel as MainViewModel;
             Vm = mvm.SyncGroupVM;
-            DoStartSync = () => Vm.StartSync(ctx.ActiveDeviceData);
-            DoEndSync = () =>
-            {
-                Vm.Active = false;
-                mvm.SetAffected();
-            };
+            DoStartSync = () => mvm.StartSync(Vm);
+            DoEndSync = mvm.StopSync;
             base.InitShow(ctx);
         }
 

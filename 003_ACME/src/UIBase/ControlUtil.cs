@@ -155,31 +155,20 @@ namespace ACME.UIBase
         }
 
         /// <summary>
-        /// Scrolls the list so that the item's container sits in the middle of the view: by item
-        /// when the list scrolls by item, by pixel otherwise.
+        /// Scrolls the list so that the item sits in the middle of the view. The lists scroll by
+        /// item (a ListBox's default), along the axis their panel lays the items out on.
         /// </summary>
         public static void ScrollToCenterOfView(this ListBox lb, object item)
         {
             lb.ScrollIntoView(item);
             lb.UpdateLayout();
             var sv = FindChild<ScrollViewer>(lb, null);
-            var container = lb.ItemContainerGenerator.ContainerFromItem(item) as FrameworkElement;
-            if (sv == null || container == null) return;
-            if (sv.CanContentScroll)
-            {
-                var idx = lb.Items.IndexOf(item);
-                var panel = FindChild<VirtualizingStackPanel>(lb, null);
-                if (panel != null && panel.Orientation == Orientation.Horizontal)
-                    sv.ScrollToHorizontalOffset(idx - (sv.ViewportWidth - 1) / 2);
-                else
-                    sv.ScrollToVerticalOffset(idx - (sv.ViewportHeight - 1) / 2);
-            }
+            if (sv == null) return;
+            var idx = lb.Items.IndexOf(item);
+            if (sv.ScrollableWidth > 0)
+                sv.ScrollToHorizontalOffset(idx - (sv.ViewportWidth - 1) / 2);
             else
-            {
-                var pos = container.TransformToAncestor(sv).Transform(new Point(0, 0));
-                sv.ScrollToHorizontalOffset(sv.HorizontalOffset + pos.X + container.ActualWidth / 2 - sv.ViewportWidth / 2);
-                sv.ScrollToVerticalOffset(sv.VerticalOffset + pos.Y + container.ActualHeight / 2 - sv.ViewportHeight / 2);
-            }
+                sv.ScrollToVerticalOffset(idx - (sv.ViewportHeight - 1) / 2);
         }
 
         /// <summary>
