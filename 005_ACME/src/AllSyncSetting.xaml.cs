@@ -43,9 +43,9 @@ namespace ACME
 
             OutputChannelSyncGroup groupdef0 = vm.Defines[0];
             OutputChannelSyncGroup groupdef1 = vm.Defines[1];
-            // With more than two groups the third list is taken from Defines[3], not Defines[2];
+            // With more than two groups the third list is taken from Defines[2];
             // BaseFromLeft_Click writes its main channel back to the same index.
-            OutputChannelSyncGroup groupdef2 = vm.GroupCount > 2 ? vm.Defines[3] : null;
+            OutputChannelSyncGroup groupdef2 = vm.GroupCount > 2 ? vm.Defines[2] : null;
 
             foreach (var ch in groupdef0.Items)
             {
@@ -108,19 +108,14 @@ namespace ACME
         {
             var vm = (this.Controller.Context.TopViewModel as MainViewModel).SyncGroupVM;
             AllSyncGroupDefine model = this.DataContext as AllSyncGroupDefine;
-            vm.RelatePolicy = model.RelatePolicy;
-            vm.IncludeGain = model.IncludeGain;
-            vm.IncludeEQ = model.IncludeEQ;
-            vm.IncludeFilter = model.IncludeFilter;
             // Main channels are only required and written back when RelatePolicy is false;
             // otherwise only the four options are copied.
             if (model.RelatePolicy == false)
             {
                 var mainA = _groupAdata.FirstOrDefault(k => k.IsSelected);
                 var mainB = _groupBdata.FirstOrDefault(k => k.IsSelected);
-                // Every visible group needs one selected item. The options above are already
-                // copied to vm before this check, so they stay applied even when the dialog
-                // returns here.
+                // Every visible group needs one selected item. Nothing is copied to vm before
+                // this check, so returning here leaves the shared settings as they were.
                 if (mainA == null || mainB == null || (model.GroupCount > 2 && _groupCdata?.FirstOrDefault(k => k.IsSelected) == null))
                 {
                     var messageBox = new MessageBox(GlobalWord.NEEDCLOSESETTING,
@@ -143,9 +138,13 @@ namespace ACME
                     // The earlier check already ensured a selected item exists here, so
                     // FirstOrDefault cannot return null.
                     var bC = int.Parse(_groupCdata.FirstOrDefault(k => k.IsSelected).Key);
-                    vm.Defines[3].MainChNo = (uint)bC;
+                    vm.Defines[2].MainChNo = (uint)bC;
                 }
             }
+            vm.RelatePolicy = model.RelatePolicy;
+            vm.IncludeGain = model.IncludeGain;
+            vm.IncludeEQ = model.IncludeEQ;
+            vm.IncludeFilter = model.IncludeFilter;
             OK();
         }
 

@@ -235,8 +235,8 @@ namespace ACME
         {
             M1452SDK Sdk = this.Controller.SDK as M1452SDK;
             byte[] data, newData = new byte[4096];
-            data = Sdk.BatchReadCommand(this.Controller.Device, 0x3000, 0xC8C, false);
-            if (data != null && data.Length > 0xC8C)
+            data = Sdk?.BatchReadCommand(this.Controller.Device, 0x3000, 0xC8C, false);
+            if (data != null && data.Length >= 9 + 0xC8C)
             {
                 // The reply is copied from offset 9 onward, so the first nine bytes never reach
                 // newData.

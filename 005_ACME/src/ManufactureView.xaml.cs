@@ -225,6 +225,10 @@ namespace ACME
                             }
                         }
                     }                    
+                    else
+                    {
+                        this.ShowLog ( new OnInfoArg ( "Message.SaveFileFail", LogInfoLevel.ERROR, new object[ 0 ] ) );
+                    }
                 }
                 catch ( Exception ex )
                 {
@@ -431,13 +435,18 @@ namespace ACME
                             // Scenes 1 to 6 are saved as ordinary scenes. The seventh goes to the
                             // default scenario, which matches the Save To Default button's use of
                             // 7.
+                            ACME.Base.ErrorEventArgs err_save;
                             if ( i < 6 )
                             {
-                                controller.SaveToScenario ( (uint)i + 1, false );
+                                err_save = controller.SaveToScenario ( (uint)i + 1, false );
                             }
                             else
                             {
-                                controller.SaveToDefaultScenario ( (uint)i + 1 );
+                                err_save = controller.SaveToDefaultScenario ( (uint)i + 1 );
+                            }
+                            if ( err_save.Reason != FailReason.NONE )
+                            {
+                                throw new Exception("WRITESETTING_ERR");
                             }
 
                             // The one-second pause gives the device time to commit each scene
@@ -445,11 +454,15 @@ namespace ACME
                             System.Threading.Thread.Sleep(1000);
                         }
 
-                        // Scene 1 is made current after all seven scenes are stored. The result is
-                        // only printed to the console, not checked.
+                        // Scene 1 is made current after all seven scenes are stored. A failed save or
+                        // load is thrown to the catch below, which shows it instead of the success toast.
                         var err_scenario = m1452sdk.WriteCurrentScenario ( currentscenario, m_device );
 
                         Console.WriteLine("scenario write result:"+ err_scenario.Reason.ToString() );
+                        if ( err_scenario.Reason != FailReason.NONE )
+                        {
+                            throw new Exception("WRITESETTING_ERR");
+                        }
                         // clear acm
                         m_device.ReadData ( false, 100, 64 );
 
@@ -539,9 +552,10 @@ namespace ACME
         private void btnDownload_Click(object sender, RoutedEventArgs e)
         {
             // 直接取出量产页数据进行写入
-            if ( _firmwareManufacture == null || _firmwareManufacture.Length == 0 || _firmwareManufacture.Length != 4096 )
+            if ( _firmwareManufacture == null || _firmwareManufacture.Length == 0 || _firmwareManufacture.Length != 6424 )
             {
                 ShowLog ( new OnInfoArg ( "WRITESETTING_ERR2", LogInfoLevel.ERROR, new object[ 0 ] ) );
+                return;
             }
 
 

@@ -115,11 +115,17 @@ namespace ACME
                                 
                                 File.Copy(expect, Info.FullPath);
                             }
+                            else
+                            {
+                                this.message.Text = this.TryFindResource("S_FILECHECKCODEFAIL").ToString();
+                                return;
+                            }
                             this.Updated = true;
                             btnUpdate.Content = this.TryFindResource("S_SOFTWARERESTART").ToString();
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            this.message.Text = ex.Message;
                         }
                         finally
                         {

@@ -67,9 +67,12 @@ namespace ACME
                 FlashFileName = selectedFile.FileName;
                 ShowLog(UIStrings.FlashToolViewModel_UpgradeSelectFile + Path.GetFileName(FlashFileName));
             }
+            else
+            {
+                // A cancelled dialog stops here, before anything is erased on the device.
+                return;
+            }
 
-            // If the dialog is cancelled, FlashFileName keeps whatever it held from an earlier
-            // pick.
             byte[] rawData = ReadBinFile(FlashFileName);
             string localizedMessage = null;
             // An empty or unreadable file stops here, before anything is erased on the device.
@@ -167,7 +170,7 @@ namespace ACME
                     // it is 442368 + 4096 × 11 = 442368 + 45056, ending at 487424.
                     ACME.Base.ErrorEventArgs readback = sdk.UpgradeRead(device, DefaultAddress, ReadLength * 11);
 
-                    ShowLog(UIStrings.FlashToolViewModel_UpgradeReadSucceed);
+                    ShowLog(readback != null && readback.Reason == FailReason.NoError ? UIStrings.FlashToolViewModel_UpgradeReadSucceed : "Message.SaveFileFail");
                     System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
 
                     // The file is created only when the read succeeded. FileMode.Create overwrites
@@ -226,7 +229,7 @@ namespace ACME
 
                     ACME.Base.ErrorEventArgs readback = sdk.UpgradeRead(device, DefaultAddress, ReadLength);
 
-                    ShowLog(UIStrings.FlashToolViewModel_UpgradeReadSucceed);
+                    ShowLog(readback != null && readback.Reason == FailReason.NoError ? UIStrings.FlashToolViewModel_UpgradeReadSucceed : "Message.SaveFileFail");
                     System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
 
                     if (readback != null && readback.Reason == FailReason.NoError)

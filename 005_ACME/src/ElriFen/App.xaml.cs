@@ -50,10 +50,10 @@ namespace ElriFen
 
             logger.Info("Enter App Static Constructor");
 
-            // The "Global\\" prefix puts the mapping in the machine-wide namespace, so instances
-            // in other sessions also find it. The name is scoped by tag and OEM ids, so builds for
-            // different OEMs do not collide.
-            string runningFileName = $"Global\\{softwareInfo.TagString}_{softwareInfo.OEMHigh}_{softwareInfo.OEMLow[0].ToString("X2")}";
+            // The "Local\\" prefix puts the mapping in the session namespace, which a standard
+            // user may create in, so one instance runs per user session. The name is scoped by tag
+            // and OEM ids, so builds for different OEMs do not collide.
+            string runningFileName = $"Local\\{softwareInfo.TagString}_{softwareInfo.OEMHigh}_{softwareInfo.OEMLow[0].ToString("X2")}";
             uint customId = ACME.Rex.BuildProperties.OEMCustomIdHigh;
             uint customIdLow = ACME.Rex.BuildProperties.OEMCustomIdLow[0];
             logger.Info("runningFile name");
@@ -526,6 +526,13 @@ namespace ElriFen
                 logger.Info($"Enter context.ConstructContext");
                 result_ = context.ConstructContext(true, fixModel);
             };
+            // BackgroundWorker catches an exception thrown in DoWork and hands it to
+            // RunWorkerCompleted; the last run's error is rethrown below into the catch that logs it.
+            Exception workError = null;
+            worker.RunWorkerCompleted += delegate (object o, RunWorkerCompletedEventArgs args)
+            {
+                workError = args.Error;
+            };
             // construct context
             try
             {
@@ -570,6 +577,7 @@ namespace ElriFen
                         System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
                     }
                 }
+                if (workError != null) throw workError;
             }
             catch (Exception excep)
             {
@@ -594,8 +602,9 @@ namespace ElriFen
                     }
                     catch { }
                     // Activator wraps constructor failures in TargetInvocationException; the inner
-                    // exception is rethrown so the outer log shows the real cause.
-                    throw exp.InnerException;
+                    // exception is rethrown so the outer log shows the real cause. Other failures
+                    // (no matching constructor, no type) have none and are rethrown as they are.
+                    throw exp.InnerException ?? exp;
                 }
 
 
@@ -659,6 +668,7 @@ namespace ElriFen
             {
                 ACME.MessageBox d = new ACME.MessageBox(string.Format(FindResource("loadTooHighVersionFile").ToString(), fvthe.FileVersion, fvthe.AppVersion), "", MessageBoxImage.Error);
                 d.ShowDialog();
+                e.Handled = true;
             }
             else if (!(e.Exception is NotSupportedException) && !(e.Exception is IndexOutOfRangeException))
             {
