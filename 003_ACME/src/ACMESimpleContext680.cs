@@ -150,14 +150,13 @@ namespace ACME
             logger.Info("初始化:创建上下文");
             // This named semaphore makes connect attempts from every process run one at a time.
             // The wait is 20 seconds; on timeout the method returns SingnalLightFailed without
-            // touching the device.
-            var singalLight = new Semaphore(1, 1, $"ACME_DATA");
+            // touching the device. The handle is disposed when the method returns.
+            using var singalLight = new Semaphore(1, 1, $"ACME_DATA");
             var index = singalLight.WaitOne(20000);
             var result = (ConnectDeviceResult)(-1);
             if (!index)
             {
                 result = ConnectDeviceResult.SingnalLightFailed;
-                singalLight?.Release();
                 logger.Error("初始化:创建连接信号灯失败");
             }
             else
@@ -351,7 +350,7 @@ namespace ACME
                     }
 
                     // This throws if TopViewModel is not a MainViewModel; the catch below then
-                    // swallows it and only logs it.
+                    // logs it and reports ErrorFail.
                     if (!Application.Current.Properties.Contains("fixWidth"))
                     (TopViewModel as MainViewModel).Notify(nameof(MainViewModel.PreferWidth));
 
@@ -359,6 +358,7 @@ namespace ACME
                 catch (Exception e)
                 {
                     logger.Error(e.Message);
+                    result = ConnectDeviceResult.ErrorFail;
                 }
                 finally
                 {
@@ -393,12 +393,12 @@ namespace ACME
         public event EventHandler<ConnectionStateChangedArg> OnConnectionStateChanged;
 
         /// <summary>
-        /// Releasing the updater twice or without having acquired it throws; this relies on
-        /// CanUpdate having taken it in the constructor.
+        /// The updater is released only when the constructor took it (CanUpdate); releasing it
+        /// twice throws.
         /// </summary>
         public void Dispose()
         {
-            updater?.Release();
+            if (CanUpdate) updater?.Release();
             ActiveDevice?.Close();
         }
 
