@@ -52,10 +52,9 @@ namespace ACME
                 case MessageBoxImage.Exclamation:
                     MBImage.Source = new BitmapImage(new System.Uri(string.Format("/{0};component/MessageBox/Icons/{1}", "Xceed.Wpf.Toolkit", "Warning48.png"), System.UriKind.RelativeOrAbsolute));
                     break;
-                // Any other image value returns here, before any button is made visible or the
-                // background is set.
+                // Any other image value (None) shows no icon; the buttons are still set below.
                 default:
-                    return;
+                    break;
             }
             // All four buttons start Collapsed in the XAML, so each case only switches on the ones
             // it needs. The chained assignments give every named button Visible.

@@ -15,6 +15,7 @@ namespace ACME.UIBase
         public static Path Draw(Canvas canvas, Point[] points, double tension, Brush brush = null, ACME.Interface.IOutputChannelData ch = null, DoubleCollection dash = null)
         {            
            Path path = MakeCurve(points, tension);
+            if (path == null) return null;
             // The channel becomes the DataContext so that bindings and lookups can tie this curve
             // back to its output.
             path.DataContext = ch;
@@ -93,7 +94,7 @@ namespace ACME.UIBase
         private static Path MakeCurve(Point[] points, double tension)
         {
             // With fewer than two points there is no segment. Null is returned, and Draw then
-            // fails when it sets properties on the path.
+            // draws nothing.
             if (points.Length < 2)
                 return null;
             Point[] pnts = MakeCurvePoints(points, tension);

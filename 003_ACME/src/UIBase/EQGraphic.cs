@@ -29,11 +29,12 @@ namespace ACME.UIBase
             get { return curr; }
             set {
                 // Before switching, the old channel's curve is handled: an aux channel keeps its
-                // curve but loses the fill, and any other channel has its curve removed.
+                // curve but loses the fill, and any other channel has its curve removed. Before
+                // the first channel there is no old curve, and the aux curves stay.
                 if (curr != value)
                 {
                     ConnectQHandle(null);
-                    if (!auxChannel.Contains(curr)) Clear(curr);
+                    if (curr != null && !auxChannel.Contains(curr)) Clear(curr);
                     else
                     {
                         var path = canvas.Children.OfType<Path>().FirstOrDefault(it => it.DataContext == curr && it.Tag?.ToString() == "Curve");
@@ -118,12 +119,13 @@ namespace ACME.UIBase
         }
         /// <summary>
         /// Rebinds the aux channels to a new device by channel number. Numbers at or above the
-        /// device's OutCount are dropped, and AddAux redraws each channel it keeps.
+        /// device's OutCount are dropped, the old curves are removed, and AddAux redraws each
+        /// channel it keeps.
         /// </summary>
         public void ReplaceAux(IDeviceData data)
         {
             var temp = auxChannel.ToList();
-            auxChannel.Clear();
+            ClearAux();
             foreach (var noc in temp.Select(x => x.OutputChannelNo))
             {
                 if (noc < data.OutCount) AddAux(data.OutputChannelDatas[(int)noc]);
@@ -131,7 +133,8 @@ namespace ACME.UIBase
         }
         public void ClearAux()
         {
-            auxChannel.ForEach(x => Clear(x));
+            // The current channel's curve stays, as in RemoveAux.
+            auxChannel.ForEach(x => { if (x != curr) Clear(x); });
             auxChannel.Clear();
         }
         public void AddAux(IOutputChannelData ch)

@@ -100,8 +100,8 @@ namespace ACME.UIBase
         {
             base.OnSpin(e);
             var be = this.GetBindingExpression(ValueProperty);
-            // Pushes the spun value to the source immediately; throws if Value is unbound.
-            be.UpdateSource();
+            // Pushes the spun value to the source immediately; an unbound Value has nothing to push.
+            be?.UpdateSource();
         }
 
         protected override double? ConvertTextToValue(string text)

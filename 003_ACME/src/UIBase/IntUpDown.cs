@@ -55,8 +55,8 @@ namespace ACME.UIBase
             base.OnSpin(e);
             var be = this.GetBindingExpression(ValueProperty);
             // Writes the spun value to the bound source at once instead of waiting for focus loss;
-            // throws if Value has no binding.
-            be.UpdateSource();
+            // an unbound Value has nothing to write.
+            be?.UpdateSource();
         }
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
@@ -98,7 +98,7 @@ namespace ACME.UIBase
                     Value = v + ins;
                 }
                 var be = GetBindingExpression(ValueProperty);
-                be.UpdateSource();
+                be?.UpdateSource();
                 e.Handled = true;
             }
             else if (e.Key == Key.Right || e.Key == Key.Left)

@@ -274,14 +274,13 @@ namespace ACME.UIBase
             else if ( parameter is string )
                 unit = parameter.ToString();
             
-            // No clamp here: negative input wraps when cast to uint, and large values are not
-            // limited to 3000.
+            // The code is clamped to 0..3000, as Convert clamps it.
             if (unit == "ms")
-                code = (uint)Math.Round(dd * 100);
+                code = (uint)Math.Clamp(Math.Round(dd * 100), 0, 3000);
             else if (unit == "cm")
-                code = (uint)Math.Round(dd / 0.34f);
+                code = (uint)Math.Clamp(Math.Round(dd / 0.34f), 0, 3000);
             else
-                code = (uint)Math.Round(( dd / 0.34f) * 2.54);
+                code = (uint)Math.Clamp(Math.Round(( dd / 0.34f) * 2.54), 0, 3000);
             return code;            
         }
     }
@@ -326,14 +325,14 @@ namespace ACME.UIBase
                         return igUnit ? string.Format( "{0:N3} ms", dd ) : string.Format( "{0:N3}", dd );
                     else return dd;
                 case "cm":
-                    // Example: code 480 gives 10 ms, 340 cm, or 863.6 inch; an unknown unit gives
-                    // null.
+                    // Example: code 480 gives 10 ms, 340 cm, or about 133.9 inch; an unknown unit
+                    // gives null.
                     dd = code / 48f * 34f;
                     if ( targetType == typeof( string ) )
                         return igUnit ? string.Format( "{0:N1} cm", dd ) : string.Format( "{0:N1}", dd );
                     else return dd;
                 case "inch":
-                    dd = code / 48f * 34f * 2.54;
+                    dd = code / 48f * 34f / 2.54;
                     if ( targetType == typeof( string ) )
                         return igUnit ? string.Format( "{0:N1} inch", dd ) : string.Format( "{0:N1}", dd );
                     else return dd;
@@ -525,8 +524,8 @@ namespace ACME.UIBase
         /// <returns></returns>
         public static float FromDB1000(uint db)
         {
-            // Throws when the code does not parse, since null cannot be unboxed as float.
-            return ( float ) convertor.Convert( db, typeof(float), null, null );
+            // The converter gives a boxed double, so it is unboxed as double first.
+            return ( float )( double ) convertor.Convert( db, typeof(float), null, null );
         }
 
         /// <summary>
