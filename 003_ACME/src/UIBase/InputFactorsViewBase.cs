@@ -98,8 +98,8 @@ namespace ACME.UIBase
             int enableSwitch = d.EnableConfigInputTypeByUser;
             Vm.AuxChannelSetting.Clear();
             // There is one InputSetAux per pair of list positions (i, i+1), so FirstIndex is a
-            // list index, not a channel number. With an odd channel count, the last slot points
-            // past the end of the list for its second channel.
+            // list index, not a channel number. With an odd channel count, the last slot has no
+            // second channel and cannot be switched.
             for (int i = 0; i < nGain; i += 2)
             {
                 // The leading slots below numForADC - enableSwitch are fixed. For example, with 16
@@ -114,7 +114,7 @@ namespace ACME.UIBase
                     InputSetAux setAux = new InputSetAux()
                     {
                         FirstIndex = i,
-                        CanCheck = (Vm.AllowSwitch && (Vm.InputFactors[i].IsHigh || Vm.InputFactors[i].IsLow))
+                        CanCheck = (Vm.AllowSwitch && i + 1 < nGain && (Vm.InputFactors[i].IsHigh || Vm.InputFactors[i].IsLow))
                     };
                     // Checked means the pair is currently not High, that is, Low. OrigChecked
                     // keeps that starting state, and Save compares against it to find pairs that
@@ -145,9 +145,9 @@ namespace ACME.UIBase
             M1452SDK SDK = this.controller.SDK as M1452SDK;
             if (SDK != null)
             {
-                // The register is 0x10D4 plus the channel number. The value is 2000 + opt * 30;
-                // for example, opt 2 gives 2060 and opt 0 gives 2000.
-                SDK.WriteCommand(controller.Device, (ushort)(0x10D4 + factor.InputChannelNo), (ushort)(2000 + opt * 30), true);
+                // The register is 0x10D4 plus the channel number. The value is 2000 + opt * 10,
+                // as SaveADCTrim writes it; for example, opt 2 gives 2020 and opt 0 gives 2000.
+                SDK.WriteCommand(controller.Device, (ushort)(0x10D4 + factor.InputChannelNo), (ushort)(2000 + opt * 10), true);
                 if (controller.DeviceData.DataDescription.InputChannelDatas[(int)factor.InputChannelNo].ADCTrim != opt)
                     controller.DeviceData.DataDescription.InputChannelDatas[(int)factor.InputChannelNo].ADCTrim = opt;
             }
@@ -236,7 +236,7 @@ namespace ACME.UIBase
                             // For a Low pair, the first channel feeds the even outputs at gain 2000
                             // and the second feeds the odd outputs. Every other route of these
                             // inputs is set to 0.
-                            if (fact.InputChannelNo == which.FirstIndex)
+                            if (fact == grp[0])
                                 DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 0) ? 2000 : 0));
                             else
                                 DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 1) ? 2000 : 0));
@@ -316,9 +316,9 @@ namespace ACME.UIBase
         }
 
         /// <summary>
-        /// This writes the same trim to all 16 trim registers in one command. It needs at least 16
-        /// list entries and channel data for indices 0..15. The value is 2000 + value * 10, so 12
-        /// gives 2120.
+        /// This writes the same trim to all 16 trim registers in one command. It needs channel
+        /// data for channels 0..15; list entries are found by channel number. The value is
+        /// 2000 + value * 10, so 12 gives 2120.
         /// </summary>
         public void SaveADCTrim(int value)
         {
@@ -334,8 +334,9 @@ namespace ACME.UIBase
                     val.Add(gain);
                     // The list entry and the cache are updated so later comparisons see the value
                     // just written.
-                    if (Vm.InputFactors[i].SelectedADCTrimOption != value)
-                        Vm.InputFactors[i].SelectedADCTrimOption = value;
+                    InputFactor f = Vm.InputFactors.FirstOrDefault(x => x.InputChannelNo == i);
+                    if (f != null && f.SelectedADCTrimOption != value)
+                        f.SelectedADCTrimOption = value;
                     if (controller.DeviceData.DataDescription.InputChannelDatas[i].ADCTrim != value)
                         controller.DeviceData.DataDescription.InputChannelDatas[i].ADCTrim = value;
                 }
@@ -458,6 +459,7 @@ namespace ACME.UIBase
                             description.AllowLineInSourceType.Remove(LineInSourceType.Low);
                             description.AllowAuxLineInSourceType.Remove(LineInSourceType.Low);
                             if (controller.DeviceData.LineInSource == LineInSourceType.Low) controller.DeviceData.LineInSource = LineInSourceType.High;
+                            if (controller.DeviceData.AuxLineInSource == LineInSourceType.Low) controller.DeviceData.AuxLineInSource = LineInSourceType.Main;
                         }
 
                         // Pairs leaving Low get the one-to-one routing before the input types are
@@ -491,7 +493,7 @@ namespace ACME.UIBase
                         // runs.
                         if (ret == null || ret.Reason != FailReason.None)
                         {
-                            Context.ShowToast(ret.ErrorMessage, MessageBoxType.Exclamation);
+                            Context.ShowToast(ret?.ErrorMessage ?? "Text.Error", MessageBoxType.Exclamation);
                         }
                         else
                         {
@@ -543,6 +545,8 @@ namespace ACME.UIBase
                         {
                             description.AllowLineInSourceType.Remove(LineInSourceType.Low);
                             description.AllowAuxLineInSourceType.Remove(LineInSourceType.Low);
+                            if (controller.DeviceData.LineInSource == LineInSourceType.Low) controller.DeviceData.LineInSource = LineInSourceType.High;
+                            if (controller.DeviceData.AuxLineInSource == LineInSourceType.Low) controller.DeviceData.AuxLineInSource = LineInSourceType.Main;
                         }
                         IDeviceData DeviceData = controller.DeviceData;
                         foreach (var grp in Vm.AuxChannelSetting.Where(x => x.OrigChecked && !x.Checked))
@@ -618,7 +622,10 @@ namespace ACME.UIBase
                 }
 
             }
-            catch { }
+            catch
+            {
+                Context.ShowToast("Text.Error", MessageBoxType.Exclamation);
+            }
             finally
             {
                 Mouse.OverrideCursor = null;
