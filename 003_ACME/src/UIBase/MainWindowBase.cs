@@ -313,7 +313,7 @@ namespace ACME.UIBase
                         // The selection wraps around. Up on the first item selects the last, and
                         // Down on the last selects the first. The event is marked handled so the
                         // ComboBox's own navigation does not move it a second time.
-                        if (cb.SelectedIndex != 0)
+                        if (cb.SelectedIndex > 0)
                             cb.SelectedIndex--;
                         else
                             cb.SelectedIndex = cnt - 1;
@@ -1511,15 +1511,22 @@ namespace ACME.UIBase
                 AboutViewControl.DataContext = aboutVm;
             }
 
+            // Each handler is removed before it is added, since this also runs again on the same
+            // device data (after an input type switch), which would otherwise add it twice.
+            d.PropertyChanged -= DataDesc_PropertyChanged;
             d.PropertyChanged += DataDesc_PropertyChanged;
             for (Int32 i = 0; i < d.OutCount; i++)
             {
                 IOutputChannelData data = d.OutputChannelDatas[i];
+                data.PropertyChanged -= Data_PropertyChanged;
                 data.PropertyChanged += Data_PropertyChanged;
+                data.Hpf.PropertyChanged -= Data_PropertyChanged;
                 data.Hpf.PropertyChanged += Data_PropertyChanged;
+                data.Lpf.PropertyChanged -= Data_PropertyChanged;
                 data.Lpf.PropertyChanged += Data_PropertyChanged;
                 for (Int32 h = 0; h < data.EQCount; h++)
                 {
+                    data.EQDatas[h].PropertyChanged -= Data_PropertyChanged;
                     data.EQDatas[h].PropertyChanged += Data_PropertyChanged;
                 }
             }
@@ -1887,6 +1894,7 @@ namespace ACME.UIBase
             {
                 this.Controller.NeedRefresh -= Controller_NeedRefresh;
                 var d = Controller.DeviceData;
+                d.PropertyChanged -= DataDesc_PropertyChanged;
                 for (Int32 i = 0; i < d.OutCount; i++)
                 {
                     IOutputChannelData x = d.OutputChannelDatas[i];
@@ -2122,17 +2130,23 @@ namespace ACME.UIBase
                     try
                     {
                         // The whole channel EQ is written in one batch, then the same batch is
-                        // repeated for every channel the sync settings would propagate to.
-                        this.Controller.WriteBatchEQ(channel.OutputChannelNo);
+                        // repeated for every channel the sync settings would propagate to. A
+                        // failed write on a connected box is shown.
+                        ErrorEventArgs ret = this.Controller.WriteBatchEQ(channel.OutputChannelNo);
                         if (Vm.SyncGroupVM.Active || Vm.SyncPairGroupVM.Active)
                         {
                             var lst = Vm.GetWillSyncChannel(channel, this.Controller.DeviceData, GroupType.EQ);
                             if (lst != null)
                             {
                                 foreach (IOutputChannelData item in lst)
-                                    this.Controller.WriteBatchEQ(item.OutputChannelNo);
+                                {
+                                    ErrorEventArgs r = this.Controller.WriteBatchEQ(item.OutputChannelNo);
+                                    if (r.Reason != FailReason.NoError) ret = r;
+                                }
                             }
                         }
+                        if (ret.Reason != FailReason.NoError && this.Controller.Device.ActualConnected)
+                            ShowLog(new OnErrorArg("Text.Error", ret.ErrorCode));
                     }
                     catch
                     {
@@ -2763,6 +2777,7 @@ namespace ACME.UIBase
         protected override void OnClosed(EventArgs e)
         {
             UsbNotification.UnregisterUsbDeviceNotification();
+            base.OnClosed(e);
         }
         /// <summary>
         /// 主窗体热插拔处理程序
