@@ -29,11 +29,12 @@ namespace ACME.UIBase
             {
                 if (context != value)
                 {
+                    // The handler moves from the previous context to the new one, so an old
+                    // context raises no events into this view.
+                    if (context != null)
+                        context.OnConnectionStateChanged -= ConnectionStateChanged;
                     context = value;
 
-                    // The handler is attached each time a new context is assigned and never
-                    // detached from the previous one, so an old context keeps raising events into
-                    // this view.
                     context.OnConnectionStateChanged += ConnectionStateChanged;
                 }
             }
@@ -262,8 +263,8 @@ namespace ACME.UIBase
                     new int[] { 0x10000, 0x10000, 3 }, new int[] { 0x20000, 0x10000, 3 } }); 
                 }
 
-                // When erase fails, no data is written, but the header, finish, reboot and close
-                // below still run.
+                // When begin or erase fails, or a write fails, no header is written and the box is
+                // not rebooted; the dialog stays open.
                 if (eraseOK)
                 {
                     str = this.TryFindResource("Message.BeginWrite")?.ToString() ?? "开始写入";
@@ -291,8 +292,15 @@ namespace ACME.UIBase
                             // updates while the write blocks the UI thread.
                             Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(delegate { }));
                         });
+                        if (r?.Reason != FailReason.NoError)
+                            break;
                         pos += datas.Length;
                     }
+                }
+                if (!eraseOK || r?.Reason != FailReason.NoError)
+                {
+                    ShowLog("Text.Error");
+                    return;
                 }
 
                 //固件包attribute页
@@ -311,9 +319,11 @@ namespace ACME.UIBase
                     sum1 += bs[i];
                     if (i % 4 == 0)
                     {
-                        // BitConverter.ToUInt32 needs four bytes from i. An image whose length is
-                        // not a multiple of 4 throws here on the last partial word.
-                        sum2 += BitConverter.ToUInt32(bs, i);
+                        // BitConverter.ToUInt32 needs four bytes from i, so the last partial word
+                        // of an image whose length is not a multiple of 4 is padded with zeros.
+                        byte[] word = new byte[4];
+                        Buffer.BlockCopy(bs, i, word, 0, Math.Min(4, bs.Length - i));
+                        sum2 += BitConverter.ToUInt32(word, 0);
                     }
                 }
                 // Only the low two bytes of each sum are stored, at 0x08 and 0x0C.
@@ -349,12 +359,18 @@ namespace ACME.UIBase
                 byte[] wData = new byte[0x1c+ nameBinFile.Length];
                 Buffer.BlockCopy(attr, 0, wData, 0, wData.Length);
 
-                // The return values of this write and of UpgradeFinish are not checked; success is
-                // logged either way.
+                // Success is logged, and the box rebooted, only when this write and UpgradeFinish
+                // both succeed.
                 r = sdk.UpgradeWrite(dev, wData, 0x4004, wData.Length, null);
 
                 //设备上的数据索引
-                r = sdk.UpgradeFinish(dev, (int)sum1);
+                if (r?.Reason == FailReason.NoError)
+                    r = sdk.UpgradeFinish(dev, (int)sum1);
+                if (r?.Reason != FailReason.NoError)
+                {
+                    ShowLog("Text.Error");
+                    return;
+                }
 
                 str = this.TryFindResource("Message.WriteFinish")?.ToString() ?? "升级成功";
                 ShowLog(str);
@@ -602,7 +618,8 @@ namespace ACME.UIBase
 
                     int pos = 0;
                     // The EQ data is written in 4 KB chunks, smaller than the 64 KB used for
-                    // firmware. Write results are not checked.
+                    // firmware. A failed write stops the import.
+                    ErrorEventArgs r = null;
                     byte[] datas = new byte[0x1000];
                     while (pos < bs.Length)
                     {
@@ -612,15 +629,17 @@ namespace ACME.UIBase
                         }
                         Buffer.BlockCopy(bs, pos, datas, 0, datas.Length);
 
-                        sdk.UpgradeWrite(dev, datas, startAddress + pos, datas.Length, (idx) =>
+                        r = sdk.UpgradeWrite(dev, datas, startAddress + pos, datas.Length, (idx) =>
                         {
                             UpdateProgressBar.Value = idx - startAddress;
                             Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(delegate { }));
                         });
+                        if (r?.Reason != FailReason.NoError)
+                            break;
                         pos += datas.Length;
                     }
 
-                    ShowLog("导入完成");
+                    ShowLog(r?.Reason == FailReason.NoError ? "导入完成" : "Text.Error");
                 }
             }
         }
