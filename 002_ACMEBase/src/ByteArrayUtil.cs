@@ -167,9 +167,8 @@ namespace ACME.Base {
             if (length == 0) {
                 return "";
             }
-            // When the range reaches the end of the array, the last byte is dropped as well.
-            if (index + length >= arr.Length) {
-                length = arr.Length - index - 1;
+            if (index + length > arr.Length) {
+                length = arr.Length - index;
             }
             for (int i = 0; i < length; i++) {
                 var b = arr[i + index];
@@ -187,8 +186,8 @@ namespace ACME.Base {
             if (length == 0) {
                 return "";
             }
-            if (index + length >= arr.Length) {
-                length = arr.Length - index - 1;
+            if (index + length > arr.Length) {
+                length = arr.Length - index;
             }
             for (int i = 0; i < length; i++) {
                 var b = arr[i + index];

@@ -43,6 +43,10 @@ namespace ACME.Tests
             var flash = new byte[] { 0x36, 0x38, 0x31, 0x32, 0xFF, 0x41, 0x41, 0x41 };
             Assert.Equal("6812", flash.GetString(0, 7));
             Assert.Equal("", flash.GetString(0, 0));
+
+            // A field that ends at the array's last byte keeps that byte.
+            Assert.Equal("AAA", flash.GetString(5, 3));
+            Assert.Equal("\u00e9", new byte[] { 0x41, 0xC3, 0xA9 }.GetUTF8String(1, 2));
         }
 
         [Fact]
