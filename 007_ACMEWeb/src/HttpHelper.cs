@@ -16,16 +16,18 @@ namespace ACME.Web
             Encoding encoding = Encoding.UTF8;
             byte[] postBytes = encoding.GetBytes(postDataStr);
             request.ContentLength = postBytes.Length;
-            Stream outputStream = request.GetRequestStream();
-            outputStream.Write(postBytes, 0, postBytes.Length);
-            outputStream.Close();
+            using (Stream outputStream = request.GetRequestStream())
+            {
+                outputStream.Write(postBytes, 0, postBytes.Length);
+            }
 
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            Stream resStream = response.GetResponseStream();
-            StreamReader sr = new StreamReader(resStream, encoding);
-            string retStr = sr.ReadToEnd();
-            sr.Close();
-            resStream.Close();
+            string retStr;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (Stream resStream = response.GetResponseStream())
+            using (StreamReader sr = new StreamReader(resStream, encoding))
+            {
+                retStr = sr.ReadToEnd();
+            }
 
             return retStr;
         }
@@ -36,12 +38,13 @@ namespace ACME.Web
             request.Method = "GET";
             request.ContentType = "text/html;charset=UTF-8";
 
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            Stream myResponseStream = response.GetResponseStream();
-            StreamReader myStreamReader = new StreamReader(myResponseStream, Encoding.GetEncoding("utf-8"));
-            string retString = myStreamReader.ReadToEnd();
-            myStreamReader.Close();
-            myResponseStream.Close();
+            string retString;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (Stream myResponseStream = response.GetResponseStream())
+            using (StreamReader myStreamReader = new StreamReader(myResponseStream, Encoding.GetEncoding("utf-8")))
+            {
+                retString = myStreamReader.ReadToEnd();
+            }
 
             return retString;
         }

@@ -18,15 +18,15 @@ namespace ACME.Web
             using  (MemoryStream stream = new MemoryStream())
             {
                 ser.WriteObject(stream, jsonObject);
-                jsonString = encoding.GetString(stream.ToArray());
+                jsonString = Encoding.UTF8.GetString(stream.ToArray());
             }
             return jsonString;
         }
         public static T JsonToObject<T>(string json,Encoding encoding)
         {
-            T obj = System.Activator.CreateInstance<T>();//创建类型T的实例
+            T obj = default(T);
             DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(T));
-            using (MemoryStream stream = new MemoryStream(encoding.GetBytes(json)))
+            using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(json)))
             {
                 obj=(T)ser.ReadObject(stream);
             }
