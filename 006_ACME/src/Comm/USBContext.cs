@@ -98,8 +98,8 @@ namespace ACME.Comm
             if (vidpids != null && vidpids.Count > 0)
             {
                 FoundDevices.AddRange(vidpids);
-                // With two or more units ConnectedDevice stays null. A later flash call that has
-                // to open the port would then fail on ConnectedDevice.ProductName.
+                // With two or more units ConnectedDevice stays null, and a later flash call that
+                // has to open the port returns false.
                 if (vidpids.Count > 1)
                 { State = ConnectState.TooMore; }
                 else
@@ -168,7 +168,7 @@ namespace ACME.Comm
                 ShowInfo?.Invoke("Flash read package must't larger than 64 bytes!");
                 return false;
             }
-            if (!USB.IsUSBOpen)
+            if (!USB.IsUSBOpen && ConnectedDevice != null)
             {
                 USB.OpenUSB(ConnectedDevice.ProductName, true);
             }
@@ -247,7 +247,7 @@ namespace ACME.Comm
                 ShowInfo?.Invoke("Flash write package must't larger than 64 bytes!");
                 return false;
             }
-            if (!USB.IsUSBOpen)
+            if (!USB.IsUSBOpen && ConnectedDevice != null)
             {
                 USB.OpenUSB(ConnectedDevice.ProductName, true);
             }
@@ -305,7 +305,7 @@ namespace ACME.Comm
         /// <returns></returns>
         public bool USBUserFlashErase(uint address, ushort nCount, int dspNum = 0)
         {
-            if (!USB.IsUSBOpen)
+            if (!USB.IsUSBOpen && ConnectedDevice != null)
             {
                 USB.OpenUSB(ConnectedDevice.ProductName, true);
             }

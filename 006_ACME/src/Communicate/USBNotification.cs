@@ -98,16 +98,17 @@ namespace ACME.Communicate
             var devBroadcastDeviceInterface = (DevBroadcastDeviceinterface)Marshal.PtrToStructure(lp,
                 typeof(DevBroadcastDeviceinterface));
             int headerSize = Marshal.SizeOf(devBroadcastDeviceInterface);
+            int nameOffset = (int)Marshal.OffsetOf(typeof(DevBroadcastDeviceinterface), "Name");
 
             // When Size is no larger than the header, there is no name text, so the class GUID is
             // returned instead.
             if (devBroadcastDeviceInterface.Size > headerSize)
             {
-                // The string starts at the Name field, two bytes before the end of the header. The
-                // character count divides the remaining bytes by two, which assumes two-byte
-                // characters. Example: Size 40 and header 32 give (40 - 32 - 2) / 2 = 3
+                // The string starts at the Name field, offset 28 (the header is padded to 32). The
+                // character count divides the bytes from there, less the closing zero, by two, which
+                // assumes two-byte characters. Example: Size 40 gives (40 - 28 - 2) / 2 = 5
                 // characters.
-                return Marshal.PtrToStringAuto(lp + headerSize - 2, (devBroadcastDeviceInterface.Size - headerSize - 2) / 2);
+                return Marshal.PtrToStringAuto(lp + nameOffset, (devBroadcastDeviceInterface.Size - nameOffset - 2) / 2);
             }
             return devBroadcastDeviceInterface.ClassGuid.ToString();
         }
