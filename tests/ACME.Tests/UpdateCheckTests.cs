@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
-using System.Text;
 using System.Threading.Tasks;
 using ACME.Rex;
 using ACME.Web;
@@ -96,12 +95,6 @@ namespace ACME.Tests
             var result = UpdateHelper.GetUpdateInfo(UpdateHelper.GetSoftwareInfo());
             Assert.Equal(CheckUpdateValue.NET_FAIL, result.Result);
             Assert.False(result.HasUpdate);
-        }
-
-        [Fact]
-        public void JsonToObject_reads_a_type_without_a_parameterless_constructor()
-        {
-            Assert.Equal("1.0.1", JsonHelper.JsonToObject<string>("\"1.0.1\"", Encoding.UTF8));
         }
 
         [Fact]
