@@ -76,6 +76,11 @@ namespace ACME.Tests
             Assert.Equal("Road", ctx.Data.ScenarioName[1]);
             Assert.True(ctx.Data.Auth[1].IsEncrypted);
             Assert.False(ctx.Data.Auth[1].IsUnLock);
+
+            // data holding fewer scenes' auth than the box has is not copied in half silently
+            var dto = new DataDTO(d.GainInCount, d.GainOutCount, d.EQCount, d.MCUVersion);
+            dto.Auth = dto.Auth.Take(3).ToArray();
+            Assert.Throws<IndexOutOfRangeException>(() => ctx.Data.Clone(dto, false, false));
         }
 
         [Fact]
@@ -270,6 +275,11 @@ namespace ACME.Tests
             ctx.Flush();
             // 34 cm is 1 ms, 100 steps, as DelayConvetor shows it
             Assert.Equal(new ushort[] { 0, 100, 200 }, new[] { 0, 1, 2 }.Select(ch => ctx.Box.Memory[Output + 16 * ch + 1]));
+
+            // with inches chosen, 13.3858 in is 1 ms
+            calc.DelayUnit = "inch";
+            calc.DelayOfChannel[1].Distance = 100 - 13.3858;
+            Assert.Equal(100u, calc.DelayOfChannel[1].Delay);
         }
 
         [Fact]
@@ -556,6 +566,12 @@ namespace ACME.Tests
             Assert.Equal(1980, ctx.Box.Memory[DspBox.SceneAddress(4) + 0x2FC + 2 * 2]);
             // the manufacture block is not part of a scene file's settings
             Assert.NotEqual('Z', (char)ctx.Box.Memory[4202]);
+
+            // a whole image (no scene number): its three blocks go to scenes 1 to 3
+            Assert.Equal(FailReason.NoError, ctx.DC.Import(null, scene.Concat(scene).Concat(scene).ToArray()).Reason);
+            Assert.All(new[] { 1, 3 }, n => Assert.Equal(1980, ctx.Box.Memory[DspBox.SceneAddress(n) + 0x2FC + 2 * 2]));
+            // a scene that cannot be saved into is a failed import
+            Assert.Equal(FailReason.OutofRangeParamter, ctx.DC.Import(7, scene).Reason);
             Assert.Throws<ArgumentException>(() => ctx.DC.Import(4, new byte[6423]));
             Assert.Throws<ArgumentException>(() => ctx.DC.ImportDeviceInfo(new byte[599]));
         }
@@ -575,6 +591,10 @@ namespace ACME.Tests
                 InputFactorType = 1, DSPPlatform = 4, SPDIFSource = 5, BTClock = 1
             };
             written.inputTypeSettings.First(it => it.InputType == InputType.HIGH_3).Position = 5;
+            // the block has 16 high and 16 low slots: no 17th or 18th input takes LOW_1's or
+            // Bluetooth's slot
+            written.inputTypeSettings.First(it => it.InputType == InputType.LOW_1).Position = 2;
+            written.inputTypeSettings.First(it => it.InputType == InputType.Bluetooth).Position = 4;
             Assert.Equal(FailReason.NONE, ctx.DC.WriteManufactorSetting(written).Reason);
 
             // the settings page as the backup reads it, opened as the dialog opens a file

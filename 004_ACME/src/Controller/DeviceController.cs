@@ -367,8 +367,11 @@ namespace ACME.Controller
                     System.Threading.Thread.Sleep(200);
                 }
             }
-            // The save is sent even if the auth write failed. In that case result is overwritten,
-            // and only the save's outcome reaches the caller.
+            else
+            {
+                // A failed auth write is returned, and the scene is not saved without its auth.
+                return result;
+            }
             result = SDK.SaveToScenario(scenarioNo, Device);
             if (result.Reason == FailReason.NoError)
             {
@@ -657,9 +660,13 @@ namespace ACME.Controller
             {
                 return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" } ;
             }
-            // The result of WriteAll is ignored. After 20 ms the current scene is rewritten, and
-            // only that result is returned.
-            SDK.WriteAll(DeviceData, Device);
+            // A failed WriteAll is returned as it is. Otherwise, after 20 ms the current scene is
+            // rewritten, and only that result is returned.
+            ErrorEventArgs result = SDK.WriteAll(DeviceData, Device);
+            if (result.Reason != FailReason.NoError)
+            {
+                return result;
+            }
             System.Threading.Thread.Sleep(20);
             return SDK.WriteCurrentScenario(DeviceData.CurrentScenario, Device);
         }
@@ -766,9 +773,7 @@ namespace ACME.Controller
 
         public ErrorEventArgs ReadLineInSource()
         {
-            // This read, and the two below it, are gated on AllowTotalVolumnSetting, not
-            // AllowLineInSourceTypeSetting.
-            if (DeviceData.DataDescription.AllowTotalVolumnSetting)
+            if (DeviceData.DataDescription.AllowLineInSourceTypeSetting)
             {
                 if (SDK == null)
                 {
@@ -781,7 +786,7 @@ namespace ACME.Controller
 
         ErrorEventArgs IController.ReadDefaultLineInSource()
         {
-            if (DeviceData.DataDescription.AllowTotalVolumnSetting)
+            if (DeviceData.DataDescription.AllowLineInSourceTypeSetting)
             {
                 if (SDK == null)
                 {
@@ -947,9 +952,9 @@ namespace ACME.Controller
         }
 
         /// <summary>
-        /// A null scene means a full device image of 19272 bytes, and a scene number means a
-        /// single-scene image of 6424 bytes. A wrong size throws ArgumentException instead of
-        /// returning an error.
+        /// A null scene means a full device image of 19272 bytes, whose three 6424-byte scene
+        /// blocks go to scenes 1 to 3, and a scene number means a single-scene image of 6424
+        /// bytes. A wrong size throws ArgumentException instead of returning an error.
         /// </summary>
         public ErrorEventArgs Import(uint? scenarioNo, byte[] data)
         {
@@ -972,6 +977,13 @@ namespace ACME.Controller
                     {
                         throw new ArgumentException("文件大小不匹配");
                     }
+                    // Block i is written to the working scene and saved into scene i + 1, until a
+                    // save fails.
+                    for (int i = 0; i < 3 && result.Reason == FailReason.NoError; i++)
+                    {
+                        sdk.WriteSeqCommand(Device, 8192, new ArraySegment<byte>(data, i * 6424, 6424).ToArray(), false);
+                        result = sdk.SaveToScenario((uint)i + 1, Device);
+                    }
                 }
                 else
                 {
@@ -983,13 +995,13 @@ namespace ACME.Controller
                     // saved into the target scene without rewriting the context auth, and pending
                     // input is read.
                     sdk.WriteSeqCommand(Device, 8192, data, false);
-                    SaveToScenario(scenarioNo.Value, false);
+                    result = SaveToScenario(scenarioNo.Value, false);
                     Device.ReadData(false, 100);
                 }
                
-                // Result is never changed from success above, so this branch always runs. After a
-                // 2 s wait the scene (or the current one for a full import) is recalled with
-                // notifications ignored.
+                // Only after every save succeeded, and a 2 s wait, is the scene (or the current one
+                // for a full import) recalled with notifications ignored; else the failed save's
+                // result is returned.
                 if (result.Reason == FailReason.NoError)
                 {
                     System.Console.WriteLine($"导入结束时间：{System.DateTime.Now}, 用时：{System.DateTime.Now-startTime}");
@@ -1008,7 +1020,7 @@ namespace ACME.Controller
                    
                 }
                 else
-                    return success;
+                    return result;
             }
             return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
 

@@ -87,6 +87,7 @@ namespace ACME.Data {
                 }
                 foreach (OutputChannelData output in outputChannelDatas) {
                     foreach (IEQData eq in output.EQDatas) {
+                        eq.PropertyChanged -= EQDataChanged;
                         eq.PropertyChanged += EQDataChanged;
                     }
                 }
@@ -570,7 +571,7 @@ namespace ACME.Data {
                     BootVoiceDelay = data.BootVoiceDelay;
                     PWMFrequency = data.PWMFrequency;
                     SuperBaseVol = data.SuperBaseVol;
-                    mainSourceVolDec = data.MainSourceDec;
+                    MainSourceDec = data.MainSourceDec;
                     BatchSetBaseIncEQ(data.BaseIncEQ.GainBak, data.BaseIncEQ.Gain,
                         data.BaseIncEQ.Frequency, data.BaseIncEQ.QValue);
                     SetNoiseLevelTime(data.NoiseLevelAttachTime, data.NoiseLevelDetachTime);
@@ -578,6 +579,9 @@ namespace ACME.Data {
                     // The incoming source objects themselves are placed in the list, not copies.
                     // Only the main list subscribes to LineInSourceChangedEvent, so a Vol change
                     // on one of them is written to the device.
+                    foreach (ILineInSource value in this.AllowLineInSources) {
+                        (value as INotifyPropertyChanged).PropertyChanged -= LineInSourceChangedEvent;
+                    }
                     this.AllowLineInSources.Clear();
                     foreach (ILineInSource value in data.AllowLineInSources) {
                         if (value.SrcType == data.LineInSource) {
@@ -621,6 +625,9 @@ namespace ACME.Data {
                     BootVoiceDelay = data.BootVoiceDelay;
                     SPDIFUseType = data.SPDIFUseType;
 
+                    foreach (ILineInSource value in this.AllowLineInSources) {
+                        (value as INotifyPropertyChanged).PropertyChanged -= LineInSourceChangedEvent;
+                    }
                     this.AllowLineInSources.Clear();
                     foreach (ILineInSource value in data.AllowLineInSources) {
                         if (value.SrcType == data.LineInSource) {
@@ -639,7 +646,7 @@ namespace ACME.Data {
                         this.AllowAuxLineInSources.Add(value);
                     }
                     SuperBaseVol = data.SuperBaseVol;
-                    mainSourceVolDec = data.MainSourceDec;
+                    MainSourceDec = data.MainSourceDec;
 
                     //output
                     BatchSetBaseIncEQ(data.BaseIncEQ.GainBak, data.BaseIncEQ.Gain,
@@ -667,7 +674,6 @@ namespace ACME.Data {
                         }
                     }
                 }
-            } catch {
             } finally {
                 BoundDevice.AllowCommunicate = communicate;
             }
@@ -795,7 +801,7 @@ namespace ACME.Data {
                         return ret;
                     } catch (EndOfStreamException) {
                         throw new IOException("导入失败, 出错原因:文件长度错误, 可能该文件是其他版本程序导出的数据,");
-                    } catch (Exception ex) {
+                    } catch (Exception ex) when (!(ex is FileVersionTooHighException)) {
                         throw new IOException("导入失败, 出错原因:" + ex.Message);
                     }
                 }
@@ -1600,7 +1606,7 @@ namespace ACME.Data {
                                     int receiveDbValue = (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[ch.OutputChannelNo].EQDatas[(int)setting.No].Gain + diffDbValue;
                                     if (to.QValue != setting.QValue ||
                                         to.Frequency != setting.Frequency ||
-                                        to.Gain != setting.Gain) {
+                                        to.Gain != receiveDbValue) {
                                         to.BatchSet(setting.QValue, setting.Frequency, receiveDbValue);
                                     }
                                 } else {

@@ -795,80 +795,73 @@ namespace ACME.Data
             {
                 return;
             }
-            // Any exception, such as an array shorter than about 408 bytes, is swallowed.
+            // An exception, such as an array shorter than about 408 bytes, reaches the caller.
             // Properties assigned before the failure keep their new values and the rest keep their
-            // old ones, so one call can leave a partial update.
-            try
+            // old ones.
+            //长名称可能不会读到0结尾，使用16长度。
+            this.Protocol = bytes.GetString(196, 16);
+            // Each fixed offset here equals (DISP_x - DISP_BASE) * 2. For example,
+            // DISP_CUSTOMER_CODE 4202 gives (4202 - 4096) * 2 = 212. Change the offsets and
+            // the DISP constants together, or reads and writes stop lining up.
+            this.CustomerCode = bytes.GetString(212, 16);
+            this.CustomerModel = bytes.GetString(232, 16);
+            this.MCUVersion = bytes.GetString(248, 16);
+            this.HardwareModel = bytes.GetString(282, 16);
+
+            // Numeric fields read only the byte at the first offset of their two-byte slot.
+            // Bytes 228 and 230 are the slots 4210 and 4211 written by fillUShort.
+            this.CustomerIdHigh = bytes[228];
+            this.CustomerIdLow = bytes[230];
+            this.BTDefaultVol = bytes[280];
+
+            this.OutputCount = bytes[386];
+
+
+            this.EnableConfigInputTypeByUser = bytes[382];
+            this.ShowEQCount = bytes[390];
+            // Only exactly 1 counts as true. Any other value, including 2 or 255, reads as
+            // false, and ToBytes writes only 0 or 1.
+            this.ShowSPDIFOut = bytes[388] == (byte)1;
+
+            this.InputCount = bytes[384];
+
+            this.I2S_DO3 = bytes[394];
+
+            this.ADCChip = bytes[396];
+            this.DACChip = bytes[398];
+            this.InputFactorType = bytes[400];
+            this.DSPPlatform = bytes[402];
+            this.SPDIFSource = bytes[404];
+            this.BTClock = bytes[406];
+
+            // The loop depends on the same getDisp mapping as ToBytes, so both directions
+            // agree on which two-byte slot belongs to each input.
+            byte inputpos = 0;
+            for (int i = 0; i < this.inputTypeSettings.Count; i++)
             {
-                //长名称可能不会读到0结尾，使用16长度。
-                this.Protocol = bytes.GetString(196, 16);
-                // Each fixed offset here equals (DISP_x - DISP_BASE) * 2. For example,
-                // DISP_CUSTOMER_CODE 4202 gives (4202 - 4096) * 2 = 212. Change the offsets and
-                // the DISP constants together, or reads and writes stop lining up.
-                this.CustomerCode = bytes.GetString(212, 16);
-                this.CustomerModel = bytes.GetString(232, 16);
-                this.MCUVersion = bytes.GetString(248, 16);
-                this.HardwareModel = bytes.GetString(282, 16);
+                IInputTypeSetting its = this.inputTypeSettings[i];
 
-                // Numeric fields read only the byte at the first offset of their two-byte slot.
-                // Bytes 228 and 230 are the slots 4210 and 4211 written by fillUShort.
-                this.CustomerIdHigh = bytes[228];
-                this.CustomerIdLow = bytes[230];
-                this.BTDefaultVol = bytes[280];
-
-                this.OutputCount = bytes[386];
-
-
-                this.EnableConfigInputTypeByUser = bytes[382];
-                this.ShowEQCount = bytes[390];
-                // Only exactly 1 counts as true. Any other value, including 2 or 255, reads as
-                // false, and ToBytes writes only 0 or 1.
-                this.ShowSPDIFOut = bytes[388] == (byte)1;
-
-                this.InputCount = bytes[384];
-
-                this.I2S_DO3 = bytes[394];
-
-                this.ADCChip = bytes[396];
-                this.DACChip = bytes[398];
-                this.InputFactorType = bytes[400];
-                this.DSPPlatform = bytes[402];
-                this.SPDIFSource = bytes[404];
-                this.BTClock = bytes[406];
-
-                // The loop depends on the same getDisp mapping as ToBytes, so both directions
-                // agree on which two-byte slot belongs to each input.
-                byte inputpos = 0;
-                for (int i = 0; i < this.inputTypeSettings.Count; i++)
+                ushort disp = this.getDisp(its.InputType);
+                if (disp == 0)
                 {
-                    IInputTypeSetting its = this.inputTypeSettings[i];
-
-                    ushort disp = this.getDisp(its.InputType);
-                    if (disp == 0)
-                    {
-                        continue;
-                    }
-
-                    // Each input's slot holds its position plus one, so 0 means not used and any
-                    // other value is a zero-based position plus one. A stored 3 becomes Position
-                    // 2, and a stored 0 becomes Used false with Position -1. This is the inverse
-                    // of the encoding in ToBytes.
-                    inputpos = bytes[(disp - 0x1000)*2];
-
-                    if (inputpos == 0)//不支持
-                    {
-                        its.Used = false;
-                        its.Position = -1;
-                      
-                        continue;
-                    }
-                    its.Used = true;
-                    its.Position = (sbyte)(inputpos - 1);
+                    continue;
                 }
-            }
-            catch(Exception ex)
-            {
 
+                // Each input's slot holds its position plus one, so 0 means not used and any
+                // other value is a zero-based position plus one. A stored 3 becomes Position
+                // 2, and a stored 0 becomes Used false with Position -1. This is the inverse
+                // of the encoding in ToBytes.
+                inputpos = bytes[(disp - 0x1000)*2];
+
+                if (inputpos == 0)//不支持
+                {
+                    its.Used = false;
+                    its.Position = -1;
+                  
+                    continue;
+                }
+                its.Used = true;
+                its.Position = (sbyte)(inputpos - 1);
             }
         }
 
@@ -893,17 +886,18 @@ namespace ACME.Data
 
         /// <summary>
         /// HIGH and LOW inputs map by their distance from HIGH_1 or LOW_1, so this relies on each
-        /// group being contiguous in InputType. HIGH_3 maps to 4245 + 2 = 4247. Types not listed,
+        /// group being contiguous in InputType. HIGH_3 maps to 4245 + 2 = 4247. The block holds
+        /// 16 of each, so HIGH_17, HIGH_18, LOW_17 and LOW_18 have no slot. Types not listed,
         /// including None, map to 0.
         /// </summary>
         private ushort getDisp(InputType inputType)
         {
             ushort disp = 0;
-            if (inputType >= InputType.HIGH_1 && inputType <= InputType.HIGH_18)
+            if (inputType >= InputType.HIGH_1 && inputType <= InputType.HIGH_16)
             {
                 disp = (ushort)((ushort)inputType - (ushort)InputType.HIGH_1 + DISP_INPUT_HIGH0);
             }
-            else if (inputType >= InputType.LOW_1 && inputType <= InputType.LOW_18)
+            else if (inputType >= InputType.LOW_1 && inputType <= InputType.LOW_16)
             {
                 disp = (ushort)((ushort)inputType - (ushort)InputType.LOW_1 + DISP_INPUT_LOW0);
             }

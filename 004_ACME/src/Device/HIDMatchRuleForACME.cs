@@ -95,9 +95,9 @@ namespace ACME.Device
             // four upper-case hex digits each, e.g. VID 0x13AA and PID 0x1220 give
             // "VID_13AA&PID_1220".
             string match= string.Format("VID_{0:X4}&PID_{1:X4}",id.VID,id.PID);
-            // The tag is upper-cased before the search so lower-case hex in a device path still
-            // matches; a null tag never matches.
-            return (tag != null && tag.ToUpper().Contains(match));
+            // The tag is upper-cased, whatever the current culture, before the search so lower-case
+            // hex in a device path still matches; a null tag never matches.
+            return (tag != null && tag.ToUpperInvariant().Contains(match));
         }
 
         /// <summary>

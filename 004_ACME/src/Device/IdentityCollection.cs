@@ -153,9 +153,9 @@ namespace ACME.Device
                 // The tag match ignores report lengths, so identities with the same VID and PID
                 // but different report sizes all match the same tag.
                 string match = string.Format("VID_{0:X4}&PID_{1:X4}", VID, PID);
-                // Upper-casing the tag lets lower-case device paths match the upper-case hex
-                // pattern.
-                return tag.ToUpper().Contains(match);
+                // Upper-casing the tag, whatever the current culture, lets lower-case device paths
+                // match the upper-case hex pattern.
+                return tag.ToUpperInvariant().Contains(match);
             }
             return false;
         }

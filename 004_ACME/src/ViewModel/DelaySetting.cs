@@ -28,8 +28,9 @@ namespace ACME.ViewModel
         /// </summary>
         private void OnDistanceChanged()
         {
-            // Parent must be set first. Init always sets it for the settings it creates.
-            Parent.Calc("cm");
+            // Parent must be set first. Init always sets it for the settings it creates. The delays
+            // follow the unit the parent has selected.
+            Parent.Calc(Parent.DelayUnit);
         }
 
     }

@@ -79,12 +79,12 @@ namespace ACME.ViewModel
                 { OutputType.CenterHML,new OutputTypeSelectVM { DisplayText="全频",ItemText="中置全频",OutputType=OutputType.CenterHML,Side=Side.Center,Pos=Pos.Front,Freq=Freq.HML,ExcludeOutputType =new List<OutputType>(){} } },
 
 
-                { OutputType.RearCenterH,new OutputTypeSelectVM { DisplayText="高频",ItemText="中置高频",OutputType=OutputType.RearCenterH,Side=Side.Center,Pos=Pos.Back,Freq=Freq.H,ExcludeOutputType =new List<OutputType>(){} } },
-                { OutputType.RearCenterM,new OutputTypeSelectVM { DisplayText="中频",ItemText="中置中频",OutputType=OutputType.RearCenterM,Side=Side.Center,Pos=Pos.Back,Freq=Freq.M,ExcludeOutputType =new List<OutputType>(){} } },
-                { OutputType.RearCenterL,new OutputTypeSelectVM { DisplayText="低频",ItemText="中置低频",OutputType=OutputType.RearCenterL,Side=Side.Center,Pos=Pos.Back,Freq=Freq.L,ExcludeOutputType =new List<OutputType>(){} } },
-                { OutputType.RearCenterHM,new OutputTypeSelectVM { DisplayText="中高频",ItemText="中置中高频",OutputType=OutputType.RearCenterHM,Side=Side.Center,Pos=Pos.Back,Freq=Freq.HM,ExcludeOutputType =new List<OutputType>(){} } },
-                { OutputType.RearCenterML,new OutputTypeSelectVM { DisplayText="中低频",ItemText="中置中低频",OutputType=OutputType.RearCenterML,Side=Side.Center,Pos=Pos.Back,Freq=Freq.ML,ExcludeOutputType =new List<OutputType>(){} } },
-                { OutputType.RearCenterHML,new OutputTypeSelectVM { DisplayText="全频",ItemText="中置全频",OutputType=OutputType.RearCenterHML,Side=Side.Center,Pos=Pos.Back,Freq=Freq.HML,ExcludeOutputType =new List<OutputType>(){} } },
+                { OutputType.RearCenterH,new OutputTypeSelectVM { DisplayText="高频",ItemText="后中置高频",OutputType=OutputType.RearCenterH,Side=Side.Center,Pos=Pos.Back,Freq=Freq.H,ExcludeOutputType =new List<OutputType>(){} } },
+                { OutputType.RearCenterM,new OutputTypeSelectVM { DisplayText="中频",ItemText="后中置中频",OutputType=OutputType.RearCenterM,Side=Side.Center,Pos=Pos.Back,Freq=Freq.M,ExcludeOutputType =new List<OutputType>(){} } },
+                { OutputType.RearCenterL,new OutputTypeSelectVM { DisplayText="低频",ItemText="后中置低频",OutputType=OutputType.RearCenterL,Side=Side.Center,Pos=Pos.Back,Freq=Freq.L,ExcludeOutputType =new List<OutputType>(){} } },
+                { OutputType.RearCenterHM,new OutputTypeSelectVM { DisplayText="中高频",ItemText="后中置中高频",OutputType=OutputType.RearCenterHM,Side=Side.Center,Pos=Pos.Back,Freq=Freq.HM,ExcludeOutputType =new List<OutputType>(){} } },
+                { OutputType.RearCenterML,new OutputTypeSelectVM { DisplayText="中低频",ItemText="后中置中低频",OutputType=OutputType.RearCenterML,Side=Side.Center,Pos=Pos.Back,Freq=Freq.ML,ExcludeOutputType =new List<OutputType>(){} } },
+                { OutputType.RearCenterHML,new OutputTypeSelectVM { DisplayText="全频",ItemText="后中置全频",OutputType=OutputType.RearCenterHML,Side=Side.Center,Pos=Pos.Back,Freq=Freq.HML,ExcludeOutputType =new List<OutputType>(){} } },
 
 
                 { OutputType.SUBL,new OutputTypeSelectVM { DisplayText="左",ItemText="左超低",OutputType=OutputType.SUBL,Side=Side.FrontLeft,Pos=Pos.Subwoofers,Freq=Freq.SUB,ExcludeOutputType =new List<OutputType>(){} } },

@@ -171,8 +171,6 @@ namespace ACME.ViewModel
                 parent.Notify("InPairSyncMode");
                 parent.Notify("InAllSyncMode");
             }
-            catch
-            { }
             finally
             {
                 parent.SyncState = DeviceSyncState.UNLOCK;
@@ -378,8 +376,6 @@ namespace ACME.ViewModel
                 SetupChannelSyncStatus(deviceData);
                 
             }
-            catch
-            { }
             finally
             {
                 parent.SyncState = DeviceSyncState.UNLOCK;
@@ -469,8 +465,6 @@ namespace ACME.ViewModel
                 SetupChannelSyncStatus(deviceData);
                 
             }
-            catch
-            { }
             finally
             {
                 parent.SyncState = DeviceSyncState.UNLOCK;
@@ -523,8 +517,6 @@ namespace ACME.ViewModel
 
                 SetupChannelSyncStatus(deviceData);
             }
-            catch
-            { }
             finally
             {
                 parent.SyncState = DeviceSyncState.UNLOCK;

@@ -209,8 +209,7 @@ namespace ACME.ViewModel
 					OutputChannelData ch = (OutputChannelData)dataOfDevice.OutputChannelDatas[chNo];
 					if (StringUtil.IsNullOrEmpty(groupKey) == true)
 					{
-						UnDefines.Add(item);
-						item.BelongGroup = null;
+						InsertIntoUndefine(item);
 						switch (Type)
 						{
 							case GroupType.PAIR:
@@ -410,10 +409,6 @@ namespace ACME.ViewModel
 				parent.Notify("InSync");
 				parent.Notify("InPairSyncMode");
 				parent.Notify("InAllSyncMode");
-			}
-			catch
-			{
-				// do nothing now
 			}
 			finally
 			{
