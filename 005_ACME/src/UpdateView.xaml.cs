@@ -114,6 +114,7 @@ namespace ACME
                 ShowLog(localizedMessage);
 
                 int offset = 0;
+                ACME.Base.ErrorEventArgs r = null;
                 byte[] block = new byte[4 * 1024];
                 // The file is written in 4 KiB blocks, with a shorter final block. For example,
                 // 10000 bytes go out as 4096, 4096 and 1808 bytes at offsets 0, 4096 and 8192.
@@ -127,11 +128,14 @@ namespace ACME
                     // Invoking an empty action at Background priority lets pending render and
                     // input work run first. This repaints the progress bar while the loop holds
                     // the UI thread.
-                    sdk.UpgradeWrite(device, block, DefaultAddress + offset, block.Length, address => { UpdateProgressBar.Value = address - DefaultAddress; System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { })); });
+                    r = sdk.UpgradeWrite(device, block, DefaultAddress + offset, block.Length, address => { UpdateProgressBar.Value = address - DefaultAddress; System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { })); });
+                    // A failed write stops the loop and is shown instead of the completion.
+                    if (r?.Reason != FailReason.NoError)
+                        break;
                     offset += block.Length;
                 }
 
-                ShowLog(UIStrings.FlashToolViewModel_UpgradeComplete);
+                ShowLog(r?.Reason == FailReason.NoError ? UIStrings.FlashToolViewModel_UpgradeComplete : "Text.Error");
             }
 
         }

@@ -217,8 +217,9 @@ namespace ACME.Comm
                 if (nResult == 0)
                 {
                     // The data follows the echo as 4 bytes per word, so readData must hold at
-                    // least 4 * nCount bytes.
-                    USB.ReadUSB(readData, 4 * n, 40);
+                    // least 4 * nCount bytes. A data read that fails or times out is a failed read.
+                    if (!USB.ReadUSB(readData, 4 * n, 40))
+                        nResult = 1;
                 }
                 // The busy flag is cleared on both success and failure, before the result is
                 // reported.
