@@ -92,17 +92,15 @@ namespace ACME.Interface
         bool UpdateEnable { get; set; }
         /// <summary>
         /// 最终显示几个EQ，默认EQ的数量与协议一致
+        /// ShowEQCount sets how many EQs are finally shown and defaults to the protocol count; a
+        /// model with only 28 EQs can be told at the factory to show 28.
         /// </summary>
         byte ShowEQCount { get; set; }//如果某个型号只有28个EQ，那么出厂时可以命令其显示28个
         /// <summary>
         /// 用户是否可以设置每个输入通道为哪个输入类型, 0-not allowed, 1-allow, 2-mms
-        /// </summary>
-        byte EnableConfigInputTypeByUser { get; set; }
-        /// <summary>
-        /// ShowEQCount sets how many EQs are finally shown and defaults to the protocol count; a
-        /// model with only 28 EQs can be told at the factory to show 28.
         /// EnableConfigInputTypeByUser is 0 for not allowed, 1 for allowed and 2 for mms.
         /// </summary>
+        byte EnableConfigInputTypeByUser { get; set; }
         bool ShowSPDIFOut { get; set; }
 
         void RefreshInputChannelInputSwitch();//刷新界面与数据

@@ -96,7 +96,7 @@ namespace ACME.Interface
         ErrorEventArgs ImportDeviceInfo(byte[] data);
         ErrorEventArgs ExportManufactor(IManufactureSetting manufacture);
         ErrorEventArgs LoadManufactor();
-        ErrorEventArgs DownloadManufactor(byte[] data8);
+        ErrorEventArgs DownloadManufactor(byte[] data);
         void DoRefresh();
         event EventHandler NeedRefresh;
         //Batch Operation

@@ -10,13 +10,11 @@ namespace ACME.Interface
     /// 1，存储在设备中的数据，应该由网络或设备加载，保存，并由只读数据模型提供给VM，Xml序列化工具只需要序列化数据即可，多个连接设备可以公用同一数据
     /// 2，（基于服务而言，Model永远是只读的)
     /// 3, 它不具有未保存的数据的AUTH功能
+    /// Plain transfer data read from or saved to a device or file; several connected devices
+    /// can share the same data.
     /// </summary>
     public interface IDataDTO
     {
-        /// <summary>
-        /// Plain transfer data read from or saved to a device or file; several connected devices
-        /// can share the same data.
-        /// </summary>
         ACME.Base.DataFromSource From { get; set; }
         uint EQCount { get; set; }
         uint InCount { get; set; }

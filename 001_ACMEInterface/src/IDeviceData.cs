@@ -8,13 +8,11 @@ namespace ACME.Interface
 {
     /// <summary>
     /// 一个数据对象，通常由网络流、XML流文件派生而来，也可以手工创建，实现设备无关性
+    /// A data object that can come from the network, an XML file or be made by hand, so it does
+    /// not depend on one device.
     /// </summary>
     public interface IDeviceData : IViewModel, INotifyPropertyChanged
     {
-        /// <summary>
-        /// A data object that can come from the network, an XML file or be made by hand, so it does
-        /// not depend on one device.
-        /// </summary>
         IController Controller { get; set; }//for MainWindow use
         IAudioAttribute DataDescription { get; set; }
         /// <summary>

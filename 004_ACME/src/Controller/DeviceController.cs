@@ -1146,7 +1146,7 @@ namespace ACME.Controller
         /// <summary>
         /// Always returns DeviceNotConnect; nothing is sent.
         /// </summary>
-        public ErrorEventArgs DownloadManufactor(byte[] data8)
+        public ErrorEventArgs DownloadManufactor(byte[] data)
         {
             return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
         }
