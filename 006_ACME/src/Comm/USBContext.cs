@@ -24,7 +24,7 @@ namespace ACME.Comm
             TooMore = 2
         }
 
-        private Guid interfaceClassGuid = new Guid("{37538c66-9584-42d3-9632-ebad0a230d13}");  //输出口GUID
+        private Guid interfaceClassGuid = new Guid(USBIntfGUID);  //输出口GUID
 
         private const string USBIntfGUID = @"{37538c66-9584-42d3-9632-ebad0a230d13}";
         /// <summary>
@@ -178,7 +178,7 @@ namespace ACME.Comm
             {
                 USB.IsUSBIdle = false;
                 int nResult = 0;
-                int n = (int)nCount;
+                int n = nCount;
                 byte[] sendData = new byte[9];
                 byte[] dataCheck = new byte[9];
                 sendData[0] = 0xc6;    //读KS103指令
@@ -256,7 +256,7 @@ namespace ACME.Comm
             {
                 USB.IsUSBIdle = false;
                 int nResult = 0;
-                int n = (int)nCount;
+                int n = nCount;
                 byte[] sendData = new byte[9];
                 sendData[0] = 0xC7;    //写KS103指令
                 sendData[1] = 0x38;    //DAT
@@ -314,7 +314,7 @@ namespace ACME.Comm
             {
                 USB.IsUSBIdle = false;
                 int nResult = 0;
-                int n = (int)nCount;
+                int n = nCount;
                 byte[] sendData = new byte[9];
                 byte[] dataCheck = new byte[9];
                 // The erase header reuses the read opcode bytes. Only the 0x80 marker in byte 6

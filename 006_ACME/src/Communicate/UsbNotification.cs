@@ -85,7 +85,7 @@ namespace ACME.Communicate
 
         public static void UnregisterUsbDeviceNotification(IntPtr windowHandle)
         {
-            HandleInfo hInfo = notificationHandles.Find(it => (IntPtr)it.WindowHandle == windowHandle);
+            HandleInfo hInfo = notificationHandles.Find(it => it.WindowHandle == windowHandle);
             if (hInfo != null)
             {
                 UnregisterDeviceNotification(hInfo.NotifyHandle);
