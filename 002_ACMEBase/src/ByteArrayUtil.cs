@@ -57,10 +57,9 @@ namespace ACME.Base {
                     var valArray = BitConverter.GetBytes(value);
                     return FillAt(arr, index, valArray);
                 case DataIntType.UINT32:
-                    var valArray2 = BitConverter.GetBytes(value);
                     // Writes the two low bytes and then zeroes the next two, giving a four-byte
                     // field; for 0x1234 the result is 34 12 00 00.
-                    return FillAt(FillAt(arr, index, valArray2), index + 2, new byte[2]);
+                    return FillAt(FillAt(arr, index, BitConverter.GetBytes(value)), index + 2, new byte[2]);
                 default:
                     return arr;
             }

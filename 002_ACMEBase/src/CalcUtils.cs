@@ -22,14 +22,14 @@ namespace ACME.Base {
         /// <summary>
         /// dB(-60到0)转为增益值(0-4096)，范围外则转为范围内
         /// </summary>
-        /// <param name="Gain"></param>
-        public static uint DBToGain1000(double Gain) {
-            if (Gain < -60) {
-                Gain = -60;
-            } else if (Gain > 0) {
-                Gain = 0;
+        /// <param name="db"></param>
+        public static uint DBToGain1000(double db) {
+            if (db < -60) {
+                db = -60;
+            } else if (db > 0) {
+                db = 0;
             }
-            var g = (uint)Math.Round(4096 * Math.Pow(10.0, (float)Gain / 20f));
+            var g = (uint)Math.Round(4096 * Math.Pow(10.0, (float)db / 20f));
             // Results of 4 or less are forced to 0, so -60 dB (about 4.1) becomes silence.
             if (g <= 4) {
                 g = 0;
@@ -46,14 +46,14 @@ namespace ACME.Base {
             return db;
         }
 
-        public static uint DBToGain(double Gain) {
-            if (Gain < -65) {
-                Gain = -65;
-            } else if (Gain > 0) {
-                Gain = 0;
+        public static uint DBToGain(double db) {
+            if (db < -65) {
+                db = -65;
+            } else if (db > 0) {
+                db = 0;
             }
             // The inverse of GainToDB: -12.5 dB gives 1875.
-            return (uint)Math.Round((double)(Gain * 10 + 2000));
+            return (uint)Math.Round(db * 10 + 2000);
         }
     }
 }

@@ -1,11 +1,11 @@
 namespace ACME.Base
 {
+    /// <summary>
+    /// Each key names a device feature; Support tells whether the connected device has it, and
+    /// Detail carries any extra data.
+    /// </summary>
     public class Compatible
     {
-        /// <summary>
-        /// Each key names a device feature; Support tells whether the connected device has it, and
-        /// Detail carries any extra data.
-        /// </summary>
         public const string UserSetAuxChannel = "user_set_aux";
         public const string MoreThan10Input = "more_than_10in";
         public const string MCU5868 = "mcu5868";

@@ -9,7 +9,7 @@ namespace ACME.Base {
         public ConnectionState CurrentState { get; set; }
     }
 
-    public class ReceiveDateResultArg : EventArgs {
+    public class ReceiveDataResultArg : EventArgs {
         /// <summary>
         /// Data get from the device
         /// </summary>
