@@ -158,7 +158,7 @@ namespace ACME.Web
             //tagString
             softwareInfo.TagString = BuildProperties.OEMTag;
             //版本信息
-            softwareInfo.Version = Assembly.GetEntryAssembly().GetName().Version;
+            softwareInfo.Version = entry.GetName().Version;
             //文件尺寸MD5 SHA1
             using (MD5 md5 = MD5.Create())
             {
@@ -167,11 +167,9 @@ namespace ACME.Web
                     using (FileStream fsRead = File.OpenRead(softwareInfo.FullPath))
                     {
                         softwareInfo.FileSize = fsRead.Length;
-                        var computed=sha1.ComputeHash(fsRead);
-                        softwareInfo.SHA1 = System.BitConverter.ToString(computed).Replace("-", "").ToLower();
+                        softwareInfo.SHA1 = System.BitConverter.ToString(sha1.ComputeHash(fsRead)).Replace("-", "").ToLower();
                         fsRead.Position = 0;
-                        var computed2 = md5.ComputeHash(fsRead);
-                        softwareInfo.MD5 = System.BitConverter.ToString(computed2).Replace("-", "").ToLower();
+                        softwareInfo.MD5 = System.BitConverter.ToString(md5.ComputeHash(fsRead)).Replace("-", "").ToLower();
                     }
                 }
             }
@@ -270,8 +268,7 @@ namespace ACME.Web
                 }
                 else if (code == 1)//有更新
                 {
-                    var returnValue= o.GetValue("data").ToObject<CheckUpdateResult>();
-                    return returnValue;
+                    return o.GetValue("data").ToObject<CheckUpdateResult>();
                 }
                 else
                 {
@@ -306,18 +303,18 @@ namespace ACME.Web
         /// <summary>
         /// 根据检查返回的结果, 自动下载
         /// </summary>
-        /// <param name="param"></param>
+        /// <param name="result"></param>
         /// <param name="info"></param>
-        public CheckUpdateValue DownloadNewer(SoftwareInfo info, CheckUpdateResult param)
+        public CheckUpdateValue DownloadNewer(SoftwareInfo info, CheckUpdateResult result)
         {
-            if (!param.HasUpdate)
+            if (!result.HasUpdate)
                 return CheckUpdateValue.INFO_FAIL;
-            if (string.IsNullOrEmpty(param.DownloadURL))
+            if (string.IsNullOrEmpty(result.DownloadURL))
                 return CheckUpdateValue.INFO_FAIL;
             WebClient client = new WebClient();
             client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(WebClient_DownloadProgressChanged);
             client.DownloadFileCompleted += new AsyncCompletedEventHandler(WebClient_DownloadFileCompleted);
-            client.DownloadFileAsync(new Uri(hostWithSlash + param.DownloadURL), info.ExePath + "\\" + info.TempExeName);
+            client.DownloadFileAsync(new Uri(hostWithSlash + result.DownloadURL), info.ExePath + "\\" + info.TempExeName);
             return CheckUpdateValue.WAITING;
         }
         void WebClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
