@@ -160,14 +160,14 @@ namespace ACME.Device
         }
 
         // DEVICE固件信息
-        string mCUVersion;
+        string mcuVersion;
         public string MCUVersion
         {
-            get { return mCUVersion; }
+            get { return mcuVersion; }
             set
             {
-                if (String.Equals(mCUVersion, value, StringComparison.Ordinal)) return;
-                mCUVersion = value;
+                if (String.Equals(mcuVersion, value, StringComparison.Ordinal)) return;
+                mcuVersion = value;
                 onPropertyChanged(nameof(MCUVersion));
             }
         }
@@ -474,14 +474,14 @@ namespace ACME.Device
                 onPropertyChanged(nameof(AllowAuxLineInSourceTypeSetting));
             }
         }
-        bool allowNoiseLeve = false;
+        bool allowNoiseLevel = false;
         public bool AllowNoiseLevel
         {
-            get { return allowNoiseLeve; }
+            get { return allowNoiseLevel; }
             set
             {
-                if (allowNoiseLeve == value) return;
-                allowNoiseLeve = value;
+                if (allowNoiseLevel == value) return;
+                allowNoiseLevel = value;
                 onPropertyChanged(nameof(AllowNoiseLevel));
             }
         }
@@ -746,26 +746,26 @@ namespace ACME.Device
             // The class is set only when every type on the channel is in the same group as the new
             // one. If the groups are mixed, the class is reset to NONE. It is recomputed on each
             // add, so the last add decides.
-            var hightLowCompatible = InputTypeClass.NONE;
+            var channelClass = InputTypeClass.NONE;
             // These group tests rely on the declared order of the InputType members. Reordering
             // the enum changes which types count as high, low or digital.
             if (inputType >= InputType.HIGH_1 && inputType <= InputType.HI_AND_LOW)
             {
                 var allHigh = InputChannelDatas[index].InputTypes.All(x => x >= InputType.HIGH_1 && x <= InputType.HI_AND_LOW);
-                if (allHigh) hightLowCompatible = InputTypeClass.HIGH;
+                if (allHigh) channelClass = InputTypeClass.HIGH;
             }
             if (inputType >= InputType.LOW_1 && inputType <= InputType.LOW_AND_MIC)
             {
                 var allLow = InputChannelDatas[index].InputTypes.All(x => x >= InputType.LOW_1 && x <= InputType.LOW_AND_MIC);
-                if (allLow) hightLowCompatible = InputTypeClass.LOW;
+                if (allLow) channelClass = InputTypeClass.LOW;
             }
             if ((inputType >= InputType.BT_L && inputType <= InputType.USB_R) ||
                 (inputType >= InputType.OTG_L && inputType <= InputType.OTG))
             {
                 var allDigital = InputChannelDatas[index].InputTypes.All(x => (x >= InputType.BT_L && x <= InputType.USB_R) || (x >= InputType.OTG_L && x <= InputType.OTG));
-                if (allDigital) hightLowCompatible = InputTypeClass.DIGITAL;
+                if (allDigital) channelClass = InputTypeClass.DIGITAL;
             }
-            InputChannelDatas[index].InputTypeClass = hightLowCompatible;
+            InputChannelDatas[index].InputTypeClass = channelClass;
         }
 
         /// <summary>
@@ -880,8 +880,8 @@ namespace ACME.Device
         /// Each is shown only when the rule supports it and the matching flag is set. VoltageSensor
         /// and TemperatureSensor raise both their own Show* property and ShowSensor.
         /// </summary>
-        public bool ShowVoltageSensor { get { return IfSupport("voltagesensor").Support && VoltageSensor; } }
-        public bool ShowTemperatureSensor { get { return IfSupport("temperaturesensor").Support && TemperatureSensor; } }
+        public bool ShowVoltageSensor { get { return IfSupport(Compatible.VoltageSensor).Support && VoltageSensor; } }
+        public bool ShowTemperatureSensor { get { return IfSupport(Compatible.TemperatureSensor).Support && TemperatureSensor; } }
 
         public bool ShowSensor { get { return ShowVoltageSensor || ShowTemperatureSensor; } }
         public bool SupportV11 { get { return true; } }
@@ -1028,7 +1028,7 @@ namespace ACME.Device
         /// Raised by AllowOTG, OTGSupportCharge and the count and user-input setters, so views
         /// re-read it when any of these changes.
         /// </summary>
-        public bool ShowOTGChargable { get { return AllowOTG && OTGSupportCharge && IfSupport("otgcharge").Support; } }
+        public bool ShowOTGChargable { get { return AllowOTG && OTGSupportCharge && IfSupport(Compatible.ProtocolSuportOTGCharge).Support; } }
         /// <summary>
         /// Only the text before the first ':' selects the rule. Anything after it is not read. An
         /// unknown rule returns a new Compatible that has not been changed.
@@ -1039,25 +1039,25 @@ namespace ACME.Device
             Compatible compatible = new Compatible();
             switch (vals[0])
             {
-                case "user_set_aux":
+                case Compatible.UserSetAuxChannel:
                     compatible.Support = SupportV11 && EnableConfigInputTypeByUser > 0;
                     break;
-                case "more_than_10in":
+                case Compatible.MoreThan10Input:
                     compatible.Support = ProtocalGainInCount > 10;
                     break;
-                case "encrypt":
+                case Compatible.Encrypt:
                     compatible.Support = true;
                     break;
-                case "noiselevel2":
+                case Compatible.RawNoiseLevel:
                     compatible.Support = false;
                     break;
-                case "voltagesensor":
-                case "temperaturesensor":
-                case "inputchannelpan":
-                case "sourcepairscene":
+                case Compatible.VoltageSensor:
+                case Compatible.TemperatureSensor:
+                case Compatible.InputChannelPan:
+                case Compatible.SourcePairScene:
                     compatible.Support = false;
                     break;
-                case "otgcharge":
+                case Compatible.ProtocolSuportOTGCharge:
                     compatible.Support = true;
                     break;
             }
@@ -1129,25 +1129,25 @@ namespace ACME.Device
                 onPropertyChanged(nameof(InputFactorMode));
             }
         }
-        ushort dSPPlatform = 0;
+        ushort dspPlatform = 0;
         public ushort DSPPlatform
         {
-            get { return dSPPlatform; }
+            get { return dspPlatform; }
             set
             {
-                if (dSPPlatform == value) return;
-                dSPPlatform = value;
+                if (dspPlatform == value) return;
+                dspPlatform = value;
                 onPropertyChanged(nameof(DSPPlatform));
             }
         }
-        ushort sPDIFSource = 0;
+        ushort spdifSource = 0;
         public ushort SPDIFSource
         {
-            get { return sPDIFSource; }
+            get { return spdifSource; }
             set
             {
-                if (sPDIFSource == value) return;
-                sPDIFSource = value;
+                if (spdifSource == value) return;
+                spdifSource = value;
                 onPropertyChanged(nameof(SPDIFSource));
             }
         }
@@ -1173,12 +1173,11 @@ namespace ACME.Device
             {
                 if (dummy == null)
                 {
-                    var dummyAttr = HIDConnectPoint.DummyAttribute;
                     var dummyId = new M1452Identity();
                     // The connect point is filled from the identity's IDs and report lengths, so
                     // the default description matches that device's report sizes.
-                    var dummyIdentify = new HIDConnectPoint { VendorID = dummyId.VID.Value, ProductID = dummyId.PID.Value, InputReportByteLength = (ushort)dummyId.IN_reportByteLength, OutputReportByteLength = (ushort)dummyId.OUT_reportByteLength };
-                    dummy = (DeviceDescription)dummyId.GetDefaultDescription(dummyIdentify);
+                    var dummyConnectPoint = new HIDConnectPoint { VendorID = dummyId.VID.Value, ProductID = dummyId.PID.Value, InputReportByteLength = (ushort)dummyId.IN_reportByteLength, OutputReportByteLength = (ushort)dummyId.OUT_reportByteLength };
+                    dummy = (DeviceDescription)dummyId.GetDefaultDescription(dummyConnectPoint);
                     dummy.Dummy = true;
                     dummy.UpdateEnable = false;
                 }

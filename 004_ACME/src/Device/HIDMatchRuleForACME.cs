@@ -58,13 +58,13 @@ namespace ACME.Device
         {
             // Only an HIDConnectPoint can be opened here; any other attribute type yields null
             // without touching the identity.
-            HIDConnectPoint p=attr as HIDConnectPoint;
-            if (p != null)
+            HIDConnectPoint connectPoint=attr as HIDConnectPoint;
+            if (connectPoint != null)
             {
                 // The identity returns null when the attribute does not match its VID, PID and
                 // report lengths, so the description passed on may be null.
                 IAudioAttribute desc = Identity.GetDefaultDescription(attr);
-                HIDDevice dev = new HIDDevice(p, desc, Identity.GetDeviceSDK(attr));
+                HIDDevice dev = new HIDDevice(connectPoint, desc, Identity.GetDeviceSDK(attr));
                 bool checkProtocol = true;
                 // Identities that set SkipOpenCheck open the device without the protocol check;
                 // all others are checked.

@@ -14,11 +14,11 @@ namespace ACME.Device
     /// </summary>
     public abstract class ACMEIdentity : IHIDIdentity, IConnectPointIdentity
     {
-        public abstract System.Nullable<ushort> PID { get; set; }
+        public abstract ushort? PID { get; set; }
 
-        public abstract System.Nullable<ushort> VID { get; set; }
+        public abstract ushort? VID { get; set; }
 
-        public abstract IAudioAttribute GetDefaultDescription(ACME.Interface.IConnectPointAttribute attr);
+        public abstract IAudioAttribute GetDefaultDescription(IConnectPointAttribute attr);
 
         public abstract IDeviceSDK GetDeviceSDK(IConnectPointAttribute attr);
 
@@ -125,15 +125,15 @@ namespace ACME.Device
         /// <returns></returns>
         public bool IsMatch(IConnectPointAttribute attribute)
         {
-            HIDConnectPoint e = attribute as HIDConnectPoint;
-            if (e != null)
+            HIDConnectPoint connectPoint = attribute as HIDConnectPoint;
+            if (connectPoint != null)
             {
                 // VID and PID are nullable, so an identity that leaves either null never matches a
                 // real connect point.
-                if (e.VendorID == VID
-                    && e.ProductID == PID
-                    && e.InputReportByteLength == IN_reportByteLength
-                    && e.OutputReportByteLength == OUT_reportByteLength)
+                if (connectPoint.VendorID == VID
+                    && connectPoint.ProductID == PID
+                    && connectPoint.InputReportByteLength == IN_reportByteLength
+                    && connectPoint.OutputReportByteLength == OUT_reportByteLength)
                 {
                     return true;
                 }
@@ -170,7 +170,7 @@ namespace ACME.Device
         /// M1452Identity and M1452UpdateIdentity report the same VID and PID and the same default
         /// report lengths, so IsMatch cannot tell them apart; whichever is tried first wins.
         /// </summary>
-        public override System.Nullable<ushort> VID
+        public override ushort? VID
         {
             get
             {
@@ -182,7 +182,7 @@ namespace ACME.Device
             }
         }
 
-        public override System.Nullable<ushort> PID
+        public override ushort? PID
         {
             get
             {
@@ -343,7 +343,7 @@ namespace ACME.Device
     /// </summary>
         public class M1452UpdateIdentity : ACMEIdentity
     {
-        public override System.Nullable<ushort> VID
+        public override ushort? VID
         {
             get
             {
@@ -355,7 +355,7 @@ namespace ACME.Device
             }
         }
 
-        public override System.Nullable<ushort> PID
+        public override ushort? PID
         {
             get
             {

@@ -580,19 +580,19 @@ namespace ACME.Device
             for (uint ch = 0; ch < dto.OutCount && ch < OUTPUTS; ch++)
             {
                 IOutputChannelData o = dto.OutputChannelDatas[ch];
-                int b = SC_OUTPUT + (int)ch * OUTPUT_STRIDE;
-                o.OutputType = (OutputType)ToInt(scene[b + OUT_TYPE]);
-                o.Through = scene[b + OUT_THROUGH] != 0;
-                o.Delay = scene[b + OUT_DELAY];
-                o.Pan = ToInt(scene[b + OUT_PAN]);
+                int block = SC_OUTPUT + (int)ch * OUTPUT_STRIDE;
+                o.OutputType = (OutputType)ToInt(scene[block + OUT_TYPE]);
+                o.Through = scene[block + OUT_THROUGH] != 0;
+                o.Delay = scene[block + OUT_DELAY];
+                o.Pan = ToInt(scene[block + OUT_PAN]);
                 o.ChannelGain.Gain = scene[SC_GAIN + 2 * ch];
                 o.ChannelGain.Mute = scene[SC_GAIN + 2 * ch + 1] != 0;
-                o.Hpf.BatchSet((FilterType)ToInt(scene[b + OUT_HPF]), scene[b + OUT_HPF + 1], (FilterSloperValue)ToInt(scene[b + OUT_HPF + 2]));
-                o.Lpf.BatchSet((FilterType)ToInt(scene[b + OUT_LPF]), scene[b + OUT_LPF + 1], (FilterSloperValue)ToInt(scene[b + OUT_LPF + 2]));
-                int e = SC_EQ + (int)ch * EQ_STRIDE;
+                o.Hpf.BatchSet((FilterType)ToInt(scene[block + OUT_HPF]), scene[block + OUT_HPF + 1], (FilterSloperValue)ToInt(scene[block + OUT_HPF + 2]));
+                o.Lpf.BatchSet((FilterType)ToInt(scene[block + OUT_LPF]), scene[block + OUT_LPF + 1], (FilterSloperValue)ToInt(scene[block + OUT_LPF + 2]));
+                int eqBlock = SC_EQ + (int)ch * EQ_STRIDE;
                 for (int band = 0; band < o.EQDatas.Count && band < EQ_BANDS; band++)
                 {
-                    o.EQDatas[band].BatchSet(scene[e + 3 * band + 1], scene[e + 3 * band], ToInt(scene[e + 3 * band + 2]));
+                    o.EQDatas[band].BatchSet(scene[eqBlock + 3 * band + 1], scene[eqBlock + 3 * band], ToInt(scene[eqBlock + 3 * band + 2]));
                 }
             }
             // DevData keeps the mix input-major (input x outputs + output) and Clone copies it by
@@ -728,26 +728,26 @@ namespace ACME.Device
             {
                 return r;
             }
-            byte[] b = (byte[])r.Value;
-            description.CustomerId = BitConverter.ToUInt16(b, 9);
-            description.ProtocolMajor = b[11];
-            description.ProtocolMinor = b[12];
-            description.Protocol = String.Format("{0}.{1}", b[11], b[12]);
-            description.ProtocolVersion = (uint)(b[11] * 16 + b[12]);
-            description.UpdateEnable = b[13] == 1;
-            description.CustomerPrefix = b.GetString(14, 8);
-            string model = b.GetString(22, 14);
+            byte[] identity = (byte[])r.Value;
+            description.CustomerId = BitConverter.ToUInt16(identity, 9);
+            description.ProtocolMajor = identity[11];
+            description.ProtocolMinor = identity[12];
+            description.Protocol = String.Format("{0}.{1}", identity[11], identity[12]);
+            description.ProtocolVersion = (uint)(identity[11] * 16 + identity[12]);
+            description.UpdateEnable = identity[13] == 1;
+            description.CustomerPrefix = identity.GetString(14, 8);
+            string model = identity.GetString(22, 14);
             description.CustomerModel = model;
             description.HardwareModel = model;
             description.MajorModelString = model;
             description.DisplayModelString = model;
-            description.MCUVersion = b.GetString(36, 14);
+            description.MCUVersion = identity.GetString(36, 14);
             Version firmware;
             if (Version.TryParse(description.MCUVersion, out firmware))
             {
                 description.FirmwareVersion = firmware;
             }
-            description.BTVersion = b.GetString(50, 14);
+            description.BTVersion = identity.GetString(50, 14);
             return Result(FailReason.SUCCESS, description);
         }
 
