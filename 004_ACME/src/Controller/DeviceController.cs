@@ -349,7 +349,7 @@ namespace ACME.Controller
             // Scene auth (flag, name, password) is written before the save only when the device
             // supports "encrypt" and the caller asks for the context's auth. Import passes false
             // to skip this step.
-            if (DeviceData.DataDescription.IfSupport("encrypt").Support && useContextAuth)
+            if (DeviceData.DataDescription.IfSupport(Compatible.Encrypt).Support && useContextAuth)
             {
                 result = SDK.SetSceneAuth(Device, scenarioNo, DeviceData.Auth[(int)scenarioNo - 1].Flag,
                     DeviceData.Auth[(int)scenarioNo - 1].Name, DeviceData.Auth[(int)scenarioNo - 1].Pw, false);
@@ -481,17 +481,17 @@ namespace ACME.Controller
             try
             {
                 if (SDK.ReqEnvSetting(data, DeviceData.DataDescription, Device, true).Reason == FailReason.NoError
-                    && attr.IfSupport("encrypt").Support)
+                    && attr.IfSupport(Compatible.Encrypt).Support)
                 {
                     // Scenes are requested one by one, numbered from 1, while the DTO arrays are
                     // indexed from 0. A scene whose request fails or returns no AuthSetting keeps
                     // the DTO's default entry.
                     for (uint j = 0; j < attr.ScenarioCount; j++)
                     {
-                        ErrorEventArgs result2 = SDK.RequestSceneAuth(Device, j + 1, true);
-                        if (result2.Reason == FailReason.NoError)
+                        ErrorEventArgs result = SDK.RequestSceneAuth(Device, j + 1, true);
+                        if (result.Reason == FailReason.NoError)
                         {
-                            AuthSetting auth=result2.Value as AuthSetting;
+                            AuthSetting auth=result.Value as AuthSetting;
                             if (auth != null)
                             {
                                 data.ScenarioName[(int)j] = auth.Name;
@@ -510,7 +510,7 @@ namespace ACME.Controller
                     // Without encryption support, or when the env request fails, six scenes are
                     // reset to empty names with flag 0 and unlocked. The count here is fixed at 6,
                     // not taken from ScenarioCount.
-                    for (uint k = 0; k < 6; k++)
+                    for (uint k = 0; k < Consts.MAX_ScenarioCount; k++)
                     {
                         data.ScenarioName[(int)k] = "";
 
@@ -576,46 +576,46 @@ namespace ACME.Controller
             {
                 return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" } ;
             }
-            ErrorEventArgs result2 = SDK.RequestSceneAuth(Device, sceneNo, false);
-            if (result2.Reason == FailReason.NoError)
+            ErrorEventArgs result = SDK.RequestSceneAuth(Device, sceneNo, false);
+            if (result.Reason == FailReason.NoError)
             {
                 // The value is cast directly, so a successful reply must carry an AuthSetting.
-                AuthSetting as1 = (AuthSetting)result2.Value;
+                AuthSetting deviceAuth = (AuthSetting)result.Value;
                 if (DeviceData.Auth[(int)sceneNo - 1] == null)
                 {
                     // A new entry starts locked even if the device reports the scene as not
                     // encrypted. It is only unlocked on a later read that finds it unencrypted.
                     DeviceData.Auth[(int)(sceneNo - 1)] = new AuthSetting()
                     {
-                        Flag = as1.Flag,
-                        Name = as1.Name,
-                        Pw = as1.Pw,
+                        Flag = deviceAuth.Flag,
+                        Name = deviceAuth.Name,
+                        Pw = deviceAuth.Pw,
                         IsUnLock = false
                     };
                 }
                 else
                 {
                     AuthSetting auth = DeviceData.Auth[(int)sceneNo - 1];
-                    auth.Name = as1.Name;
+                    auth.Name = deviceAuth.Name;
                     // A scene that is not encrypted has its password cleared and is marked
                     // unlocked.
-                    if (!as1.IsEncrypted)
+                    if (!deviceAuth.IsEncrypted)
                     {
                         auth.Pw = "";
                         auth.IsUnLock = true;
-                        auth.Flag = as1.Flag;
+                        auth.Flag = deviceAuth.Flag;
                     }
-                    else if (!auth.IsUnLock || auth.Flag != as1.Flag || auth.Pw != as1.Pw)
+                    else if (!auth.IsUnLock || auth.Flag != deviceAuth.Flag || auth.Pw != deviceAuth.Pw)
                     {
-                        auth.Pw = as1.Pw;
-                        auth.Flag = as1.Flag;
+                        auth.Pw = deviceAuth.Pw;
+                        auth.Flag = deviceAuth.Flag;
                         auth.IsUnLock = false;
                        
                     }
                 }
                 return success;
             }
-            return result2;
+            return result;
         }
 
       
@@ -1043,7 +1043,6 @@ namespace ACME.Controller
                 {
                     return new ErrorEventArgs() { Reason = FailReason.NotMatchedSDK, ErrorCode = -1, ErrorMessage = "未配置对应的SDK" } ;
                 }
-                ErrorEventArgs result = success;
 
                 // The ushort at offset 4 is sent on its own to address 4098 before the block
                 // writes.
@@ -1054,17 +1053,17 @@ namespace ACME.Controller
                 // Only two slices of the image are written: 152 bytes from offset 44 to address
                 // 4118, and 32 bytes from offset 424 to address 4308. The rest of the 600 bytes is
                 // not sent.
-                byte[] data1 = new byte[152];
-                System.Array.Copy(data, 44, data1, 0, 152);
-                sdk.WriteSeqCommand(Device, 4118, data1, false);
+                byte[] settings = new byte[152];
+                System.Array.Copy(data, 44, settings, 0, 152);
+                sdk.WriteSeqCommand(Device, 4118, settings, false);
                 Device.ReadData(false, 100);
 
-                byte[] data2 = new byte[32];
-                System.Array.Copy(data, 424, data2, 0, 32);
-                sdk.WriteSeqCommand(Device, 4308, data2, false);
+                byte[] adcTrims = new byte[32];
+                System.Array.Copy(data, 424, adcTrims, 0, 32);
+                sdk.WriteSeqCommand(Device, 4308, adcTrims, false);
 
                 Device.ReadData(false, 100);
-                return result;
+                return success;
 
             }
             return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
@@ -1083,25 +1082,25 @@ namespace ACME.Controller
                 // The rest stays zero. This throws if the read returns more than 600 bytes or
                 // null.
                 ushort readLen = 228;
-                var data1 = sdk.BatchReadCommand(Device, 4096, readLen, true);
-                byte[] device = new byte[600];
-                Array.Copy(data1, device, data1.Length);
+                var settings = sdk.BatchReadCommand(Device, 4096, readLen, true);
+                byte[] deviceImage = new byte[600];
+                Array.Copy(settings, deviceImage, settings.Length);
 
                 // Scene data is read at 8192 + scene × 4096, so scene 1 is read at 12288. A null
                 // scenarioNo exports every scene, 1 to ScenarioCount, one block after another.
-                List<byte[]> blocks = new List<byte[]>() { device };
+                List<byte[]> blocks = new List<byte[]>() { deviceImage };
                 for (uint n = scenarioNo ?? 1; n <= (scenarioNo ?? DeviceData.DataDescription.ScenarioCount); n++)
                 {
-                    var data2 = sdk.BatchReadCommand(Device, (ushort)(8192u + n * 4096u),
+                    var scene = sdk.BatchReadCommand(Device, (ushort)(8192u + n * 4096u),
                         3212, true);
 
                     // A count of 3212 is expected to yield 6424 bytes. Any other length, or null,
                     // gives DeviceNotConnect even though the device is connected.
-                    if (data2 == null || data2.Length != 6424)
+                    if (scene == null || scene.Length != 6424)
                     {
                         return new ErrorEventArgs() { Reason = FailReason.DeviceNotConnect, ErrorCode = -1 };
                     }
-                    blocks.Add(data2);
+                    blocks.Add(scene);
                 }
                 // Value holds the arrays in a fixed order: the device image first, then the
                 // scene data.
