@@ -42,7 +42,7 @@ namespace ACME.Data
         /// <summary>
         /// -1 means no position, so a new setting starts as not used.
         /// </summary>
-        private sbyte position = (sbyte)-1;
+        private sbyte position = -1;
 
         public sbyte Position
         {

@@ -54,28 +54,28 @@ namespace ACME.Data
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private ConnectionState nm;
+        private ConnectionState connectionState;
         public ConnectionState ConnectionState
         {
             get
             {
-                return this.nm;
+                return this.connectionState;
             }
             set
             {
                 // Setters in this class raise PropertyChanged only when the value actually
                 // changes, which keeps bulk loads from SetValueFromBytes from flooding the screen
                 // with events.
-                if (this.nm == value)
+                if (this.connectionState == value)
                 {
                     return;
                 }
-                this.nm = value;
+                this.connectionState = value;
                 this.OnPropertyChanged(nameof(ConnectionState));
             }
         }
 
-        private uint nn;
+        private uint inputCount;
 
         /// <summary>
         /// 输入总数
@@ -84,20 +84,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.nn;
+                return this.inputCount;
             }
             set
             {
-                if (this.nn == value)
+                if (this.inputCount == value)
                 {
                     return;
                 }
-                this.nn = value;
+                this.inputCount = value;
                 this.OnPropertyChanged(nameof(InputCount));
             }
         }
 
-        private uint np;
+        private uint analogInputCount;
         /// <summary>
         /// 模拟输入数
         /// </summary>
@@ -105,20 +105,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.np;
+                return this.analogInputCount;
             }
             set
             {
-                if (this.np == value)
+                if (this.analogInputCount == value)
                 {
                     return;
                 }
-                this.np = value;
+                this.analogInputCount = value;
                 this.OnPropertyChanged(nameof(AnalogInputCount));
             }
         }
 
-        private bool nq;
+        private bool locked;
 
         /// <summary>
         /// 音源切换后锁住音源
@@ -127,20 +127,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.nq;
+                return this.locked;
             }
             set
             {
-                if (this.nq == value)
+                if (this.locked == value)
                 {
                     return;
                 }
-                this.nq = value;
+                this.locked = value;
                 this.OnPropertyChanged(nameof(Lock));
             }
         }
 
-        private string nr;
+        private string customerCode;
 
         /// <summary>
         /// 客户编码
@@ -149,23 +149,23 @@ namespace ACME.Data
         {
             get
             {
-                return this.nr;
+                return this.customerCode;
             }
             set
 
             {
                 // String fields compare ordinally, so a change in case counts as a change. A null
                 // value equals only null.
-                if (string.Equals(this.nr, value, StringComparison.Ordinal))
+                if (string.Equals(this.customerCode, value, StringComparison.Ordinal))
                 {
                     return;
                 }
-                this.nr = value;
+                this.customerCode = value;
                 this.OnPropertyChanged(nameof(CustomerCode));
             }
         }
 
-        private string ns;
+        private string customerModel;
 
         /// <summary>
         /// 主机型号
@@ -174,21 +174,21 @@ namespace ACME.Data
         {
             get
             {
-                return this.ns;
+                return this.customerModel;
             }
             set
 
             {
-                if (string.Equals(this.ns, value, StringComparison.Ordinal))
+                if (string.Equals(this.customerModel, value, StringComparison.Ordinal))
                 {
                     return;
                 }
-                this.ns = value;
+                this.customerModel = value;
                 this.OnPropertyChanged(nameof(CustomerModel));
             }
         }
 
-        private byte nt;
+        private byte customerIdHigh;
 
         /// <summary>
         /// 客户ID高字节
@@ -197,20 +197,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.nt;
+                return this.customerIdHigh;
             }
             set
             {
-                if (this.nt == value)
+                if (this.customerIdHigh == value)
                 {
                     return;
                 }
-                this.nt = value;
+                this.customerIdHigh = value;
                 this.OnPropertyChanged(nameof(CustomerIdHigh));
             }
         }
 
-        private byte nu;
+        private byte customerIdLow;
         /// <summary>
         /// 客户ID低字节
         /// </summary>
@@ -218,20 +218,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.nu;
+                return this.customerIdLow;
             }
             set
             {
-                if (this.nu == value)
+                if (this.customerIdLow == value)
                 {
                     return;
                 }
-                this.nu = value;
+                this.customerIdLow = value;
                 this.OnPropertyChanged(nameof(CustomerIdLow));
             }
         }
 
-        private string nv;
+        private string hardwareModel;
         /// <summary>
         /// 蓝牙模块型号
         /// </summary>
@@ -239,21 +239,21 @@ namespace ACME.Data
         {
             get
             {
-                return this.nv;
+                return this.hardwareModel;
             }
             set
 
             {
-                if (string.Equals(this.nv, value, StringComparison.Ordinal))
+                if (string.Equals(this.hardwareModel, value, StringComparison.Ordinal))
                 {
                     return;
                 }
-                this.nv = value;
+                this.hardwareModel = value;
                 this.OnPropertyChanged(nameof(HardwareModel));
             }
         }
 
-        private string nw;
+        private string mcuVersion;
         /// <summary>
         /// 固件版本号
         /// </summary>
@@ -261,21 +261,21 @@ namespace ACME.Data
         {
             get
             {
-                return this.nw;
+                return this.mcuVersion;
             }
             set
 
             {
-                if (string.Equals(this.nw, value, StringComparison.Ordinal))
+                if (string.Equals(this.mcuVersion, value, StringComparison.Ordinal))
                 {
                     return;
                 }
-                this.nw = value;
+                this.mcuVersion = value;
                 this.OnPropertyChanged(nameof(MCUVersion));
             }
         }
 
-        private string nx;
+        private string protocol;
 
         /// <summary>
         /// 协议版本
@@ -284,40 +284,40 @@ namespace ACME.Data
         {
             get
             {
-                return this.nx;
+                return this.protocol;
             }
             set
 
             {
-                if (string.Equals(this.nx, value, StringComparison.Ordinal))
+                if (string.Equals(this.protocol, value, StringComparison.Ordinal))
                 {
                     return;
                 }
-                this.nx = value;
+                this.protocol = value;
                 this.OnPropertyChanged(nameof(Protocol));
             }
         }
 
-        private byte ny;
+        private byte outputCount;
 
         /// <summary>
         /// 输出数
         /// </summary>
         public byte OutputCount
         {
-            get { return this.ny; }
+            get { return this.outputCount; }
             set
             {
-                if (this.ny == value)
+                if (this.outputCount == value)
                 {
                     return;
                 }
-                this.ny = value;
+                this.outputCount = value;
                 this.OnPropertyChanged(nameof(OutputCount));
             }
         }
 
-        private byte nz;
+        private byte btDefaultVol;
         /// <summary>
         /// 蓝牙默认音量
         /// </summary>
@@ -325,15 +325,15 @@ namespace ACME.Data
         {
             get
             {
-                return this.nz;
+                return this.btDefaultVol;
             }
             set
             {
-                if (this.nz == value)
+                if (this.btDefaultVol == value)
                 {
                     return;
                 }
-                this.nz = value;
+                this.btDefaultVol = value;
                 this.OnPropertyChanged(nameof(BTDefaultVol));
             }
         }
@@ -341,22 +341,22 @@ namespace ACME.Data
         /// <summary>
         /// 输入类型总列表
         /// </summary>
-        private List<IInputTypeSetting> oa = new List<IInputTypeSetting>();
+        private List<IInputTypeSetting> inputTypeSettingList = new List<IInputTypeSetting>();
         public List<IInputTypeSetting> inputTypeSettings
         {
             get
             {
-                return this.oa;
+                return this.inputTypeSettingList;
             }
             set
             {
                 // The comparison is by reference, so assigning the same list again raises no
                 // event, and adding to or removing from the list never raises one.
-                if (object.Equals(this.oa, value))
+                if (object.Equals(this.inputTypeSettingList, value))
                 {
                     return;
                 }
-                this.oa = value;
+                this.inputTypeSettingList = value;
                 this.OnPropertyChanged(nameof(inputTypeSettings));
             }
         }
@@ -379,20 +379,20 @@ namespace ACME.Data
             get;
         } = new List<IInputTypeSetting>();
 
-        private List<PositionSelect> ob;
+        private List<PositionSelect> positionSelectList;
         public List<PositionSelect> positionSelects
         {
             get
             {
-                return this.ob;
+                return this.positionSelectList;
             }
             set
             {
-                if (object.Equals(this.ob, value))
+                if (object.Equals(this.positionSelectList, value))
                 {
                     return;
                 }
-                this.ob = value;
+                this.positionSelectList = value;
                 this.OnPropertyChanged(nameof(positionSelects));
             }
         }
@@ -401,25 +401,25 @@ namespace ACME.Data
         /// The default 31 sets bits 0-4, so all five EQ modules are shown until the device or the
         /// user clears bits.
         /// </summary>
-        private byte oc = 31; //0x1F = 1 1111
+        private byte showEQCount = 31; //0x1F = 1 1111
 
         /// <summary>
         /// EQCoder的模块选择 Bit0 PR Bit1 Cus EQ Bit2 Tone Bit3: PEQ Bit4 RTA
         /// </summary>
         public byte ShowEQCount
         {
-            get { return this.oc; }
+            get { return this.showEQCount; }
             set
             {
-                if (this.oc == value)
+                if (this.showEQCount == value)
                 {
                     return;
                 }
-                this.oc = value;
+                this.showEQCount = value;
                 this.OnPropertyChanged(nameof(ShowEQCount));
             }
         }
-        private byte od;
+        private byte enableConfigInputTypeByUser;
         /// <summary>
         /// 允许用户进行输入识别配置
         /// </summary>
@@ -427,144 +427,144 @@ namespace ACME.Data
         {
             get
             {
-                return this.od;
+                return this.enableConfigInputTypeByUser;
             }
             set
             {
-                if (this.od == value)
+                if (this.enableConfigInputTypeByUser == value)
                 {
                     return;
                 }
-                this.od = value;
+                this.enableConfigInputTypeByUser = value;
                 this.OnPropertyChanged(nameof(EnableConfigInputTypeByUser));
             }
         }
 
-        private bool oe;
+        private bool showSPDIFOut;
         /// <summary>
         /// 显示SPDIF输出选项
         /// </summary>
         public bool ShowSPDIFOut
         {
-            get { return this.oe; }
+            get { return this.showSPDIFOut; }
             set
             {
-                if (this.oe == value)
+                if (this.showSPDIFOut == value)
                 {
                     return;
                 }
-                this.oe = value;
+                this.showSPDIFOut = value;
                 this.OnPropertyChanged(nameof(ShowSPDIFOut));
             }
         }
 
-        private string of;
+        private string remark;
 
         /// <summary>
         /// 备注
         /// </summary>
         public string Remark
         {
-            get { return this.of; }
+            get { return this.remark; }
             set
             {
-                if (string.Equals(this.of, value, StringComparison.Ordinal))
+                if (string.Equals(this.remark, value, StringComparison.Ordinal))
                 {
                     return;
                 }
-                this.of = value;
+                this.remark = value;
                 this.OnPropertyChanged(nameof(Remark));
             }
         }
 
-        private bool og;
+        private bool full;
 
         public bool Full
         {
-            get { return this.og; }
+            get { return this.full; }
             set
             {
-                if (this.og == value)
+                if (this.full == value)
                 {
                     return;
                 }
-                this.og = value;
+                this.full = value;
                 this.OnPropertyChanged(nameof(Full));
             }
         }
 
-        private bool oh = true;
+        private bool onlySetId = true;
 
         public bool OnlySetId
         {
-            get { return this.oh; }
+            get { return this.onlySetId; }
             set
             {
-                if (this.oh == value)
+                if (this.onlySetId == value)
                 {
                     return;
                 }
-                this.oh = value;
+                this.onlySetId = value;
                 this.OnPropertyChanged(nameof(OnlySetId));
             }
         }
 
-        private byte oi;
+        private byte outputCountMax;
         /// <summary>
         /// 输出要求的最大值
         /// </summary>
         public byte OutputCountMax
         {
-            get { return this.oi; }
+            get { return this.outputCountMax; }
             set
             {
-                if (this.oi == value)
+                if (this.outputCountMax == value)
                 {
                     return;
                 }
-                this.oi = value;
+                this.outputCountMax = value;
                 this.OnPropertyChanged(nameof(OutputCountMax));
             }
         }
 
-        private byte oj;
+        private byte inputCountMax;
 
         /// <summary>
         /// 输入要求的最大值
         /// </summary>
         public byte InputCoundMax
         {
-            get { return this.oj; }
+            get { return this.inputCountMax; }
             set
             {
-                if (this.oj == value)
+                if (this.inputCountMax == value)
                 {
                     return;
                 }
-                this.oj = value;
+                this.inputCountMax = value;
                 this.OnPropertyChanged(nameof(InputCoundMax));
             }
         }
 
-        private ushort ok;
+        private ushort i2sDo3;
         public ushort I2S_DO3
         {
             get
             {
-                return this.ok;
+                return this.i2sDo3;
             }
             set
             {
-                if (this.ok == value)
+                if (this.i2sDo3 == value)
                 {
                     return;
                 }
-                this.ok = value;
+                this.i2sDo3 = value;
                 this.OnPropertyChanged(nameof(I2S_DO3));
             }
         }
 
-        private ushort ol;
+        private ushort adcChip;
 
         /// <summary>
         /// adc芯片
@@ -573,20 +573,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.ol;
+                return this.adcChip;
             }
             set
             {
-                if (this.ol == value)
+                if (this.adcChip == value)
                 {
                     return;
                 }
-                this.ol = value;
+                this.adcChip = value;
                 this.OnPropertyChanged(nameof(ADCChip));
             }
         }
 
-        private ushort om;
+        private ushort dacChip;
         /// <summary>
         /// DAC芯片
         /// </summary>
@@ -594,20 +594,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.om;
+                return this.dacChip;
             }
             set
             {
-                if (this.om == value)
+                if (this.dacChip == value)
                 {
                     return;
                 }
-                this.om = value;
+                this.dacChip = value;
                 this.OnPropertyChanged(nameof(DACChip));
             }
         }
 
-        private ushort oo;
+        private ushort dspPlatform;
 
 
         /// <summary>
@@ -617,38 +617,38 @@ namespace ACME.Data
         {
             get
             {
-                return this.oo;
+                return this.dspPlatform;
             }
             set
             {
-                if (this.oo == value)
+                if (this.dspPlatform == value)
                 {
                     return;
                 }
-                this.oo = value;
+                this.dspPlatform = value;
                 this.OnPropertyChanged(nameof(DSPPlatform));
             }
         }
 
-        private ushort op;
+        private ushort spdifSource;
         public ushort SPDIFSource
         {
             get
             {
-                return this.op;
+                return this.spdifSource;
             }
             set
             {
-                if (this.op == value)
+                if (this.spdifSource == value)
                 {
                     return;
                 }
-                this.op = value;
+                this.spdifSource = value;
                 this.OnPropertyChanged(nameof(SPDIFSource));
             }
         }
 
-        private ushort oq;
+        private ushort inputFactorType;
 
 
         /// <summary>
@@ -658,20 +658,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.oq;
+                return this.inputFactorType;
             }
             set
             {
-                if (this.oq == value)
+                if (this.inputFactorType == value)
                 {
                     return;
                 }
-                this.oq = value;
+                this.inputFactorType = value;
                 this.OnPropertyChanged(nameof(InputFactorType));
             }
         }
 
-        private bool os = true;
+        private bool otgChargable = true;
 
         /// <summary>
         /// OTG接入被充电
@@ -680,20 +680,20 @@ namespace ACME.Data
         {
             get
             {
-                return this.os;
+                return this.otgChargable;
             }
             set
             {
-                if (this.os == value)
+                if (this.otgChargable == value)
                 {
                     return;
                 }
-                this.os = value;
+                this.otgChargable = value;
                 this.OnPropertyChanged(nameof(OTGChargable));
             }
         }
 
-        private ushort ot;
+        private ushort btClock;
 
         /// <summary>
         /// 蓝牙模块时钟频率
@@ -702,15 +702,15 @@ namespace ACME.Data
         {
             get
             {
-                return this.ot;
+                return this.btClock;
             }
             set
             {
-                if (this.ot == value)
+                if (this.btClock == value)
                 {
                     return;
                 }
-                this.ot = value;
+                this.btClock = value;
                 this.OnPropertyChanged(nameof(BTClock));
             }
         }
@@ -762,7 +762,7 @@ namespace ACME.Data
                 // Types without a configured position start at -1, which is written as 0 (unused).
                 if (desc.InputPositions.ContainsKey(inputType))
                 {
-                    its.Position = (sbyte)desc.InputPositions[inputType];
+                    its.Position = desc.InputPositions[inputType];
                 }
                 else
                 {
@@ -851,7 +851,7 @@ namespace ACME.Data
                 // other value is a zero-based position plus one. A stored 3 becomes Position
                 // 2, and a stored 0 becomes Used false with Position -1. This is the inverse
                 // of the encoding in ToBytes.
-                inputpos = bytes[(disp - 0x1000)*2];
+                inputpos = bytes[(disp - DISP_BASE) * 2];
 
                 if (inputpos == 0)//不支持
                 {
@@ -879,9 +879,9 @@ namespace ACME.Data
         /// The value goes into the two-byte slot at (disp - DISP_BASE) * 2. Byte-sized properties
         /// are widened to ushort to fit.
         /// </summary>
-        private void fillUShort(byte[] desc, ushort value, ushort disp)
+        private void fillUShort(byte[] dest, ushort value, ushort disp)
         {
-            desc.FillAt(value, (disp - DISP_BASE) * 2, DataIntType.UINT16);
+            dest.FillAt(value, (disp - DISP_BASE) * 2, DataIntType.UINT16);
         }
 
         /// <summary>
@@ -976,10 +976,7 @@ namespace ACME.Data
 
             foreach (IInputTypeSetting its in this.inputTypeSettings)
             {
-                ushort disp = 0;
-                InputType inputType = its.InputType;
-
-                disp = this.getDisp(inputType);
+                ushort disp = this.getDisp(its.InputType);
                 // Types with no slot, and unsupported ones, whose slots other inputs use, are
                 // left out.
                 if (disp == 0 || !its.Support)
