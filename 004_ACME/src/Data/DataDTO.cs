@@ -154,7 +154,7 @@ namespace ACME.Data
         /// <summary>
         /// Noise Level check
         /// </summary>
-        public int NoiseLevel { get; set; } = -65;
+        public int NoiseLevel { get; set; } = Consts.DefaultNoiseLevel;
 
         /// <summary>
         /// Noise enable switch
@@ -188,7 +188,7 @@ namespace ACME.Data
         /// <summary>
         /// Auth setting
         /// </summary>
-        public AuthSetting[] Auth { get; set; } = new AuthSetting[6];//input source
+        public AuthSetting[] Auth { get; set; } = new AuthSetting[Consts.MAX_ScenarioCount];
 
         /// <summary>
         /// Manufacturer seriesNo
@@ -265,7 +265,7 @@ namespace ACME.Data
             }
 
 
-            for (uint i = 0; i < 6; i++)
+            for (uint i = 0; i < Consts.MAX_ScenarioCount; i++)
             {
                 Auth[i] = new AuthSetting()
                 {

@@ -147,22 +147,19 @@ namespace ACME.Data {
 
         public IOutputChannelData[] OutputChannelDatas {
             get {
-                IOutputChannelData[] ret = outputChannelDatas;
-                return ret;
+                return outputChannelDatas;
             }
         }
 
         public IInputChannelData[] InputChannelDatas {
             get {
-                IInputChannelData[] ret = inputChannelDatas;
-                return ret;
+                return inputChannelDatas;
             }
         }
 
         public IGainSetting[] InoutChannelDatas {
             get {
-                IGainSetting[] ret = inoutChannelDatas;
-                return ret;
+                return inoutChannelDatas;
             }
         }
 
@@ -415,9 +412,9 @@ namespace ACME.Data {
             // the attach >= detach rule in SetNoiseLevelTime.
             noiseLevelAttachTime = 2000;
             noiseLevelDetachTime = 100;
-            scenarioName = new string[6];
+            scenarioName = new string[Consts.MAX_ScenarioCount];
             adcTrim = new byte[20];
-            auth = new AuthSetting[6];
+            auth = new AuthSetting[Consts.MAX_ScenarioCount];
             serialNo = new SerialNo();
             {
                 context = ctx;
@@ -429,7 +426,7 @@ namespace ACME.Data {
                 inoutChannelDatas = new GainSetting[desc.GainInCount * desc.GainOutCount];
                 for (uint outch = 0; outch < desc.GainOutCount; outch++) {
                     for (uint inch = 0; inch < desc.GainInCount; inch++) {
-                        inoutChannelDatas[inch * desc.GainOutCount + outch] = new GainSetting((uint)inch, (uint)outch);
+                        inoutChannelDatas[inch * desc.GainOutCount + outch] = new GainSetting(inch, outch);
                         inoutChannelDatas[inch * desc.GainOutCount + outch]
                             .PropertyChanged
                             += InOutGainSettingChanged;
@@ -474,7 +471,7 @@ namespace ACME.Data {
                     for (uint ch = 0; ch < ExtraOutputCount; ch++) {
                         ExtraMixGain[ch] = new List<IGainSetting>();
                         for (uint inch = 0; inch < desc.GainInCount; inch++) {
-                            GainSetting gs = new GainSetting((uint)inch, ch);
+                            GainSetting gs = new GainSetting(inch, ch);
                             gs.PropertyChanged += ExGain_PropertyChanged;
                             ExtraMixGain[ch].Add(gs);
                         }
@@ -1206,7 +1203,7 @@ namespace ACME.Data {
 
                                     // The difference is taken against the stored value for the
                                     // channel that changed, not against its previous live value.
-                                    // With RelateKeepDiff off, line 1099 has just replaced that
+                                    // With RelateKeepDiff off, the assignment above has just replaced that
                                     // stored value, so the difference still uses the copy read on
                                     // the line above it. Example: the stored value is 100 and the
                                     // new Delay is 150, so diff is 50. A linked channel whose
@@ -1218,7 +1215,7 @@ namespace ACME.Data {
                                         //取得源设置值
                                         int origVal = (int)(mainvm.SyncDelayGroupVM.SaveChannelOriginValue[chIndex]);
                                         //将差值加到源值上
-                                        int nv = (int)(origVal + diff);
+                                        int nv = origVal + diff;
                                         // Each linked channel's new delay is held to the range
                                         // 0..3000 before it is converted back to uint. This keeps
                                         // a negative difference from wrapping around to a huge
@@ -1375,16 +1372,16 @@ namespace ACME.Data {
                                 //相对联动,
                                 if (activeGroup.RelatePolicy) {
                                     //取得发射点通道的控制位置
-                                    uint origeChGain = setting.Channel.OutputChannelNo;
+                                    uint origChNo = setting.Channel.OutputChannelNo;
                                     //记录发射点的保存值
-                                    uint sourceGain = (activeGroup is GainSyncGroupDefine) ? (activeGroup as GainSyncGroupDefine).SaveChannelOriginValue[origeChGain]
-                                                      : (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[origeChGain].ChannelGain.Gain;
+                                    uint sourceGain = (activeGroup is GainSyncGroupDefine) ? (activeGroup as GainSyncGroupDefine).SaveChannelOriginValue[origChNo]
+                                                      : (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[origChNo].ChannelGain.Gain;
                                     if (!activeGroup.RelateKeepDiff) {
                                         //保存最新的变化值
                                         if (activeGroup is GainSyncGroupDefine) {
-                                            topmodel.SyncGainGroupVM.SaveChannelOriginValue[origeChGain] = setting.Gain;
+                                            topmodel.SyncGainGroupVM.SaveChannelOriginValue[origChNo] = setting.Gain;
                                         } else {
-                                            (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[origeChGain].ChannelGain.Gain
+                                            (activeGroup as SyncGroupViewModel<OutputChannelData>).SaveChannelOriginValue[origChNo].ChannelGain.Gain
                                           = setting.Gain;
                                         }
                                     }
@@ -1667,19 +1664,19 @@ namespace ACME.Data {
                     // selection.
                     switch (DefaultLineInSource) {
                     case DefaultLineInSourceType.DefaultHighLineIn:
-                        Controller?.WriteLineInSource(LineInSourceType.HighLineIn, (byte)0);
+                        Controller?.WriteLineInSource(LineInSourceType.HighLineIn, (byte)LineInSourceType.Main);
                         break;
                     case DefaultLineInSourceType.DefaultLowLineIn:
-                        Controller?.WriteLineInSource(LineInSourceType.LowLineIn, (byte)0);
+                        Controller?.WriteLineInSource(LineInSourceType.LowLineIn, (byte)LineInSourceType.Main);
                         break;
                     case DefaultLineInSourceType.DefaultUSBLineIn:
-                        Controller?.WriteLineInSource(LineInSourceType.USBLineIn, (byte)0);
+                        Controller?.WriteLineInSource(LineInSourceType.USBLineIn, (byte)LineInSourceType.Main);
                         break;
                     case DefaultLineInSourceType.DefaultBTLineIn:
-                        Controller?.WriteLineInSource(LineInSourceType.BTLineIn, (byte)0);
+                        Controller?.WriteLineInSource(LineInSourceType.BTLineIn, (byte)LineInSourceType.Main);
                         break;
                     case DefaultLineInSourceType.DefaultSPDIFLineIn:
-                        Controller?.WriteLineInSource(LineInSourceType.SPDIFLineIn, (byte)0);
+                        Controller?.WriteLineInSource(LineInSourceType.SPDIFLineIn, (byte)LineInSourceType.Main);
                         break;
                     }
 
