@@ -72,13 +72,13 @@ namespace ACME.ViewModel
             // compared with > yields false. Eleven or more outputs count as wide.
             get { return Context?.ActiveDeviceData?.OutCount > 10; }
         }
-        bool enouthHeight = true;
+        bool enoughHeight = true;
         public bool EnoughHeight
         {
-            get { return enouthHeight; }
+            get { return enoughHeight; }
             set
             {
-                enouthHeight = value;
+                enoughHeight = value;
                 Notify("EnoughHeight");
             }
         }
@@ -365,10 +365,10 @@ namespace ACME.ViewModel
             // current groups do not keep a stale group key.
             foreach (var ch in data.OutputChannelDatas)
             {
-                if(ch is OutputChannelData data1)
+                if(ch is OutputChannelData outputData)
                 {
-                    data1.SyncLinkStatus.Linking = false;
-                    data1.SyncLinkStatus.LinkingGroup = "";
+                    outputData.SyncLinkStatus.Linking = false;
+                    outputData.SyncLinkStatus.LinkingGroup = "";
                 }
             }
             

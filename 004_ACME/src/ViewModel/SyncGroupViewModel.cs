@@ -502,8 +502,8 @@ namespace ACME.ViewModel
 							}
 							else
 							{
-								OutputChannelItem xxx = new OutputChannelItem { ChNo = item.OutputChannelNo, Name = item.DisplayChannelNo, BelongGroup = Defines[checkedidx].Key, Description = "" };
-								Defines[checkedidx].Items.Add(xxx);
+								OutputChannelItem newItem = new OutputChannelItem { ChNo = item.OutputChannelNo, Name = item.DisplayChannelNo, BelongGroup = Defines[checkedidx].Key, Description = "" };
+								Defines[checkedidx].Items.Add(newItem);
 							}
 						}
 					}
