@@ -246,7 +246,7 @@ namespace ACME.UIBase
             // Resets the typed password and Confirm each time the dialog is shown, so an earlier
             // entry does not carry over. errorMsg is not reset here.
             base.InitShow(ctx);
-            this.txt2.Text = string.Empty;
+            this.txtPassword.Text = string.Empty;
             this.Confirm = false;
         }
 
@@ -273,9 +273,9 @@ namespace ACME.UIBase
         public virtual void OKClick(object sender, EventArgs e)
         {
 
-            // The password is read from txt2.Text directly, not from Pwd, which is never bound in
-            // the XAML. An empty entry shows the prompt and does not reach OnCheckAuth.
-            if(this.txt2.Text.IsNullOrEmpty())
+            // The password is read from txtPassword.Text directly, not from Pwd, which is never
+            // bound in the XAML. An empty entry shows the prompt and does not reach OnCheckAuth.
+            if(this.txtPassword.Text.IsNullOrEmpty())
             {
                 errorMsg.Text = "请输入密码";
                 errorMsg.Visibility = Visibility.Visible;
@@ -283,8 +283,8 @@ namespace ACME.UIBase
             }
             // OnCheckAuth is invoked without a null check, so the host must assign it before the
             // dialog can be confirmed.
-            ACME.Base.ErrorEventArgs haserr = this.OnCheckAuth(this.SceneNo, this.txt2.Text);
-            if (haserr != null && haserr.Reason == Base.FailReason.NONE)
+            ACME.Base.ErrorEventArgs result = this.OnCheckAuth(this.SceneNo, this.txtPassword.Text);
+            if (result != null && result.Reason == Base.FailReason.NONE)
             {
                 if (this.OnConfirm != null)
                 {
@@ -305,7 +305,7 @@ namespace ACME.UIBase
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void txt2_PreviewKeyDown(object sender, KeyEventArgs e)
+        private void txtPassword_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // Handling Return here stops the key from reaching other handlers, such as a default
             // button, so one Enter press runs validation exactly once.

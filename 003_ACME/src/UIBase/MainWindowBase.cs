@@ -789,7 +789,7 @@ namespace ACME.UIBase
             LockSceneViewControl.SceneName = this.Controller.DeviceData.Auth[(Int32)targetSceneNo - 1].Name;
             // The password box is cleared on every show so a previous attempt is never
             // resubmitted.
-            LockSceneViewControl.txt2.Text = "";
+            LockSceneViewControl.txtPassword.Text = "";
             LockSceneViewControl.OnConfirm = AfterUnlock;
             LockSceneViewControl.OnFail = AfterFail;
 
@@ -806,7 +806,7 @@ namespace ACME.UIBase
                 UnlockMaskGrid.Visibility = Visibility.Visible;
                 // Focus goes to the password box so the user can type immediately. The Tab handler
                 // below keeps focus inside the mask.
-                LockSceneViewControl.txt2.Focus();
+                LockSceneViewControl.txtPassword.Focus();
             }
             else
                 UnlockMaskGrid.Visibility = Visibility.Collapsed;
@@ -1113,7 +1113,7 @@ namespace ACME.UIBase
                 AuthSetting auth = devdata.Auth[(Int32)sceneNo.Value - 1];
                 SaveSceneViewControl.TextValue = auth.Name;
                 SaveSceneViewControl.IfEncrypt = auth.IsEncrypted;
-                SaveSceneViewControl.txt2.Text = "";
+                SaveSceneViewControl.txtPassword.Text = "";
                 SaveSceneViewControl.OKText = this.FindResource("Text.OK").ToString();
                 SaveSceneViewControl.CancelText = this.FindResource("Text.Cancel").ToString();
                 SaveSceneViewControl.OnConfirm = () =>

@@ -11,7 +11,7 @@ using System.Windows.Controls;
 
 namespace ACME.UIBase
 {
-    public partial class SaveSceneView : DialogViewBase, System.Windows.Markup.IComponentConnector, INotifyPropertyChanged
+    public partial class SaveSceneView : DialogViewBase, INotifyPropertyChanged
     {
         public string InfoText { get; set; }
         public string SceneTitle { get; set; }
@@ -28,7 +28,7 @@ namespace ACME.UIBase
             get;set;
         }
         /// <summary>
-        /// When true, a non-empty password from txt2 is required before saving.
+        /// When true, a non-empty password from txtPassword is required before saving.
         /// </summary>
         public bool IfEncrypt { get; set; }
 
@@ -62,7 +62,7 @@ namespace ACME.UIBase
         {
             // Encryption with an empty password blocks the save and shows the error message
             // instead.
-            if (IfEncrypt && StringUtil.IsNullOrEmpty(txt2.Text))
+            if (IfEncrypt && StringUtil.IsNullOrEmpty(txtPassword.Text))
             {
                 errorMsg.Text ="请输入密码";
                 errorMsg.Visibility = Visibility.Visible;
@@ -71,7 +71,7 @@ namespace ACME.UIBase
             {
                 if (IfEncrypt)
                 {
-                    Pwd = (txt2.Text);
+                    Pwd = txtPassword.Text;
                 }
                 else
                 {
