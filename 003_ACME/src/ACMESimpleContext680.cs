@@ -141,7 +141,7 @@ namespace ACME
 
         /// <summary>
         /// With force true a demo device is built whenever no supported hardware is found. Without
-        /// a demo model name the method returns early with NotFound or NotSupported, or -1 when no
+        /// a demo model name the method returns early with NotFound or NotSupported, or NA when no
         /// manager is inited.
         /// </summary>
         public ConnectDeviceResult ConstructContext(bool force = true, string forceDummyDescription = null   )
@@ -152,9 +152,9 @@ namespace ACME
             // The wait is 20 seconds; on timeout the method returns SingnalLightFailed without
             // touching the device. The handle is disposed when the method returns.
             using var singalLight = new Semaphore(1, 1, $"ACME_DATA");
-            var index = singalLight.WaitOne(20000);
-            var result = (ConnectDeviceResult)(-1);
-            if (!index)
+            var acquired = singalLight.WaitOne(20000);
+            var result = ConnectDeviceResult.NA;
+            if (!acquired)
             {
                 result = ConnectDeviceResult.SingnalLightFailed;
                 logger.Error("初始化:创建连接信号灯失败");
@@ -168,11 +168,11 @@ namespace ACME
                     // starts, even when this runs on a worker thread.
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
-                        if (Application.Current.MainWindow is MainWindowBase mwM) mwM.ShowLoading(null, true, true);
+                        if (Application.Current.MainWindow is MainWindowBase mainWindow) mainWindow.ShowLoading(null, true, true);
                     }));
                     // Set before scanning: if no supported device is found, the context is rebuilt
                     // as a demo device when force is true or nothing is connected.
-                    bool dummyVM = ActiveDevice == null || force;
+                    bool useDummy = ActiveDevice == null || force;
                     IAudioDevice tempDevice = null;
                     #region HID
                     foreach (var connMgr in ConnectTypes.Where(x => x.Inited))
@@ -186,7 +186,7 @@ namespace ACME
                             {
                                 logger.Info($"初始化: 设备校验成功");
                                 tempDevice = device;
-                                dummyVM = false;
+                                useDummy = false;
                                 result = ConnectDeviceResult.Success;
                                 // The first supported device stops the scan. Later managers are
                                 // not asked, and the result reports only the last manager tried.
@@ -224,7 +224,7 @@ namespace ACME
 
                     #endregion
 
-                    if (dummyVM)
+                    if (useDummy)
                     {
                         logger.Info($"初始化:开始创建演示设备上下文, 指定型号为:{forceDummyDescription}");
                         var connectPoint = HIDConnectPoint.DummyAttribute;
@@ -367,7 +367,7 @@ namespace ACME
                     singalLight?.Release();
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
-                        if (Application.Current.MainWindow is MainWindowBase mwM) mwM.HideLoading();
+                        if (Application.Current.MainWindow is MainWindowBase mainWindow) mainWindow.HideLoading();
                     }));
                 }
             }
@@ -508,11 +508,11 @@ namespace ACME
         public void ShowToast(string message, MessageBoxType toastType = MessageBoxType.Info)
         {
             // Relies on MessageBoxType having the same numeric values as MessageBoxImage.
-            var toastType2 = (MessageBoxImage)(int)toastType;
+            var image = (MessageBoxImage)toastType;
             // Without a notifier the raw key is shown in a modal box, with no resource lookup.
             if (toast == null)
             {
-                new MessageBox(message, "Text.Tip", toastType2).ShowDialog();
+                new MessageBox(message, "Text.Tip", image).ShowDialog();
                 return;
             }
             // The message is treated as a resource key first and falls back to the literal text

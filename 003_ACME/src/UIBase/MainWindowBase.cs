@@ -922,20 +922,20 @@ namespace ACME.UIBase
 
                         if (result != null && result.Reason == FailReason.NoError)
                         {
-                            var lx = result.Value as List<byte[]>;
+                            var blocks = result.Value as List<byte[]>;
 
                             // FileMode.Create overwrites an existing file, and FileShare.None
                             // keeps other writers out while the blocks are written.
-                            using (System.IO.Stream ms = new FileStream(sf.FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None))
+                            using (System.IO.Stream fs = new FileStream(sf.FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None))
                             {
-                                using (BinaryWriter bw = new BinaryWriter(ms))
+                                using (BinaryWriter bw = new BinaryWriter(fs))
                                 {
                                     try
                                     {
                                         // The blocks are written back to back with no length
                                         // prefix. This matches the header-plus-fixed-blocks layout
                                         // that RestoreFromFile expects.
-                                        foreach (var item in lx) bw.Write(item);
+                                        foreach (var item in blocks) bw.Write(item);
                                         String msg = this.FindResource("Message.ExportSuccess").ToString();
                                         ShowLog(new OnInfoArg($"{msg}:{sf.FileName}", LogInfoLevel.Normal));
                                     }
@@ -947,9 +947,9 @@ namespace ACME.UIBase
                             }
                         }
                     }
-                    catch (Exception exx)
+                    catch (Exception ex)
                     {
-                        ShowLog(new OnErrorArg(exx.Message, -1));
+                        ShowLog(new OnErrorArg(ex.Message, -1));
                     }
                 }
                 finally
@@ -961,22 +961,22 @@ namespace ACME.UIBase
 
         protected virtual ErrorEventArgs RestoreFromFile(UInt32? scene)
         {
-            OpenFileDialog sf = new OpenFileDialog();
-            sf.DefaultExt = "acme";
-            sf.CheckFileExists = true;
-            sf.Filter = this.FindResource("FileFilter").ToString();
-            if (sf.ShowDialog().GetValueOrDefault())
+            OpenFileDialog dialog = new OpenFileDialog();
+            dialog.DefaultExt = "acme";
+            dialog.CheckFileExists = true;
+            dialog.Filter = this.FindResource("FileFilter").ToString();
+            if (dialog.ShowDialog().GetValueOrDefault())
             {
                 ErrorEventArgs result = null;
 
                 ShowLoading(this.TryFindResource("Message.Dealing")?.ToString());
                 try
                 {
-                    using (FileStream fs = new FileStream(sf.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
+                    using (FileStream fs = new FileStream(dialog.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
                     {
                         using (System.IO.BinaryReader br = new System.IO.BinaryReader(fs))
                         {
-                            var devData = this.Controller.DeviceData.DataDescription;
+                            var description = this.Controller.DeviceData.DataDescription;
                             var fSize = br.BaseStream.Length;
 
                             // A valid file is a 600-byte header followed by whole 6424-byte scene
@@ -993,7 +993,7 @@ namespace ACME.UIBase
                             // A full import requires exactly as many scene blocks as the device
                             // has scenarios. A single-scene import accepts any whole number of
                             // blocks.
-                            if (scene == null && scenCnt != devData.ScenarioCount)
+                            if (scene == null && scenCnt != description.ScenarioCount)
                             {
                                 throw new Exception("Message.FileSizeNotCompatable");
                             }
@@ -1001,13 +1001,13 @@ namespace ACME.UIBase
                             // The header must be read before any scene block so that the stream is
                             // positioned at the first block. The compatibility check uses values
                             // taken from fixed offsets within these 600 bytes.
-                            var br600 = br.ReadBytes(600);
-                            var devN = ByteArrayUtil.GetString(br600, 248, 16);
-                            var majN = ByteArrayUtil.GetString(br600, 196, 16);
-                            oemLow = br600[228];
-                            oemHigh = br600[230];
+                            var header = br.ReadBytes(600);
+                            var version = ByteArrayUtil.GetString(header, 248, 16);
+                            var protocol = ByteArrayUtil.GetString(header, 196, 16);
+                            oemHigh = header[228];
+                            oemLow = header[230];
 
-                            if (!devData.DataCompatible(devN, majN, oemLow, oemHigh))
+                            if (!description.DataCompatible(version, protocol, oemHigh, oemLow))
                                 throw new Exception("Message.FileNotCompatable");
 
                             if (scene != null)
@@ -1038,25 +1038,25 @@ namespace ACME.UIBase
                                 // Device info from the header is applied only after the scene data
                                 // has been accepted. A failed scene import therefore leaves the
                                 // header unapplied.
-                                result = this.Controller.ImportDeviceInfo(br600);
+                                result = this.Controller.ImportDeviceInfo(header);
                                 if (result.Reason != FailReason.NoError)
                                     throw new Exception("Message.ImportFailed");
                             }
                             else
                             {
                                 // 全部
-                                if (scenCnt < devData.ScenarioCount) throw new Exception("Message.FileSizeNotCompatable");
+                                if (scenCnt < description.ScenarioCount) throw new Exception("Message.FileSizeNotCompatable");
 
                                 // Block i of the file goes to scene i + 1: scene numbers count
                                 // from 1, as in the single-scene branch above.
-                                for (UInt32 i = 0; i < devData.ScenarioCount; i++)
+                                for (UInt32 i = 0; i < description.ScenarioCount; i++)
                                 {
                                     Byte[] oneScene = br.ReadBytes(6424);
                                     result = this.Controller.Import(i + 1, oneScene);
                                     if (result.Reason != FailReason.NoError)
                                         throw new Exception("Message.ImportFailed");
                                 }
-                                result = this.Controller.ImportDeviceInfo(br600);
+                                result = this.Controller.ImportDeviceInfo(header);
                                 if (result.Reason != FailReason.NoError)
                                     throw new Exception("Message.ImportFailed");
                             }
@@ -1101,14 +1101,14 @@ namespace ACME.UIBase
             HideUnlock();
             // On devices that support encryption, the name, encryption flag and password are
             // edited before saving. Otherwise the save happens directly.
-            if (this.Controller.DeviceData.DataDescription.IfSupport("encrypt").Support)
+            if (this.Controller.DeviceData.DataDescription.IfSupport(Compatible.Encrypt).Support)
             {
-                String txt = RexText("Message.ConfirmSaveScene");
-                String txt2 = RexText("Text.Scenario");
-                String txt3 = String.Format("{0}{1} ?", txt, sceneNo);
+                String confirmText = RexText("Message.ConfirmSaveScene");
+                String scenarioText = RexText("Text.Scenario");
+                String infoText = String.Format("{0}{1} ?", confirmText, sceneNo);
 
-                SaveSceneViewControl.InfoText = txt3;
-                SaveSceneViewControl.SceneTitle = String.Format("{0}{1}", txt2, sceneNo);
+                SaveSceneViewControl.InfoText = infoText;
+                SaveSceneViewControl.SceneTitle = String.Format("{0}{1}", scenarioText, sceneNo);
                 var devdata = this.Controller.DeviceData;
                 AuthSetting auth = devdata.Auth[(Int32)sceneNo.Value - 1];
                 SaveSceneViewControl.TextValue = auth.Name;
@@ -1480,19 +1480,18 @@ namespace ACME.UIBase
             graphic.SetHorDBLinesLimit(GraphicCalcUp, GraphicCalcDown, GraphicDrawUp, GraphicDrawDown);
             graphic.DrawCoordinate();
             // Vm.ActiveChNo must be a valid index into OutputChannelDatas when this runs.
-            var x = this.Controller.DeviceData.OutputChannelDatas[(Int32)this.Vm.ActiveChNo];
+            var channel = this.Controller.DeviceData.OutputChannelDatas[(Int32)this.Vm.ActiveChNo];
 
-            graphic.CurrentChannel = x;
+            graphic.CurrentChannel = channel;
             graphic.BoundPointToChannel();
 
-            graphic.DrawOne(x);
+            graphic.DrawOne(channel);
             logger.Info("主窗体：调用重建曲线Canvas成功");
         }
 
         public T FindChildByName<T>(string name) where T : class
         {
-            var elemt = this.FindName(name) as T;
-            return elemt;
+            return this.FindName(name) as T;
         }
 
         /// <summary>
@@ -1579,12 +1578,12 @@ namespace ACME.UIBase
                     SelectGroupMenu.Items.Remove(menuItem);
                 }
             }
-            String sg = RexText("Text.Sync");
+            String syncText = RexText("Text.Sync");
             for (int i = 1; i <= Vm.SyncGroupVM.GroupCount; i++)
             {
                 MenuItem mi = new MenuItem()
                 {
-                    Header = sg + i.ToString(),
+                    Header = syncText + i.ToString(),
                     Command = SelectSyncGroupCommand,
                     CommandParameter = i.ToString()
                 };
@@ -1769,12 +1768,12 @@ namespace ACME.UIBase
                     SelectGroupMenu.Items.Remove(menuItem);
                 }
             }
-            String sg = RexText("Text.Sync");
+            String syncText = RexText("Text.Sync");
             for (int i = 1; i <= Vm.SyncGroupVM.GroupCount; i++)
             {
                 MenuItem mi = new MenuItem()
                 {
-                    Header = sg + i.ToString(),
+                    Header = syncText + i.ToString(),
                     Command = SelectSyncGroupCommand,
                     CommandParameter = i.ToString()
                 };
@@ -1807,9 +1806,9 @@ namespace ACME.UIBase
         private String RexText(String resKey)
         {
             String txt = "";
-            Object obj = this.TryFindResource(resKey);
-            if (obj != null)
-                txt = obj.ToString();
+            Object resource = this.TryFindResource(resKey);
+            if (resource != null)
+                txt = resource.ToString();
 
             return txt;
         }
@@ -1897,13 +1896,13 @@ namespace ACME.UIBase
                 d.PropertyChanged -= DataDesc_PropertyChanged;
                 for (Int32 i = 0; i < d.OutCount; i++)
                 {
-                    IOutputChannelData x = d.OutputChannelDatas[i];
-                    x.PropertyChanged -= Data_PropertyChanged;
-                    x.Hpf.PropertyChanged -= Data_PropertyChanged;
-                    x.Lpf.PropertyChanged -= Data_PropertyChanged;
-                    for (int h = 0; h < x.EQCount; h++)
+                    IOutputChannelData channel = d.OutputChannelDatas[i];
+                    channel.PropertyChanged -= Data_PropertyChanged;
+                    channel.Hpf.PropertyChanged -= Data_PropertyChanged;
+                    channel.Lpf.PropertyChanged -= Data_PropertyChanged;
+                    for (int h = 0; h < channel.EQCount; h++)
                     {
-                        x.EQDatas[h].PropertyChanged -= Data_PropertyChanged;
+                        channel.EQDatas[h].PropertyChanged -= Data_PropertyChanged;
                     }
                 }
             }
@@ -2548,17 +2547,17 @@ namespace ACME.UIBase
 
                     // The EQ list container is looked up by band number, so the list order must
                     // match EQData.No for the gain box to receive focus.
-                    DependencyObject dobj = EQList.ItemContainerGenerator.ContainerFromIndex((int)eqData.No);
-                    var gui = ControlUtil.FindChild<Xceed.Wpf.Toolkit.Primitives.InputBase>(dobj, "GainUD");
+                    DependencyObject container = EQList.ItemContainerGenerator.ContainerFromIndex((int)eqData.No);
+                    var gainBox = ControlUtil.FindChild<Xceed.Wpf.Toolkit.Primitives.InputBase>(container, "GainUD");
 
-                    gui?.Focus();
+                    gainBox?.Focus();
                 }
                 else
                 {
-                    FilterData ifd = tb.Tag as FilterData;
-                    if (ifd != null)
+                    FilterData filter = tb.Tag as FilterData;
+                    if (filter != null)
                     {
-                        ifd.Channel.SetActiveEQ(null);
+                        filter.Channel.SetActiveEQ(null);
                         SetActiveEQPoint(tb);
                     }
                 }
@@ -2634,7 +2633,7 @@ namespace ACME.UIBase
                         // Gain is stored in tenths, so the offset from the vertical centre in dB
                         // is scaled by 10. One ratioY step above yCenter gives 10; one step below
                         // gives -10.
-                        var intg = (int)(10 * ((graphic.yCenter - dblY) / graphic.ratioY));
+                        var gain = (int)(10 * ((graphic.yCenter - dblY) / graphic.ratioY));
 
                         // With frequency frozen, only the gain follows the vertical drag and the
                         // horizontal motion is ignored.
@@ -2645,30 +2644,30 @@ namespace ACME.UIBase
                             // the first calculation frequency, and each further ratioX pixels to
                             // the right multiplies it by e. The result is rounded and then
                             // truncated to whole hertz.
-                            UInt32 targetFreq = (UInt32)Math.Round(Math.Pow(Math.E, dblX / graphic.ratioX + Math.Log((Double)graphic.CalculateFreqPoint[0])), 1);
-                            eq.BatchSet(eq.QValue, targetFreq, intg);
+                            UInt32 targetFreq = (UInt32)Math.Round(Math.Pow(Math.E, dblX / graphic.ratioX + Math.Log(graphic.CalculateFreqPoint[0])), 1);
+                            eq.BatchSet(eq.QValue, targetFreq, gain);
                         }
                         else
-                            eq.Gain = intg;
+                            eq.Gain = gain;
 
-                        ShowMouseValue(eq.Frequency, intg);
+                        ShowMouseValue(eq.Frequency, gain);
                     }
                     else
                     {
-                        var iflt = ActivePoint.Tag as FilterData;
-                        if (iflt != null)
+                        var filter = ActivePoint.Tag as FilterData;
+                        if (filter != null)
                         {
-                            UInt32 targetFreq = (UInt32)Math.Round(Math.Pow(Math.E, dblX / graphic.ratioX + Math.Log((Double)graphic.CalculateFreqPoint[0])), 1);
-                            iflt.Frequency = targetFreq;
+                            UInt32 targetFreq = (UInt32)Math.Round(Math.Pow(Math.E, dblX / graphic.ratioX + Math.Log(graphic.CalculateFreqPoint[0])), 1);
+                            filter.Frequency = targetFreq;
                         }
                     }
                 }
                 else if (ActiveHandle?.IsDragging ?? false)
                 {
-                    EQTextBlock ept = ActiveHandle.ParentPoint;
+                    EQTextBlock parentPoint = ActiveHandle.ParentPoint;
                     // The handle distance is measured from the centre of the parent point, 10
                     // pixels beyond it, on whichever side the handle sits.
-                    Double correct = Canvas.GetLeft(ept) + PointRadiu;
+                    Double correct = Canvas.GetLeft(parentPoint) + PointRadiu;
                     Double xa = 0;
                     if (ActiveHandle.HandleSide == HorizontalAlignment.Left)
                     {
@@ -2691,9 +2690,9 @@ namespace ACME.UIBase
             {
                 ShowHideMouseValue();
 
-                var intg = (int)(10 * ((graphic.yCenter - dblY) / graphic.ratioY));
-                UInt32 targetFreq = (UInt32)Math.Round(Math.Pow(Math.E, dblX / graphic.ratioX + Math.Log((Double)graphic.CalculateFreqPoint[0])), 1);
-                ShowMouseValue(targetFreq, intg);
+                var gain = (int)(10 * ((graphic.yCenter - dblY) / graphic.ratioY));
+                UInt32 targetFreq = (UInt32)Math.Round(Math.Pow(Math.E, dblX / graphic.ratioX + Math.Log(graphic.CalculateFreqPoint[0])), 1);
+                ShowMouseValue(targetFreq, gain);
             }
         }
 
@@ -2717,22 +2716,22 @@ namespace ACME.UIBase
                 EQData eq = ActivePoint.Tag as EQData;
                 if (eq != null)
                 {
-                    int dblQ = (int)eq.QValue;
+                    int q = (int)eq.QValue;
 
                     if (e.Delta > 0)
-                        dblQ += 20;
+                        q += 20;
                     else
-                        dblQ -= 20;
+                        q -= 20;
 
                     // Each wheel notch moves Q by 20 regardless of the delta size, and the result
                     // is kept within 0..1200. For example, Q 1190 plus one notch becomes 1200, not
                     // 1210.
-                    if (dblQ < 0)
-                        dblQ = 0;
-                    else if (dblQ > 1200)
-                        dblQ = 1200;
+                    if (q < 0)
+                        q = 0;
+                    else if (q > 1200)
+                        q = 1200;
 
-                    eq.QValue = (UInt32)dblQ;
+                    eq.QValue = (UInt32)q;
                 }
             }
         }
@@ -2748,12 +2747,12 @@ namespace ACME.UIBase
             base.OnSourceInitialized(e);
 
             // 获取窗体句柄
-            HwndSource HwndSource = HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle);
-            if (HwndSource != null)
+            HwndSource hwndSource = HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle);
+            if (hwndSource != null)
             {
-                this.windowHandle = HwndSource.Handle;
+                this.windowHandle = hwndSource.Handle;
                 // 添加处理程序
-                HwndSource.AddHook(this.HwndHandler);
+                hwndSource.AddHook(this.HwndHandler);
 
                 UsbNotification.RegisterUsbDeviceNotification(this.windowHandle);
 
@@ -2810,14 +2809,14 @@ namespace ACME.UIBase
 
         private void Usb_DeviceRemoved(IntPtr lp)
         {
-            var ss = UsbNotification.GetDevDesc(lp);
-            context.DeviceRemoved(ss);
+            var tag = UsbNotification.GetDevDesc(lp);
+            context.DeviceRemoved(tag);
         }
 
         private void Usb_DeviceAdded(IntPtr lp)
         {
-            var ss = UsbNotification.GetDevDesc(lp);
-            context.DeviceArrival(ss);
+            var tag = UsbNotification.GetDevDesc(lp);
+            context.DeviceArrival(tag);
         }
         #endregion
 
@@ -2944,7 +2943,7 @@ namespace ACME.UIBase
         private const UInt16 CMD_CUSTOM_OTG_VOL = 4127;
         private const UInt16 CMD_CUSTOM_SLAVE_VOL = 4128;
 
-        private void ProcessBroadcast(object d, EventArgs e)
+        private void ProcessBroadcast(object sender, EventArgs e)
         {
             if (Controller?.DeviceData?.DataDescription?.AllowTotalVolumnSetting == true && Controller?.Device?.ActualConnected == true)
             {
@@ -2960,95 +2959,94 @@ namespace ACME.UIBase
                         var hid = Controller?.Device as HIDDevice;
                         if (hid != null)
                         {
-                            var result = hid.BroadcastBuffer.TryDequeue(out buffer);
-                            if (result)
+                            if (hid.BroadcastBuffer.TryDequeue(out buffer))
                             {
                                 System.Console.WriteLine("~~~" + System.DateTime.Now.ToString("HH:mm:ss.fff") + " 广播: " + ByteArrayUtil.toHexString(buffer, 0, 16));
 
                                 // The command id is read from bytes 6-7 and the value from byte 8
                                 // of the broadcast frame.
                                 UInt16 cmd = BitConverter.ToUInt16(buffer, 6);
-                                var d2 = this.Controller.DeviceData;
+                                var d = this.Controller.DeviceData;
 
                                 switch (cmd)
                                 {
                                     case CMD_CUSTOM_TERM_SRC:
-                                        d2.LineInSource = (LineInSourceType)buffer[8];
-                                        foreach (ILineInSource li in d2.AllowLineInSources)
+                                        d.LineInSource = (LineInSourceType)buffer[8];
+                                        foreach (ILineInSource li in d.AllowLineInSources)
                                         {
                                             // Each source's IsCurrent is set only when it changes,
                                             // which avoids redundant change notifications.
-                                            if (li.IsCurrent && li.SrcType != d2.LineInSource)
+                                            if (li.IsCurrent && li.SrcType != d.LineInSource)
                                                 li.IsCurrent = false;
-                                            else if (!li.IsCurrent && li.SrcType == d2.LineInSource)
+                                            else if (!li.IsCurrent && li.SrcType == d.LineInSource)
                                                 li.IsCurrent = true;
                                         }
 
                                         break;
 
                                     case CMD_CUSTOM_AUX_SRC:
-                                        d2.AuxLineInSource = (LineInSourceType)buffer[8];
-                                        foreach (ILineInSource li in d2.AllowAuxLineInSources)
+                                        d.AuxLineInSource = (LineInSourceType)buffer[8];
+                                        foreach (ILineInSource li in d.AllowAuxLineInSources)
                                         {
-                                            if (li.IsCurrent && li.SrcType != d2.AuxLineInSource)
+                                            if (li.IsCurrent && li.SrcType != d.AuxLineInSource)
                                                 li.IsCurrent = false;
-                                            else if (!li.IsCurrent && li.SrcType == d2.AuxLineInSource)
+                                            else if (!li.IsCurrent && li.SrcType == d.AuxLineInSource)
                                                 li.IsCurrent = true;
                                         }
 
                                         break;
 
                                     case CMD_CUSTOM_TERM_VOL:
-                                        d2.TotalVolumn = buffer[8];
+                                        d.TotalVolumn = buffer[8];
                                         break;
 
                                     case CMD_CUSTOM_AUX_VOL:
-                                        d2.HighLineInVol = buffer[8];
-                                        var x1 = d2.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.Box0);
-                                        if (x1 != null)
-                                            x1.Vol = buffer[8];
+                                        d.HighLineInVol = buffer[8];
+                                        var box0Source = d.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.Box0);
+                                        if (box0Source != null)
+                                            box0Source.Vol = buffer[8];
                                         break;
 
                                     case CMD_CUSTOM_VIDIO_VOL:
-                                        d2.LowLineInVol = buffer[8];
-                                        var x2 = d2.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.Box1);
-                                        if (x2 != null)
-                                            x2.Vol = buffer[8];
+                                        d.LowLineInVol = buffer[8];
+                                        var box1Source = d.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.Box1);
+                                        if (box1Source != null)
+                                            box1Source.Vol = buffer[8];
                                         break;
 
                                     case CMD_CUSTOM_BT_VOL:
-                                        d2.BTLineInVol = buffer[8];
-                                        var x3 = d2.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.BT);
-                                        if (x3 != null)
-                                            x3.Vol = buffer[8];
+                                        d.BTLineInVol = buffer[8];
+                                        var btSource = d.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.BT);
+                                        if (btSource != null)
+                                            btSource.Vol = buffer[8];
                                         break;
 
                                     case CMD_CUSTOM_USB_VOL:
-                                        d2.USBLineInVol = buffer[8];
-                                        var x4 = d2.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.UsbAudio);
-                                        if (x4 != null)
-                                            x4.Vol = buffer[8];
+                                        d.USBLineInVol = buffer[8];
+                                        var usbSource = d.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.UsbAudio);
+                                        if (usbSource != null)
+                                            usbSource.Vol = buffer[8];
                                         break;
 
                                     case CMD_CUSTOM_OTG_VOL:
-                                        d2.OTGLineInVol = buffer[8];
-                                        var x5 = d2.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.OTG);
-                                        if (x5 != null)
-                                            x5.Vol = buffer[8];
+                                        d.OTGLineInVol = buffer[8];
+                                        var otgSource = d.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.OTG);
+                                        if (otgSource != null)
+                                            otgSource.Vol = buffer[8];
                                         break;
 
                                     case CMD_CUSTOM_COAX_VOL:
-                                        d2.SPDIFLineInVol = buffer[8];
-                                        var x6 = d2.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.SPDIF);
-                                        if (x6 != null)
-                                            x6.Vol = buffer[8];
+                                        d.SPDIFLineInVol = buffer[8];
+                                        var spdifSource = d.AllowLineInSources.FirstOrDefault(x => x.SrcType == LineInSourceType.SPDIF);
+                                        if (spdifSource != null)
+                                            spdifSource.Vol = buffer[8];
                                         break;
 
                                     case CMD_CUSTOM_SLAVE_VOL:
                                         break;
 
                                     case CMD_CUSTOM_SUBW_VOL:
-                                        d2.SuperBaseVol = buffer[8];
+                                        d.SuperBaseVol = buffer[8];
                                         break;
                                 }
                             }
@@ -3205,14 +3203,14 @@ namespace ACME.UIBase
         {
             if (StringUtil.IsNullOrEmpty(info))
             {
-                Object sd = this.TryFindResource("Message.Dealing");
-                if (sd != null)
-                    info = sd.ToString();
+                Object dealing = this.TryFindResource("Message.Dealing");
+                if (dealing != null)
+                    info = dealing.ToString();
             }
             String res = "";
-            Object sd2 = this.TryFindResource("Message.PleaseWait");
-            if (sd2 != null)
-                res = sd2.ToString();
+            Object pleaseWait = this.TryFindResource("Message.PleaseWait");
+            if (pleaseWait != null)
+                res = pleaseWait.ToString();
             if (isShowOrHide)
             {
                 WaitingDialogView.Text = info + ", " + res;
@@ -3237,35 +3235,35 @@ namespace ACME.UIBase
 
         protected virtual void InoutListViewSource_Filter(Object sender, FilterEventArgs e)
         {
-            var td1 = e.Item as IInputChannelData;
-            if (td1 != null)
-                e.Accepted = td1.Used;
+            var inputChannel = e.Item as IInputChannelData;
+            if (inputChannel != null)
+                e.Accepted = inputChannel.Used;
             else
             {
-                var td2 = e.Item as IGainSetting;
-                if (td2 != null)
+                var gain = e.Item as IGainSetting;
+                if (gain != null)
                 {
                     var d = this.Controller.DeviceData;
-                    e.Accepted = d.DataDescription.InputChannelDatas[(int)(td2.InputChannelNo.Value)].Used;
+                    e.Accepted = d.DataDescription.InputChannelDatas[(int)(gain.InputChannelNo.Value)].Used;
                 }
             }
         }
 
         protected virtual void OutputListGroup1_Filter(Object sender, FilterEventArgs e)
         {
-            if (e.Item is IOutputChannelData td1)
+            if (e.Item is IOutputChannelData channel)
             {
                 // The last two output channels form the second list group, and all others belong
                 // to the first.
-                e.Accepted = td1.OutputChannelNo < (this.Controller.DeviceData.OutCount - 2);
+                e.Accepted = channel.OutputChannelNo < (this.Controller.DeviceData.OutCount - 2);
             }
         }
 
         protected virtual void OutputListGroup2_Filter(Object sender, FilterEventArgs e)
         {
-            if (e.Item is IOutputChannelData td1)
+            if (e.Item is IOutputChannelData channel)
             {
-                e.Accepted = td1.OutputChannelNo >= (this.Controller.DeviceData.OutCount - 2);
+                e.Accepted = channel.OutputChannelNo >= (this.Controller.DeviceData.OutCount - 2);
             }
         }
         #endregion
@@ -3278,7 +3276,7 @@ namespace ACME.UIBase
         protected void OutputType_DropDownOpened(Object sender, EventArgs e)
         {
             ComboBox source = (ComboBox)sender;
-            OutputChannelData data = (OutputChannelData)((source as FrameworkElement)?.DataContext);
+            OutputChannelData data = (OutputChannelData)(source?.DataContext);
 
             if (data != null)
             {
