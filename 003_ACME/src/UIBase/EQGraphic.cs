@@ -157,8 +157,8 @@ namespace ACME.UIBase
         public Brush filterPointBrush;
         public RadialGradientBrush actiPointBrush;
 
-        private readonly double[] yValue = new double[510];
-		public double[] CalculateFreqPoint = new double[510];
+        private readonly double[] yValue = new double[Consts.CalcFreqPointCount];
+		public double[] CalculateFreqPoint = new double[Consts.CalcFreqPointCount];
 
         //横坐标轴
         readonly CordValue<int>[] VertFreqLines = {
@@ -305,7 +305,7 @@ namespace ACME.UIBase
         public double CanvasXReservedRight { get; set; } = 15;
         public double CanvasYReservedTop { get; set; } = 15;
         public double CanvasYReservedBottom { get; set; } = 15;
-        int eqCount = 31;
+        int eqCount = Consts.MAX_EQCount;
         public int EQCount
         {
             get { return eqCount; }
@@ -337,15 +337,15 @@ namespace ACME.UIBase
         bool drawQHandle = true;
         QHandle QHandleLeft = new QHandle { HandleSide = HorizontalAlignment.Left }, QHandleRight = new QHandle { HandleSide = HorizontalAlignment.Right };
 
-        public EQGraphic(Canvas cvs, int eqCount = 31, bool drawFilter = false, bool drawQHandle = true) {
+        public EQGraphic(Canvas cvs, int eqCount = Consts.MAX_EQCount, bool drawFilter = false, bool drawQHandle = true) {
             canvas = cvs;
             // The 510 sample frequencies are evenly spaced on a log scale from 20 Hz toward 20
             // kHz, one step being ln(1000) / 510, about 0.01354. Sample 255 is about 632 Hz. The
             // last sample stops one step short of 20 kHz.
             double freqStep =
                 (Math.Log(VertFreqLines[VertFreqLines.Length - 1].value) - Math.Log(VertFreqLines[0].value)) /
-                510;
-            for (int i = 0; i < 510; i++)
+                Consts.CalcFreqPointCount;
+            for (int i = 0; i < Consts.CalcFreqPointCount; i++)
             {
                 CalculateFreqPoint[i] = 
                     (float) Math.Exp(Math.Log(VertFreqLines[0].value) + i * freqStep);
@@ -409,8 +409,7 @@ namespace ACME.UIBase
 		/// </summary>
 		Point[] CalcCurve(IOutputChannelData channel, bool calcThrough = false)
 		{
-		    int ch = (int) channel.OutputChannelNo;
-			for (int i = 0; i < 510; i++)
+			for (int i = 0; i < Consts.CalcFreqPointCount; i++)
 				yValue[i] = 0;
 			IFilterData hpf;
 			hpf = channel.Hpf;
@@ -425,7 +424,7 @@ namespace ACME.UIBase
 						// The order is the slope enum's numeric value plus one. The six-dB slope
 						// is handled separately in the Chebyshev and Bessel branches.
 						double N0 = (int)hpf.FilterSloper + 1;
-						for (int i = 0; i < 510; i++)
+						for (int i = 0; i < Consts.CalcFreqPointCount; i++)
 						{
 							double w = 2 * Math.PI * CalculateFreqPoint[i] / 48000;
 							double H0 = 1 / Math.Sqrt(1 + Math.Pow(w0 / w, 2 * N0));
@@ -435,7 +434,7 @@ namespace ACME.UIBase
 						break;
 					case FilterType.Chebyshev:
 						N0 = (int)hpf.FilterSloper + 1;
-						for (int i = 0; i < 510; i++)
+						for (int i = 0; i < Consts.CalcFreqPointCount; i++)
 						{
 							double w = 2 * Math.PI * CalculateFreqPoint[i] / 48000;
 							var H0 = 0d;
@@ -449,7 +448,7 @@ namespace ACME.UIBase
 						break;
 					case FilterType.Bessel:
 						N0 = (int)hpf.FilterSloper + 1;
-						for (int i = 0; i < 510; i++)
+						for (int i = 0; i < Consts.CalcFreqPointCount; i++)
 						{
 							double w = 2 * Math.PI * CalculateFreqPoint[i] / 48000;
 							var H0 = 0d;
@@ -472,7 +471,7 @@ namespace ACME.UIBase
 				switch (lpf.FilterType)
 				{
 					case FilterType.FIRLow:
-						for (int i = 0; i < 510; i++)
+						for (int i = 0; i < Consts.CalcFreqPointCount; i++)
 						{
 							double w = 2 * Math.PI * CalculateFreqPoint[i] / 48000;
 							var temp = 1 / Math.Sqrt(1 + Math.Pow(w / wc, 2 * Nc));
@@ -481,7 +480,7 @@ namespace ACME.UIBase
 						}
 						break;
 					case FilterType.ChebyshevLow:
-						for (int i = 0; i < 510; i++)
+						for (int i = 0; i < Consts.CalcFreqPointCount; i++)
 						{
 							double w = 2 * Math.PI * CalculateFreqPoint[i] / 48000;
 							var temp = 0d;
@@ -494,7 +493,7 @@ namespace ACME.UIBase
 						}
 						break;
 					case FilterType.BesselLow:
-						for (int i = 0; i < 510; i++)
+						for (int i = 0; i < Consts.CalcFreqPointCount; i++)
 						{
 							double w = 2 * Math.PI * CalculateFreqPoint[i] / 48000;
 							var temp = 0d;
@@ -521,12 +520,12 @@ namespace ACME.UIBase
                     // 10^(dB/20). At 0 dB, k = 1 and __1 = 0, so that band adds 0 dB at every
                     // frequency.
                     double k = Math.Pow(10, GainValueToDB.FromEQDB(eq.Gain) / 40);
-                    double kPow = kPow = k * k;
+                    double kPow = k * k;
                     double omega_c_zeroPow = omega_c_zero * omega_c_zero;
                     double omega_c_zeroPow3 = Math.Pow(omega_c_zero, 3);
                     double qPow = q * q;
                     double __1 = (kPow - 1) / (k * q);
-                    for (int i = 0; i < 510; i++) {
+                    for (int i = 0; i < Consts.CalcFreqPointCount; i++) {
                         double calcOmega = omega * CalculateFreqPoint[i];
                         double calcOmegaPow = calcOmega * calcOmega;
                         double threeLeftValue = (omega_c_zeroPow - calcOmegaPow) * (omega_c_zeroPow - calcOmegaPow);
@@ -540,13 +539,13 @@ namespace ACME.UIBase
                     }
                 }
             }
-			var returnPoint = new Point[510];
-			for (int i = 0; i < 510; i++)
+			var returnPoint = new Point[Consts.CalcFreqPointCount];
+			for (int i = 0; i < Consts.CalcFreqPointCount; i++)
 			{
 				// X steps linearly with the sample index while the frequencies are log-spaced,
 				// which keeps the curve aligned with the log axis used by ratioX.
 				returnPoint[i] =
-					new Point((float)(i * CanvasAreaWidth / 510) + CanvasXReservedLeft,
+					new Point((float)(i * CanvasAreaWidth / Consts.CalcFreqPointCount) + CanvasXReservedLeft,
 					          yCenter - (float)yValue[i] * ratioY + CanvasYReservedTop);
 			}
 			return returnPoint;
@@ -576,7 +575,6 @@ namespace ACME.UIBase
                     MovePoints();
                     // The current curve sits at z-index 4, above aux curves at 1.
                     Panel.SetZIndex(mainPath,4);
-                    PathGeometry polygon = new PathGeometry {Figures = new PathFigureCollection((mainPath.Data as PathGeometry).Figures)};
                     var figure = (mainPath.Data as PathGeometry).Figures[0];
                     // These closing segments are not stroked (isStroked = false). They only run
                     // the figure back along the 0 dB line, so the 20 % fill shades the area
@@ -614,10 +612,10 @@ namespace ACME.UIBase
                 }
                 if (redrawAll)
 		        {
-                    foreach (var noc in auxChannel)
+                    foreach (var aux in auxChannel)
 		            {
-		                if (noc == CurrentChannel) continue;
-                        DrawOne(noc);
+		                if (aux == CurrentChannel) continue;
+                        DrawOne(aux);
 		            }
 		        }
             }
@@ -732,15 +730,15 @@ namespace ACME.UIBase
             bool someEQPointHasMove = false;
             EQData dataOne = null;
             // If several markers are active, the last one in the list keeps the Q handles.
-            foreach (EQTextBlock i in DrawPoints)
+            foreach (EQTextBlock point in DrawPoints)
 			{
-                MovePoint(i);
+                MovePoint(point);
 
-                var data = i.Tag as EQData;
+                var data = point.Tag as EQData;
                 if (data != null) {
-                    if (i.IsActive) {
+                    if (point.IsActive) {
                         someEQPointHasMove = true;
-                        ConnectQHandle(i);
+                        ConnectQHandle(point);
                         dataOne = data;
                     }
                 }
@@ -758,11 +756,11 @@ namespace ACME.UIBase
             }
 		}
 
-		void MovePoint(EQTextBlock obj)
+		void MovePoint(EQTextBlock point)
 		{
 			double db = 0.0;
 			double freq = 0.0;
-		    EQData eq = obj.Tag as EQData;
+		    EQData eq = point.Tag as EQData;
 		    // When the tag is neither an EQData nor a FilterData, freq stays 0, and Math.Log(0)
 		    // gives negative infinity for x.
 		    if (eq != null) {
@@ -770,7 +768,7 @@ namespace ACME.UIBase
                 db = GainValueToDB.FromEQDB(eq.Gain);
 		    }
 		    else {
-                FilterData filter = obj.Tag as FilterData;
+                FilterData filter = point.Tag as FilterData;
                 if (filter != null) {
                     freq = filter.Frequency;
                     db = filter is HpfFilterData ? -6 : -10;
@@ -779,8 +777,8 @@ namespace ACME.UIBase
             double x = (Math.Log(freq) - Math.Log(VertFreqLines[0].value)) * ratioX + CanvasXReservedLeft;
 			double y = (upLimit - db) * ratioY + CanvasYReservedTop;
             // Offsetting by the radius centers the marker on its (frequency, gain) point.
-            Canvas.SetTop(obj, y - PointRadiu);
-            Canvas.SetLeft(obj, x - PointRadiu);
+            Canvas.SetTop(point, y - PointRadiu);
+            Canvas.SetLeft(point, x - PointRadiu);
 		}
 		void RemovePath(Path path) => canvas.Children.Remove(path);
 		void RemoveTextBlock(TextBlock tb) => canvas.Children.Remove(tb);
