@@ -40,7 +40,7 @@ namespace ACME.UIBase
             // Low-level input is offered only when at least one channel is already of class Low,
             // whether or not it is in use.
             Vm.AllowLow = d.InputChannelDatas.Any(x => x.InputTypeClass == InputTypeClass.Low);
-            Vm.AllowSwitch = d.IfSupport("user_set_aux").Support;
+            Vm.AllowSwitch = d.IfSupport(Compatible.UserSetAuxChannel).Support;
             Vm.InputFactors.Clear();
             InputTypesToText inputTypesToText = new InputTypesToText();
             Byte nGain = 0;
@@ -210,7 +210,7 @@ namespace ACME.UIBase
                     IDeviceData DeviceData = controller.DeviceData;
                     // The pair is taken by list position from FirstIndex, so the list must still
                     // follow the order built in InitShow.
-                    InputFactor[] grp = new InputFactor[2] { Vm.InputFactors[(int)which.FirstIndex], Vm.InputFactors[(int)which.FirstIndex + 1] };
+                    InputFactor[] grp = new InputFactor[2] { Vm.InputFactors[which.FirstIndex], Vm.InputFactors[which.FirstIndex + 1] };
                     List<ushort> msgInput = new List<ushort>();
                     List<ushort> msgRegType = new List<ushort>();
                     foreach (InputFactor fact in grp)
@@ -230,9 +230,9 @@ namespace ACME.UIBase
                             // channel number + 1. Channel 0 therefore writes 1, so 0 can mean
                             // empty.
                             msgInput.Add(0);
-                            msgRegType.Add((ushort)(4245 + (int)fact.HighInputType - 7));
+                            msgRegType.Add((ushort)(4245 + (int)fact.HighInputType - (int)InputType.HIGH_1));
                             msgInput.Add((ushort)(fact.InputChannelNo + 1));
-                            msgRegType.Add((ushort)(4261 + (int)fact.LowInputType - 25));
+                            msgRegType.Add((ushort)(4261 + (int)fact.LowInputType - (int)InputType.LOW_1));
                             // For a Low pair, the first channel feeds the even outputs at gain 2000
                             // and the second feeds the odd outputs. Every other route of these
                             // inputs is set to 0.
@@ -249,9 +249,9 @@ namespace ACME.UIBase
                             ch.InputTypes.Add(fact.HighInputType);
                             ch.InputTypeClass = InputTypeClass.High;
                             msgInput.Add(0);
-                            msgRegType.Add((ushort)(4261 + (int)fact.LowInputType - 25));
+                            msgRegType.Add((ushort)(4261 + (int)fact.LowInputType - (int)InputType.LOW_1));
                             msgInput.Add((ushort)(fact.InputChannelNo + 1));
-                            msgRegType.Add((ushort)(4245 + (int)fact.HighInputType - 7));
+                            msgRegType.Add((ushort)(4245 + (int)fact.HighInputType - (int)InputType.HIGH_1));
                             // Going back to High restores the one-to-one route: input n feeds
                             // output n at 2000, and every other output gets 0.
                             DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == fact.InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 2000 : 0));
@@ -391,15 +391,13 @@ namespace ACME.UIBase
                     inputChanged = false;
                     if (!adev.Dummy)
                     {
-                        Type inputTypeType = typeof(InputType);
-
                         // One byte is produced for each InputType from DSP_0 up to LOW_16,
                         // skipping the values after HIGH_16 and before LOW_DSP_0. Each byte is the
                         // owning channel + 1, or 0 when no listed channel has that type.
-                        InputType firstLow = (InputType)Enum.Parse(inputTypeType, string.Format("{0}_{1}", "LOW", 16));
-                        InputType lastHigh = (InputType)Enum.Parse(inputTypeType, string.Format("{0}_{1}", "HIGH", 16));
+                        InputType lastLow = InputType.LOW_16;
+                        InputType lastHigh = InputType.HIGH_16;
 
-                        for (InputType it = InputType.DSP_0; it <= firstLow; it++)
+                        for (InputType it = InputType.DSP_0; it <= lastLow; it++)
                         {
                             if (it > lastHigh && it < InputType.LOW_DSP_0) continue;
                             InputFactor fact = Vm.InputFactors.FirstOrDefault(x => x.InputType == it);
@@ -469,7 +467,7 @@ namespace ACME.UIBase
                         {
                             for (uint i = 0; i < description.GainOutCount; i++)
                             {
-                                uint chn = (uint)Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo;
+                                uint chn = Vm.InputFactors[grp.FirstIndex].InputChannelNo;
                                 int idx = description.GetMixGainIndex(chn, i);
                                 controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((chn == i) ? 2000 : 0);
                                 idx = description.GetMixGainIndex(chn + 1, i);
@@ -481,7 +479,7 @@ namespace ACME.UIBase
                         {
                             for (uint i = 0; i < description.GainOutCount; i++)
                             {
-                                uint chn = (uint)Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo;
+                                uint chn = Vm.InputFactors[grp.FirstIndex].InputChannelNo;
                                 int idx = description.GetMixGainIndex(chn, i);
                                 controller.DeviceData.InoutChannelDatas[idx].Gain = (uint)((i % 2 == 0) ? 2000 : 0);
                                 idx = description.GetMixGainIndex(chn + 1, i);
@@ -551,15 +549,15 @@ namespace ACME.UIBase
                         IDeviceData DeviceData = controller.DeviceData;
                         foreach (var grp in Vm.AuxChannelSetting.Where(x => x.OrigChecked && !x.Checked))
                         {
-                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 2000 : 0));
-                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo + 1).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 2000 : 0));
+                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[grp.FirstIndex].InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 2000 : 0));
+                            DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[grp.FirstIndex].InputChannelNo + 1).ToList().ForEach(it => it.Gain = (uint)((it.InputChannelNo == it.OutputChannelNo) ? 2000 : 0));
                         }
                         foreach (var grp in Vm.AuxChannelSetting.Where(x => !x.OrigChecked && x.Checked))
                         {
                             for (uint i = 0; i < description.GainOutCount; i++)
                             {
-                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 0) ? 2000 : 0));
-                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[(int)grp.FirstIndex].InputChannelNo + 1).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 1) ? 2000 : 0));
+                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[grp.FirstIndex].InputChannelNo).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 0) ? 2000 : 0));
+                                DeviceData.InoutChannelDatas.Where(x => x.InputChannelNo == Vm.InputFactors[grp.FirstIndex].InputChannelNo + 1).ToList().ForEach(it => it.Gain = (uint)((it.OutputChannelNo % 2 == 1) ? 2000 : 0));
                             }
                         }
                         win.ReConstructBinding();
@@ -617,8 +615,7 @@ namespace ACME.UIBase
                 // failed above.
                 if (Vm.AllowSwitch && Vm.InputSourceHasChanged)
                 {
-                    uint s = (uint)controller.DeviceData.CurrentScenario;
-                    controller.SaveToScenario(s, false);
+                    controller.SaveToScenario(controller.DeviceData.CurrentScenario, false);
                 }
 
             }
