@@ -22,15 +22,15 @@ namespace ACME
             // TryFindResource searches this window, then the owner chain, then the application
             // resources. A missing key returns null instead of throwing, so plain sentences can be
             // passed straight in.
-            object obj = this.TryFindResource(title);
-            if (obj != null)
+            object resource = this.TryFindResource(title);
+            if (resource != null)
             {
-                title = obj.ToString();
+                title = resource.ToString();
             }
-            obj = this.TryFindResource(text);
-            if (obj != null)
+            resource = this.TryFindResource(text);
+            if (resource != null)
             {
-                text = obj.ToString();
+                text = resource.ToString();
             }
 
             this.Title = title;

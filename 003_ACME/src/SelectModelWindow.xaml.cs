@@ -20,10 +20,10 @@ namespace ACME
         {
             InitializeComponent();
 
-            slt.SetInit(init);
+            modelSelect.SetInit(init);
 
             // One selection sets the result and closes the dialog, so ShowDialog returns true.
-            slt.OnSelected = (s) =>
+            modelSelect.OnSelected = (s) =>
             {
                 ModelSelected = s;
                 this.DialogResult = true;

@@ -41,8 +41,6 @@ namespace ACME.UIBase
         {
             if (this.controller != null)
             {
-                var ad = this.controller.DeviceData.DataDescription as IAudioAttribute;
-
                 foreach ( var channel in this.controller.DeviceData.OutputChannelDatas)
                 {
                     // Indexes DelayOfChannel by channel number, so the view model must hold an

@@ -57,7 +57,7 @@ namespace ACME.UIBase
                 return null;
             // Scales the tension so that 0.5 gives 0.175, and tangents grow linearly with it. For
             // example, tension 1.0 gives 0.35.
-            double ddd = (tension / 0.5) * 0.175;
+            double tangentScale = (tension / 0.5) * 0.175;
             List<Point> ps = new List<Point>();
             ps.Add(points[0]);
             for (int i = 0; i < points.Length - 1; i++)
@@ -71,22 +71,18 @@ namespace ACME.UIBase
                 Point p3 = points[Math.Min(i + 2, points.Length - 1)];
                 double dl = p2.X - p0.X;
                 double dh = p2.Y - p0.Y;
-                Point c1 = points[i];
-                Point c2 = p2;
-                dl = p2.X - p0.X;
-                dh = p2.Y - p0.Y;
                 // The first control point moves from p1 along the chord p0 to p2. The second moves
                 // back from p2 along the chord p1 to p3, so adjacent segments share a tangent
                 // direction and the joins stay smooth.
-                Point pc1 = new Point(p1.X + ddd * dl, p1.Y + ddd * dh);
+                Point pc1 = new Point(p1.X + tangentScale * dl, p1.Y + tangentScale * dh);
                 dl = p3.X - p1.X;
                 dh = p3.Y - p1.Y;
-                Point pc2 = new Point(p2.X - ddd * dl, p2.Y - ddd * dh);
+                Point pc2 = new Point(p2.X - tangentScale * dl, p2.Y - tangentScale * dh);
                 // Each segment appends exactly three points, c1, c2 and end, which is the layout
                 // MakeBezierPath expects after the start point.
                 ps.Add(pc1);
                 ps.Add(pc2);
-                ps.Add(c2);
+                ps.Add(p2);
             }
             return ps.ToArray();
         }
@@ -98,7 +94,7 @@ namespace ACME.UIBase
             if (points.Length < 2)
                 return null;
             Point[] pnts = MakeCurvePoints(points, tension);
-            return MakeBezierPath(pnts.ToArray());
+            return MakeBezierPath(pnts);
         }
     }
 }

@@ -33,8 +33,7 @@ namespace ACME.UIBase
         /// </summary>
         public static DependencyProperty CreateFontSizeAdjustProperty(DependencyProperty boundProperty, Type ownerClass)
         {
-            DependencyProperty FontSizeAdjustProperty =
-                DependencyProperty.RegisterAttached(
+            return DependencyProperty.RegisterAttached(
                 "FontSizeInit",
                 typeof(object),
                 ownerClass,
@@ -65,7 +64,6 @@ namespace ACME.UIBase
                         tb.FontSize = size;
                     }
                 }));
-            return FontSizeAdjustProperty;
         }
 
         private static double MeasureTextWidth(string text, double fontSize, string fontFamily)
@@ -74,7 +72,7 @@ namespace ACME.UIBase
                 text,
                 CultureInfo.InvariantCulture,
                 FlowDirection.LeftToRight,
-                new Typeface(fontFamily.ToString()),
+                new Typeface(fontFamily),
                 fontSize,
                 Brushes.Black); // Brush doesn't matter for measurement
 

@@ -27,10 +27,10 @@ namespace ACME.UIBase
                 targetType == typeof(double?) ||
                 targetType == typeof(string))
             {
-                string Param1 = value == null ? null : value.ToString();
+                string text = value == null ? null : value.ToString();
 
                 int code = 0;
-                if (!int.TryParse(Param1, out code))
+                if (!int.TryParse(text, out code))
                     return null;
 
                 // Example: with TotalVolumnMax 10, code 1500 gives (1500-2000)/10 + 10 = -40 dB;
@@ -57,10 +57,10 @@ namespace ACME.UIBase
             if (res != null)
                 int.TryParse(res.ToString(), out total);
 
-            string Param1 = value == null ? null : value.ToString();
+            string text = value == null ? null : value.ToString();
 
             float dd = 0;
-            if (!float.TryParse(Param1, out dd))
+            if (!float.TryParse(text, out dd))
                 return null;
 
             dd -= total;
@@ -69,8 +69,7 @@ namespace ACME.UIBase
             if (dd < -60 - total) dd = -60 - total;
             else if (dd > 0) dd = 0;
 
-            uint code = (uint)Math.Round(10 * dd + 2000);
-            return code;
+            return (uint)Math.Round(10 * dd + 2000);
         }
     }
 
@@ -97,10 +96,10 @@ namespace ACME.UIBase
                 targetType == typeof(double?) ||
                 targetType == typeof(string))
             {
-                string Param1 = value == null ? null : value.ToString();
+                string text = value == null ? null : value.ToString();
 
                 int code = 0;
-                if (!int.TryParse(Param1, out code))
+                if (!int.TryParse(text, out code))
                     return null;
 
                 if (code < 0) code = 0;
@@ -123,10 +122,10 @@ namespace ACME.UIBase
             if (res != null)
                 int.TryParse(res.ToString(), out max);
 
-            string Param1 = value == null ? null : value.ToString();
+            string text = value == null ? null : value.ToString();
 
             float dd = 0;
-            if (!float.TryParse(Param1, out dd))
+            if (!float.TryParse(text, out dd))
                 return null;
 
             if (dd < -60) dd = -60;
@@ -134,9 +133,7 @@ namespace ACME.UIBase
 
 
             // Example: -6.5 dB gives 10*(-6.5)+2000 = 1935.
-            uint code = (uint)Math.Round(10 * dd + 2000);
-
-            return code;
+            return (uint)Math.Round(10 * dd + 2000);
         }
     }
 
@@ -156,10 +153,10 @@ namespace ACME.UIBase
                 targetType == typeof( double? ) ||
                 targetType == typeof( string ) )
             {
-                string Param1 = value == null ? null : value.ToString();
+                string text = value == null ? null : value.ToString();
 
                 int code = 0;
-                if ( !int.TryParse( Param1, out code ) )
+                if ( !int.TryParse( text, out code ) )
                     return null;
 
                 if ( code < 0 ) code = 0;
@@ -176,10 +173,10 @@ namespace ACME.UIBase
 
         public object ConvertBack( object value, Type targetType, object parameter, System.Globalization.CultureInfo culture )
         {
-            string Param1 = value == null ? null : value.ToString();
+            string text = value == null ? null : value.ToString();
 
             float dd = 0;
-            if ( !float.TryParse( Param1, out dd ) )
+            if ( !float.TryParse( text, out dd ) )
                 return null;
 
             // The 5 dB offset is removed before clamping, so entry is limited to -60..+5 dB.
@@ -187,9 +184,7 @@ namespace ACME.UIBase
             if ( dd < -65 ) dd = -65;
             else if ( dd > 0 ) dd = 0;
 
-            uint code = ( uint ) Math.Round( 10 * dd + 2000 );
-
-            return code;
+            return ( uint ) Math.Round( 10 * dd + 2000 );
         }
     }
 
@@ -212,10 +207,10 @@ namespace ACME.UIBase
                 targetType == typeof(double?) ||
                 targetType == typeof(string))
             {
-                string Param1 = value == null ? null : value.ToString();
+                string text = value == null ? null : value.ToString();
 
                 int code = 0;
-                if (!int.TryParse(Param1, out code))
+                if (!int.TryParse(text, out code))
                     return null;
 
                 if ( code < 0 ) code = 0;
@@ -253,10 +248,10 @@ namespace ACME.UIBase
             if (typeof(uint) != targetType)
                 return null;
 
-            string Param1 = value == null ? null : value.ToString();
+            string text = value == null ? null : value.ToString();
 
             float dd = 0;
-            if (!float.TryParse(Param1, out dd))
+            if (!float.TryParse(text, out dd))
                 return null;
 
             uint code = 0;
@@ -299,11 +294,11 @@ namespace ACME.UIBase
 
             if ( value[0] == null || value[1] == null ) return null;
 
-            bool igUnit = parameter != null && parameter.ToString().ToLower() == "true";
+            bool withUnit = parameter != null && parameter.ToString().ToLower() == "true";
 
-            string param1 = value[0].ToString();
+            string text = value[0].ToString();
             int code = 0;
-            if ( !int.TryParse( param1, out code ) )
+            if ( !int.TryParse( text, out code ) )
                 return null;
 
             string unit =  value[1].ToString();
@@ -322,19 +317,19 @@ namespace ACME.UIBase
                 case "ms":
                     dd = code / 48f;
                     if ( targetType == typeof( string ) )
-                        return igUnit ? string.Format( "{0:N3} ms", dd ) : string.Format( "{0:N3}", dd );
+                        return withUnit ? string.Format( "{0:N3} ms", dd ) : string.Format( "{0:N3}", dd );
                     else return dd;
                 case "cm":
                     // Example: code 480 gives 10 ms, 340 cm, or about 133.9 inch; an unknown unit
                     // gives null.
                     dd = code / 48f * 34f;
                     if ( targetType == typeof( string ) )
-                        return igUnit ? string.Format( "{0:N1} cm", dd ) : string.Format( "{0:N1}", dd );
+                        return withUnit ? string.Format( "{0:N1} cm", dd ) : string.Format( "{0:N1}", dd );
                     else return dd;
                 case "inch":
                     dd = code / 48f * 34f / 2.54;
                     if ( targetType == typeof( string ) )
-                        return igUnit ? string.Format( "{0:N1} inch", dd ) : string.Format( "{0:N1}", dd );
+                        return withUnit ? string.Format( "{0:N1} inch", dd ) : string.Format( "{0:N1}", dd );
                     else return dd;
                 default: return null;
                 }
@@ -400,10 +395,10 @@ namespace ACME.UIBase
                 targetType == typeof(double) ||
                 targetType == typeof(double?))
             {
-                string Param1 = value == null ? null : value.ToString();
+                string text = value == null ? null : value.ToString();
 
                 int code = 0;
-                if (!int.TryParse(Param1, out code))
+                if (!int.TryParse(text, out code))
                     return null;
 
                 if (code < -320) code = -320;
@@ -424,19 +419,17 @@ namespace ACME.UIBase
             if (typeof(int) != targetType)
                 return null;
 
-            string Param1 = value == null ? null : value.ToString();
+            string text = value == null ? null : value.ToString();
 
             float db = 0;
-            if (!float.TryParse(Param1, out db))
+            if (!float.TryParse(text, out db))
                 return null;
 
             if (db < -32) db = -32;
             else if (db > 12) db = 12;
 
 
-            int code = (int)Math.Round(10f * db);
-
-            return code;
+            return (int)Math.Round(10f * db);
         }
     }
 
@@ -451,10 +444,10 @@ namespace ACME.UIBase
                 targetType == typeof(double) ||
                 targetType == typeof(double?))
             {
-                string Param1 = value == null ? null : value.ToString();
+                string text = value == null ? null : value.ToString();
 
                 int code = 0;
-                if (!int.TryParse(Param1, out code))
+                if (!int.TryParse(text, out code))
                     return null;
 
                 // Q code is Q times 100, clamped to 0.27..15; example: 70 gives 0.70.
@@ -462,9 +455,7 @@ namespace ACME.UIBase
                 else if (code > 1500) code = 1500;
 
 
-                double dd = Math.Round(code / 100d, 2);
-
-                return dd;
+                return Math.Round(code / 100d, 2);
             }
             else return null;
         }
@@ -474,19 +465,17 @@ namespace ACME.UIBase
             if (typeof(uint) != targetType)
                 return null;
 
-            string Param1 = value == null ? null : value.ToString();
+            string text = value == null ? null : value.ToString();
 
             float dd = 0;
-            if (!float.TryParse(Param1, out dd))
+            if (!float.TryParse(text, out dd))
                 return null;
 
             if (dd < 0.27) dd = 0.27f;
             else if (dd > 15) dd = 15;
 
 
-            uint code = (uint)Math.Round((100 * dd));
-
-            return code;
+            return (uint)Math.Round((100 * dd));
         }
     }
 

@@ -70,8 +70,7 @@ namespace ACME.UIBase
         /// </summary>
         public static DependencyProperty CreateResourceKeyBindingProperty(DependencyProperty boundProperty, Type ownerClass)
         {
-            DependencyProperty ResourceKeyBindingProperty =
-                DependencyProperty.RegisterAttached(
+            return DependencyProperty.RegisterAttached(
                 boundProperty.Name + "ResourceKeyBinding",
                 typeof(object),
                 ownerClass,
@@ -118,7 +117,6 @@ namespace ACME.UIBase
                     {
                     }
                 }));
-            return ResourceKeyBindingProperty;
         }
     }
 }

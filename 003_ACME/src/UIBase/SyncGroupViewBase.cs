@@ -52,9 +52,9 @@ namespace ACME.UIBase
                     Vm.SetChToGroup(itm.ChNo, grp.Key);
                 // Main channels are copied only for groups that already exist in Vm after the
                 // channel assignments.
-                var gpr = Vm.Defines.FirstOrDefault(x => x.Key == grp.Key);
-                if(gpr!=null)
-                    gpr.MainChNo = grp.MainChNo;
+                var vmGroup = Vm.Defines.FirstOrDefault(x => x.Key == grp.Key);
+                if(vmGroup!=null)
+                    vmGroup.MainChNo = grp.MainChNo;
             }
             Vm.RelatePolicy = VmLocal.RelatePolicy;
             Vm.IncludeEQ = VmLocal.IncludeEQ;

@@ -410,8 +410,7 @@ namespace ACME.UIBase
                     {
                         using (var br = new BinaryReader(stream))
                         {
-                            var bs = br.ReadBytes((int)stream.Length);
-                            return bs;
+                            return br.ReadBytes((int)stream.Length);
                         }
                     }
                 }
@@ -433,8 +432,7 @@ namespace ACME.UIBase
                         {
                             using (var reader = new BinaryReader(fs))
                             {
-                                var bs = reader.ReadBytes((int)(fi.Length));
-                                return bs;
+                                return reader.ReadBytes((int)(fi.Length));
                             }
                         }
                     }
@@ -556,7 +554,7 @@ namespace ACME.UIBase
             {
 
                 bool eraseOK = false;
-                int[][] eraseRegions = new int[11][];
+                int[][] eraseRegions;
                 // The starting address depends on the channel layout. For .eq8 files it is
                 // overridden below.
                 int startAddress = LastBinMoreChannel.Value ? 0x62000 : 0x6C000;

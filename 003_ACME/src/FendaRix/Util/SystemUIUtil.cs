@@ -33,10 +33,9 @@ namespace FendaRix.Util
             // The screen DC must be released on every call, so nothing may return between GetDC
             // and ReleaseDC.
             IntPtr hdc = GetDC(IntPtr.Zero);  //使用GetDC函数获得屏幕设备环境句柄
-            int dpiy = GetDeviceCaps(hdc, DESKTOPVERTRES);  //获得纵向实际像素数
+            int verticalPixels = GetDeviceCaps(hdc, DESKTOPVERTRES);  //获得纵向实际像素数
             ReleaseDC(IntPtr.Zero, hdc);//释放设备环境句柄
-            float scaleRatio = (float)dpiy / (float)SystemParameters.PrimaryScreenHeight;
-            return scaleRatio;
+            return (float)verticalPixels / (float)SystemParameters.PrimaryScreenHeight;
         }
 
         public static Size GetScreenActualSize()
@@ -56,10 +55,10 @@ namespace FendaRix.Util
             {
                 return new Size(0, 0);
             }
-            var handel = source.Handle;
+            var handle = source.Handle;
             // Uses the monitor that holds the window, not the primary one; the working area leaves
             // out the taskbar and is in physical pixels.
-            var workingArea = Screen.FromHandle(handel).WorkingArea;
+            var workingArea = Screen.FromHandle(handle).WorkingArea;
             return new Size(workingArea.Width, workingArea.Height);
         }
     }
