@@ -10,7 +10,7 @@ using ACME.UIBase;
 namespace ACME
 {
 	/// <summary>
-	/// Interaction logic for Delay.xaml
+	/// Interaction logic for DelaySyncView.xaml
 	/// </summary>
 	public partial class DelaySyncView : DelaySync
 	{
