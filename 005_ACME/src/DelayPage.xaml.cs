@@ -272,7 +272,7 @@ namespace ACME
         {
             // This clears every output channel on the device, not just those on the visible tab,
             // by setting each one to the empty group name.
-            uint chCount = (uint)(this.Controller.DeviceData.DataDescription.GainOutCount);
+            uint chCount = this.Controller.DeviceData.DataDescription.GainOutCount;
 
             for (uint ch = 0; ch < chCount; ch++)
             {

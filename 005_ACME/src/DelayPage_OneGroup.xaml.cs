@@ -105,7 +105,6 @@ namespace ACME
             }
 
             CarChannelViewModel carChannelViewModel = new CarChannelViewModel((ctx.TopViewModel as MainViewModel).CurrentOVM);
-            var currentOVMVolume = (ctx.TopViewModel as MainViewModel).CurrentOVM;
             carChannelViewModel.Refresh(ctx.ActiveDeviceData);
 
             // The DataContext is cleared before being reassigned, so the view rebinds even when
@@ -191,7 +190,7 @@ namespace ACME
 
             if (target != null)
             {
-                var device = context.ActiveDeviceData as IDeviceData;
+                var device = context.ActiveDeviceData;
                 target.DelayLinkStatus.Active = true;
                 target.DelayLinkStatus.Affected = false;
                 foreach (var other in device.OutputChannelDatas.Where(x => x.OutputChannelNo != target.OutputChannelNo))
@@ -246,7 +245,7 @@ namespace ACME
 
                 if (target != null)
                 {
-                    var device = context.ActiveDeviceData as IDeviceData;
+                    var device = context.ActiveDeviceData;
                     target.DelayLinkStatus.Active = true;
                     target.DelayLinkStatus.Affected = false;
                     foreach (var other in device.OutputChannelDatas.Where(x => x.OutputChannelNo != target.OutputChannelNo))

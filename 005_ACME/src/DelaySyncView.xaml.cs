@@ -29,9 +29,8 @@ namespace ACME
             channelListLeft.ItemsSource = ctx.ActiveDeviceData.OutputChannelDatas.Where(ch => ch.OutputChannelNo % 2 == 0).ToList();
             channelListRight.ItemsSource = ctx.ActiveDeviceData.OutputChannelDatas.Where(ch => ch.OutputChannelNo % 2 == 1).ToList();
 
-            uint count = ctx.ActiveDeviceData.OutCount;
             Vm = ctx.TopViewModel as MainViewModel;
-            count = (uint)Vm.SyncDelayGroupVM.GroupCount;
+            uint count = (uint)Vm.SyncDelayGroupVM.GroupCount;
             if (count != Vm.DelayGroupList.Count)
             {
                 Vm.DelayGroupList.Clear();

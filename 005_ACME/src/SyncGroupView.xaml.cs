@@ -277,8 +277,7 @@ namespace ACME
             // rather than through the list.
             foreach (ListBox it in ControlUtil.FindChildren<ListBox>(Groups))
             {
-                object d = it.DataContext;
-                var sgd = d as OutputChannelSyncGroup;
+                var sgd = it.DataContext as OutputChannelSyncGroup;
                 if (sgd != null)
                 {
                     var find = sgd.Items.FirstOrDefault(item => item.ChNo == sgd.MainChNo);

@@ -54,8 +54,6 @@ namespace ElriFen
             // user may create in, so one instance runs per user session. The name is scoped by tag
             // and OEM ids, so builds for different OEMs do not collide.
             string runningFileName = $"Local\\{softwareInfo.TagString}_{softwareInfo.OEMHigh}_{softwareInfo.OEMLow[0].ToString("X2")}";
-            uint customId = ACME.Rex.BuildProperties.OEMCustomIdHigh;
-            uint customIdLow = ACME.Rex.BuildProperties.OEMCustomIdLow[0];
             logger.Info("runningFile name");
 
             Process current = Process.GetCurrentProcess();
@@ -608,7 +606,7 @@ namespace ElriFen
                 }
 
 
-                MainWindow = (((form as ACME.UIBase.MainWindowBase) as System.Windows.Window)!);
+                MainWindow = form as ACME.UIBase.MainWindowBase;
                 this.ShutdownMode = System.Windows.ShutdownMode.OnMainWindowClose;
 
                 
