@@ -1,6 +1,7 @@
 using ACME.Base;
 using ACME.Data;
 using ACME.Interface;
+using ACME.Language;
 using ACME.UIBase;
 using ACME.ViewModel;
 using NLog;
@@ -46,7 +47,7 @@ namespace ACME
             // InitShow calls, so bindings keep pointing at the same instance.
             if (DelayVM == null)
             {
-                DelayVM = this.FindResource("DelaySyncVM") as DelaySyncVM;
+                DelayVM = this.FindResource(Keywords.DelaySyncVM) as DelaySyncVM;
             }
             this.DataContext = DelayVM;
 
@@ -89,7 +90,7 @@ namespace ACME
                 DelayVM.DelayGroupList.Clear();
                 DelayVM.DelayGroupList.Add(new DelayGroupDisplay()
                 {
-                    DisplayText = "NONE"
+                    DisplayText = Keywords.Empty
                     , HighLightColor = Colors.Transparent
                 });
                 // Group labels start at 1, and each one needs a matching MarkColor1, MarkColor2
@@ -159,7 +160,7 @@ namespace ACME
                         // Choosing NONE, or choosing the group the channel is already in, sends an
                         // empty string. That takes the channel out of its group, so clicking the
                         // same group a second time works as a toggle.
-                        if (groupTextToSet.ToUpper() == "NONE")
+                        if (groupTextToSet.ToUpper() == Keywords.Empty)
                         {
                             groupTextToSet = "";
                         }

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using ACME.Interface;
+using ACME.Language;
 using ACME.ViewModel;
 using ACME.UIBase;
 
@@ -56,7 +57,7 @@ namespace ACME
                     if (channel != null)
                     {
                         string group = event_sender.Content.ToString();
-                        if (group.ToUpper() == "NONE")
+                        if (group.ToUpper() == Keywords.Empty)
                             group = "";
                         else   
                         if (group == (channel as ACME.Data.OutputChannelData)?.DelayLinkStatus.LinkingGroup)
