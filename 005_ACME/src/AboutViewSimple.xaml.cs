@@ -16,7 +16,7 @@ namespace ACME
         }
 
         int mClickCount = 0;
-        private void MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        private void Png_RightMouseClick(object sender, MouseButtonEventArgs e)
         {
             // The counter is never reset, so the third right-click on the image, and every one
             // after it, shows txtCust for the life of this window.

@@ -292,9 +292,9 @@ namespace ACME
                 // reset. A channel with no group affects no others.
                 selectedItem.DelayLinkStatus.Active = true;
                 selectedItem.DelayLinkStatus.Affected = false;
-                foreach (OutputChannelData item in from e1 in dev.OutputChannelDatas
-                                                   where e1.OutputChannelNo != selectedItem.OutputChannelNo
-                                                   select e1)
+                foreach (OutputChannelData item in from other in dev.OutputChannelDatas
+                                                   where other.OutputChannelNo != selectedItem.OutputChannelNo
+                                                   select other)
                 {
                     item.DelayLinkStatus.Active = false;
                     // An empty group name never counts as a match, so ungrouped channels are not
@@ -346,9 +346,9 @@ namespace ACME
                         IDeviceData dev = context.ActiveDeviceData;
                         selectedItem.DelayLinkStatus.Active = true;
                         selectedItem.DelayLinkStatus.Affected = false;
-                        foreach (OutputChannelData item in from e1 in dev.OutputChannelDatas
-                                                           where e1.OutputChannelNo != selectedItem.OutputChannelNo
-                                                           select e1)
+                        foreach (OutputChannelData item in from other in dev.OutputChannelDatas
+                                                           where other.OutputChannelNo != selectedItem.OutputChannelNo
+                                                           select other)
                         {
                             item.DelayLinkStatus.Active = false;
                             if (!selectedItem.DelayLinkStatus.LinkingGroup.IsNullOrEmpty() &&

@@ -45,18 +45,18 @@ namespace ACME
 		
 		private void Button_Click(object sender, RoutedEventArgs e)
 		{
-            Button event_sender = sender as Button;
-            if (event_sender != null)
+            Button button = sender as Button;
+            if (button != null)
             {
-                ListBoxItem o = UIBase.ControlUtil.FindParent<ListBoxItem>(event_sender);
-                if (o != null)
-                    o = UIBase.ControlUtil.FindParent<ListBoxItem>(o);
-                if (o != null)
+                ListBoxItem item = UIBase.ControlUtil.FindParent<ListBoxItem>(button);
+                if (item != null)
+                    item = UIBase.ControlUtil.FindParent<ListBoxItem>(item);
+                if (item != null)
                 {
-                    IOutputChannelData channel = o.DataContext as IOutputChannelData;
+                    IOutputChannelData channel = item.DataContext as IOutputChannelData;
                     if (channel != null)
                     {
-                        string group = event_sender.Content.ToString();
+                        string group = button.Content.ToString();
                         if (group.ToUpper() == Keywords.Empty)
                             group = "";
                         else   

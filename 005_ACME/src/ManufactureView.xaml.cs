@@ -156,21 +156,21 @@ namespace ACME
         private void btnSaveToDefaultScene_Click(object sender, RoutedEventArgs e)
         {
             // Scenario 7 is the default scene, the same index the restore loop saves last.
-            var err1 = controller.SaveToDefaultScenario(7);
-            if ( err1.Reason == FailReason.NONE )
+            var err = controller.SaveToDefaultScenario(7);
+            if ( err.Reason == FailReason.NONE )
             {
                 this.ShowLog ( new OnInfoArg ( "MSG_238", LogInfoLevel.INFO, new object[ 0 ] ) );
             }
             else
-            if ( err1.Reason == FailReason.DISCONNECT)
+            if ( err.Reason == FailReason.DISCONNECT)
             {
                 string msg = "MSG_239";
-                this.ShowLog(new OnErrorArg(msg, err1.ErrorCode));
+                this.ShowLog(new OnErrorArg(msg, err.ErrorCode));
             }
             else
             {
                 string msg = "WRITESETTING_ERR";
-                this.ShowLog ( new OnErrorArg ( msg, err1.ErrorCode ) );
+                this.ShowLog ( new OnErrorArg ( msg, err.ErrorCode ) );
             }
         }
 
@@ -300,12 +300,12 @@ namespace ACME
                                     // Scene pages are read from 0x3000 through 0x9000, one 0x1000
                                     // step per i. Each read returns 3212 units, written straight
                                     // after the header.
-                                    var reply3 = m1452sdk.BatchReadCommand ( _device, ( ushort ) ( 0x00001000 * ( i+3 ) ), 3212, true );
-                                    bw.Write ( reply3 );
+                                    var sceneReply = m1452sdk.BatchReadCommand ( _device, ( ushort ) ( 0x00001000 * ( i+3 ) ), 3212, true );
+                                    bw.Write ( sceneReply );
                                 }
 
-                                var temp1 = FindResource ( "WRITESETTING_OK" ).ToString();
-                                this.ShowLog ( new OnInfoArg ( temp1 + "," + dialog.FileName, LogInfoLevel.INFO, new object[ 0 ] ) );
+                                var msgStr = FindResource ( "WRITESETTING_OK" ).ToString();
+                                this.ShowLog ( new OnInfoArg ( msgStr + "," + dialog.FileName, LogInfoLevel.INFO, new object[ 0 ] ) );
                             }
                             catch ( Exception ex )
                             {
@@ -466,8 +466,8 @@ namespace ACME
                         // clear acm
                         m_device.ReadData ( false, 100, 64 );
 
-                        var temp1 = FindResource ( "DOWNLOADFW_OK" ).ToString();
-                        ShowLog ( new OnInfoArg ( temp1, LogInfoLevel.INFO ) );
+                        var msgStr = FindResource ( "DOWNLOADFW_OK" ).ToString();
+                        ShowLog ( new OnInfoArg ( msgStr, LogInfoLevel.INFO ) );
                     }
                     catch(Exception exp )
                     {
@@ -537,8 +537,8 @@ namespace ACME
                             // reported as an error even though the fields are already filled.
                             Vm.Remark = br.ReadString();
 
-                            var temp1 = FindResource("DOWNLOADFW_OK").ToString();
-                            ShowLog(new OnInfoArg(temp1, LogInfoLevel.INFO, new object[0]));
+                            var msgStr = FindResource("DOWNLOADFW_OK").ToString();
+                            ShowLog(new OnInfoArg(msgStr, LogInfoLevel.INFO, new object[0]));
                         }
                         catch ( Exception exp )
                         {

@@ -51,17 +51,17 @@ namespace ACME
                     this.currOut = param.OutputChannelNo;
                 }
 
-                foreach (var obj in this.InoutGainsCollection)
+                foreach (var gain in this.InoutGainsCollection)
                 {
                     // Lights the whole row and column through the hovered cell, e.g. hovering in
                     // 2/out 3 lights every cell with input 2 or output 3.
-                    if (this.currIn == obj.InputChannelNo || this.currOut == obj.OutputChannelNo)
+                    if (this.currIn == gain.InputChannelNo || this.currOut == gain.OutputChannelNo)
                     {
-                        obj.HighLight = true;
+                        gain.HighLight = true;
                     }
                     else
                     {
-                        obj.HighLight = false;
+                        gain.HighLight = false;
                     }
                 }
                 foreach (var lb in this.InputLabelCollection)
@@ -82,17 +82,17 @@ namespace ACME
         /// </summary>
         private void MouseLeave_Settings(object sender, MouseEventArgs e)
         {
-            foreach (var obj in this.InoutGainsCollection)
+            foreach (var gain in this.InoutGainsCollection)
             {
-                obj.HighLight = false;
+                gain.HighLight = false;
             }
-            foreach (var obj in this.InputLabelCollection)
+            foreach (var label in this.InputLabelCollection)
             {
-                obj.HighLight = false;
+                label.HighLight = false;
             }
-            foreach (var obj in this.OutputLabelCollection)
+            foreach (var label in this.OutputLabelCollection)
             {
-                obj.HighLight = false;
+                label.HighLight = false;
             }
         }
 

@@ -177,7 +177,7 @@ namespace ACME
         {
             // Clears every group first. Pairing then works only on the unassigned channels.
             VmLocal.ClearDefine();
-            Side side0 = (sender == L2R ? Side.LEFT : (sender == R2L ? Side.RIGHT : Side.NONE));
+            Side leadSide = (sender == L2R ? Side.LEFT : (sender == R2L ? Side.RIGHT : Side.NONE));
             IDeviceData dd = context.ActiveDeviceData;
             MainViewModel mvm = (context.TopViewModel as MainViewModel);
             Dictionary<string, List<uint>> grs = new Dictionary<string, List<uint>>();
@@ -241,14 +241,14 @@ namespace ACME
                             smgr.Items.Add(defGp);
                             defGp.BelongGroup = smgr.Key;
                             // The lead is chosen only while none is set and RelatePolicy is off.
-                            // Under the type policy, a group with no channel on side0 ends with no
+                            // Under the type policy, a group with no channel on leadSide ends with no
                             // lead.
                             if (smgr.MainChNo == null && !VmLocal.RelatePolicy)
                             {
                                 if (mvm.SyncPairGroupVM.UseOutputTypeMatchPolicy)
                                 {
                                     IOutputChannelData ocd = dd.OutputChannelDatas[(int)no];
-                                    if (mvm.CurrentOVM.outputTypeDefines[ocd.OutputType].Side == side0)
+                                    if (mvm.CurrentOVM.outputTypeDefines[ocd.OutputType].Side == leadSide)
                                     {
                                         smgr.MainChNo = no;
                                     }
@@ -258,7 +258,7 @@ namespace ACME
                                     // Without the type policy, the left button makes the first
                                     // member the lead and the right button makes the second the
                                     // lead. The plain pair button leaves MainChNo null.
-                                    if ((side0 == Side.LEFT && smgr.Items.Count == 1) || (side0 == Side.RIGHT && smgr.Items.Count == 2))
+                                    if ((leadSide == Side.LEFT && smgr.Items.Count == 1) || (leadSide == Side.RIGHT && smgr.Items.Count == 2))
                                     {
                                         smgr.MainChNo = no;
                                     }

@@ -352,12 +352,12 @@ namespace ElriFen
             // Setup Sync Logic
             bool willLoadViewType = false;
             Type[] types = typeof(ACME.Rex.BuildProperties).Assembly.GetTypes();
-            Type[] types2 = null;
+            Type[] appTypes = null;
             try
             {
-                // If the executing assembly fails to load some types, types2 stays null and the
+                // If the executing assembly fails to load some types, appTypes stays null and the
                 // FirstOrDefault calls below throw.
-                types2 = Assembly.GetExecutingAssembly().GetTypes();
+                appTypes = Assembly.GetExecutingAssembly().GetTypes();
             }
             catch(ReflectionTypeLoadException ex)
             {
@@ -383,7 +383,7 @@ namespace ElriFen
             // exists or it does not implement ISyncConfig.
             string syncTypeName = "SyncConfig" + syncname;
 
-            Type confType = types2.FirstOrDefault(x => x.Name == syncTypeName);
+            Type confType = appTypes.FirstOrDefault(x => x.Name == syncTypeName);
 
             ISyncConfig syncConfig = null;
             if (confType != null && typeof(ISyncConfig).IsAssignableFrom(confType))
@@ -421,7 +421,7 @@ namespace ElriFen
                 // Match priority among MainWindowBase subclasses in this assembly is an exact
                 // name, then a name ending with the OEM value, then any name containing it. If
                 // none matches, the library assembly is searched with the containment rule.
-                IEnumerable<Type> founds = types2.Where(x => x.IsSubclassOf(typeof(ACME.UIBase.MainWindowBase)) && x.Name.Contains(OEMMainWindow));
+                IEnumerable<Type> founds = appTypes.Where(x => x.IsSubclassOf(typeof(ACME.UIBase.MainWindowBase)) && x.Name.Contains(OEMMainWindow));
 
                 Type foundType = null;
                 if (founds.Count() > 0)
@@ -502,7 +502,7 @@ namespace ElriFen
 
             App.logger.Info("Construct Model Context");
             BackgroundWorker worker = new BackgroundWorker();
-            ACME.Base.ConnectDeviceResult result_ = ACME.Base.ConnectDeviceResult.NA;
+            ACME.Base.ConnectDeviceResult connectResult = ACME.Base.ConnectDeviceResult.NA;
             
             string fixModel = "";
             if (splash == null)
@@ -522,7 +522,7 @@ namespace ElriFen
             {
                 context.InitContext(false);
                 logger.Info($"Enter context.ConstructContext");
-                result_ = context.ConstructContext(true, fixModel);
+                connectResult = context.ConstructContext(true, fixModel);
             };
             // BackgroundWorker catches an exception thrown in DoWork and hands it to
             // RunWorkerCompleted; the last run's error is rethrown below into the catch that logs it.
@@ -544,7 +544,7 @@ namespace ElriFen
                 }
                 // On a failed connection a demo model is used: the fixed demo model when
                 // configured, otherwise the user's pick, with "Demo" when the dialog is cancelled.
-                if (result_ != ConnectDeviceResult.Success)
+                if (connectResult != ConnectDeviceResult.Success)
                 {
                     splash.Hide();
                     if (StringUtil.IsNullOrEmpty(settings.FixDemoModel))
@@ -749,7 +749,7 @@ namespace ElriFen
                     cultureKey = "it-IT";
                 }
                 string filename = "";
-                string filename2 = "";
+                string scrollViewerFilename = "";
                 string languageCode;
                 switch (cultureKey)
                 {
@@ -780,14 +780,14 @@ namespace ElriFen
                 }
                 
                 filename = @"/ACMELib;component/langs/lang." + languageCode + ".xaml";
-                filename2 = @"/ACMELib;component/langs/langscrollviewer." + languageCode + ".xaml";
+                scrollViewerFilename = @"/ACMELib;component/langs/langscrollviewer." + languageCode + ".xaml";
             
                 (MainWindow as ACME.UIBase.MainWindowBase)?.ShowLoading(TryFindResource("loadingLanguage").ToString(), true, true);
                 // The main language file rebuilds the traditional cache and the scroll-viewer file
                 // then merges into it; ArrangeLanguageItems copies the result into application
                 // resources.
                 LoadLanguage(filename, true, true, false);
-                LoadLanguage(filename2, true, false, false);
+                LoadLanguage(scrollViewerFilename, true, false, false);
                 
                 ArrangeLanguageItems();
             (MainWindow as ACME.UIBase.MainWindowBase)?.LangChanged();
