@@ -99,10 +99,6 @@ namespace ACME
             {
                 if(txt.Value< -30.0)
                     txt.Increment = 0.2;
-                if (txt.Value < -30.0)
-                    txt.Increment = 0.2;
-                if (txt.Value < -30.0)
-                    txt.Increment = 0.2;
             }
         }
 
