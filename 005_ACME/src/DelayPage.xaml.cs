@@ -272,7 +272,7 @@ namespace ACME
         {
             // This clears every output channel on the device, not just those on the visible tab,
             // by setting each one to the empty group name.
-            uint chCount = (uint)(this.Controller.DeviceData.DataDescription.GainOutCount);
+            uint chCount = this.Controller.DeviceData.DataDescription.GainOutCount;
 
             for (uint ch = 0; ch < chCount; ch++)
             {
@@ -292,9 +292,9 @@ namespace ACME
                 // reset. A channel with no group affects no others.
                 selectedItem.DelayLinkStatus.Active = true;
                 selectedItem.DelayLinkStatus.Affected = false;
-                foreach (OutputChannelData item in from e1 in dev.OutputChannelDatas
-                                                   where e1.OutputChannelNo != selectedItem.OutputChannelNo
-                                                   select e1)
+                foreach (OutputChannelData item in from other in dev.OutputChannelDatas
+                                                   where other.OutputChannelNo != selectedItem.OutputChannelNo
+                                                   select other)
                 {
                     item.DelayLinkStatus.Active = false;
                     // An empty group name never counts as a match, so ungrouped channels are not
@@ -346,9 +346,9 @@ namespace ACME
                         IDeviceData dev = context.ActiveDeviceData;
                         selectedItem.DelayLinkStatus.Active = true;
                         selectedItem.DelayLinkStatus.Affected = false;
-                        foreach (OutputChannelData item in from e1 in dev.OutputChannelDatas
-                                                           where e1.OutputChannelNo != selectedItem.OutputChannelNo
-                                                           select e1)
+                        foreach (OutputChannelData item in from other in dev.OutputChannelDatas
+                                                           where other.OutputChannelNo != selectedItem.OutputChannelNo
+                                                           select other)
                         {
                             item.DelayLinkStatus.Active = false;
                             if (!selectedItem.DelayLinkStatus.LinkingGroup.IsNullOrEmpty() &&

@@ -4,13 +4,14 @@ using System.Windows;
 using System.Windows.Controls;
 
 using ACME.Interface;
+using ACME.Language;
 using ACME.ViewModel;
 using ACME.UIBase;
 
 namespace ACME
 {
 	/// <summary>
-	/// Interaction logic for Delay.xaml
+	/// Interaction logic for DelaySyncView.xaml
 	/// </summary>
 	public partial class DelaySyncView : DelaySync
 	{
@@ -29,9 +30,8 @@ namespace ACME
             channelListLeft.ItemsSource = ctx.ActiveDeviceData.OutputChannelDatas.Where(ch => ch.OutputChannelNo % 2 == 0).ToList();
             channelListRight.ItemsSource = ctx.ActiveDeviceData.OutputChannelDatas.Where(ch => ch.OutputChannelNo % 2 == 1).ToList();
 
-            uint count = ctx.ActiveDeviceData.OutCount;
             Vm = ctx.TopViewModel as MainViewModel;
-            count = (uint)Vm.SyncDelayGroupVM.GroupCount;
+            uint count = (uint)Vm.SyncDelayGroupVM.GroupCount;
             if (count != Vm.DelayGroupList.Count)
             {
                 Vm.DelayGroupList.Clear();
@@ -45,19 +45,19 @@ namespace ACME
 		
 		private void Button_Click(object sender, RoutedEventArgs e)
 		{
-            Button event_sender = sender as Button;
-            if (event_sender != null)
+            Button button = sender as Button;
+            if (button != null)
             {
-                ListBoxItem o = UIBase.ControlUtil.FindParent<ListBoxItem>(event_sender);
-                if (o != null)
-                    o = UIBase.ControlUtil.FindParent<ListBoxItem>(o);
-                if (o != null)
+                ListBoxItem item = UIBase.ControlUtil.FindParent<ListBoxItem>(button);
+                if (item != null)
+                    item = UIBase.ControlUtil.FindParent<ListBoxItem>(item);
+                if (item != null)
                 {
-                    IOutputChannelData channel = o.DataContext as IOutputChannelData;
+                    IOutputChannelData channel = item.DataContext as IOutputChannelData;
                     if (channel != null)
                     {
-                        string group = event_sender.Content.ToString();
-                        if (group.ToUpper() == "NONE")
+                        string group = button.Content.ToString();
+                        if (group.ToUpper() == Keywords.Empty)
                             group = "";
                         else   
                         if (group == (channel as ACME.Data.OutputChannelData)?.DelayLinkStatus.LinkingGroup)
